@@ -1,0 +1,5 @@
+public class DeviceS {
+	public int id;
+	public int userId;
+	public string gcmId;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class InBoxAdminMessage : InBoxMessage {
+		
+	public override void Init(EmailsS msg, InBoxManager manager) {
+		base.Init(msg, manager);
+	}
+
+	protected override void OnOpenMessage() {
+		base.OnOpenMessage();
+	}
+}

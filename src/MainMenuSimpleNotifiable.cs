@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MainMenuSimpleNotifiable : MonoBehaviour
+{
+    public Image notifObject;
+}

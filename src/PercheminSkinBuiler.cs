@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class PercheminSkinBuiler : MonoBehaviour
+{	
+	void Start ()
+    {
+
+	}
+	
+	void Update ()
+    {
+	
+	}
+}

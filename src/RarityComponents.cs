@@ -1,0 +1,16 @@
+using Hellmade.Sound;
+using UnityEngine;
+using UnityEngine.U2D;
+
+public class RarityComponents : BaseSO
+{
+	#region Contructors.
+
+	public RarityComponent SpiritRarity;
+	public RarityComponent PercheminRarity;
+	public RarityComponent EquipmentRarity;
+	public RarityComponent ForgeRarity;
+	public RarityComponent UnlinkRarity;
+
+	#endregion
+}

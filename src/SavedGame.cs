@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class SavedGame
+{
+    TimeSpan mPlayingTime;
+    DateTime mLoadedTime;
+}

@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public abstract class Sound
+{
+	public AudioClip clip; 
+}

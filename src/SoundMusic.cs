@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SoundMusic : Sound
+{
+    public SoundManager.MusicSound track;
+}

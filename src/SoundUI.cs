@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SoundUI : Sound
+{
+    public SoundManager.UISounds track;
+}

@@ -1,0 +1,6 @@
+using System;
+[System.Serializable]
+public class SpiritTypedSize : BaseC
+{
+    public float sizeFactor;
+}
