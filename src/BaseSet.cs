@@ -5,7 +5,6 @@ using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
-using Stores;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

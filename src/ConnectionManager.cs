@@ -131,12 +131,17 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
         }
     }
 
+    public void Quit() {
+        ExitRoom();
+        ResetRoomData();
+    }
+
     public void SetProfil() {
-        UserNetwork tmpNetwork = GameNetwork.instance.playerProfil.user;
+        UserNetwork tmpNetwork = PhotonGameNetwork.instance.playerProfil.user;
         UserSpirit _Spirit = SpiritBank.instance.GetUserSpirit(tmpNetwork);
 
 
-        GameNetwork.instance.SetFighterInfo(
+        PhotonGameNetwork.instance.SetFighterInfo(
         _Spirit,
         SpiritBank.instance.GetSpirit(tmpNetwork),
         _Spirit.jinraiIdSlot1,
@@ -278,11 +283,11 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
             }
 
             if (roomData.CreationMode == RoomCreationMode.FromMatchmaking || roomData.CreationMode == RoomCreationMode.FromInvitation) {
-                if(GameNetwork.instance != null) {
-                    GameNetwork.instance.InitRPC();
+                if(PhotonGameNetwork.instance != null) {
+                    PhotonGameNetwork.instance.InitRPC();
                 }
                 roomData.State = RoomConnectionState.Created;
-                GameNetwork.instance.SendProfil();
+                PhotonGameNetwork.instance.SendProfil();
 
             } else if (roomData.CreationMode == RoomCreationMode.FromDisconection) {
                 roomData.State = RoomConnectionState.Created;
@@ -357,7 +362,7 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
         if(roomData.State == RoomConnectionState.Created) {
             roomData.LastMessageReceivedTime = Time.time;
         }
-        GameNetwork.instance.networkRPC.HandleMessage(data);
+        new NetworkRPC().HandleMessage(data);
     }
 
     #endregion
@@ -434,9 +439,9 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
     #region NetworkChecking
     void NetworkTest() {
         networkTestTimer += Time.deltaTime;
-        if (networkTestTimer >= 8.0f && GameNetwork.instance != null) {
+        if (networkTestTimer >= 8.0f && PhotonGameNetwork.instance != null) {
             networkTestTimer = 0;
-            GameNetwork.instance.SendConnectionTest();
+            PhotonGameNetwork.instance.SendTest();
         }
     }
     #endregion
@@ -702,8 +707,8 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
 
         _CM.ExitRoom();
         _CM.ResetRoomData();
-        if(GameNetwork.instance != null) {
-            GameNetwork.instance.CleanUpRPC();
+        if(PhotonGameNetwork.instance != null) {
+            PhotonGameNetwork.instance.CleanUpRPC();
         }
 
         _friendDuel = false;
@@ -771,9 +776,9 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
 	public static void Destroy() {
 		ConnectionManager _CM = instance;
 
-		if(GameNetwork.instance != null) {
-            GameNetwork.instance.CleanUpRPC();
-            GameNetwork.instance = null;
+		if(PhotonGameNetwork.instance != null) {
+            PhotonGameNetwork.instance.CleanUpRPC();
+            PhotonGameNetwork.instance = null;
         }
 
 		GameObject.Destroy(_CM.gameObject);

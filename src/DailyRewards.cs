@@ -128,7 +128,7 @@ public class DailyRewards : MultiItemSO
                     destinationId = GameManager.instance.playerProfil.user.userId,
                     message = "##DailyRewards:DailyRewardMessage##",
                     attachment = new EmailsS.Attachment { attachmentId = reward.objectId, type = reward.type, count = reward.count },
-                    type = (int)EmailsS.Type.Inbox
+                    type = (int)EmailsS.MessageType.Gift
                 }, GetrewardCallback, null, false);
             }
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Stores;
 using System.Collections.Generic;
 using System;
 using System.Reflection;

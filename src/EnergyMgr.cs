@@ -1,9 +1,5 @@
 using System;
-using BestHTTP.SecureProtocol.Org.BouncyCastle.Cms;
-using DG.Tweening;
-using Unity.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

@@ -8,7 +8,7 @@ public class EquipmentSelectorEmptyEquipment : MonoBehaviour
     public void BuyInventorySpace()
     {
         PopUpUseRessources popup = PopUpManager.Instance.Show(PopUpManager.PopUpType.UseRessources, TranslationManager.GetTranslationStatic("MoreSpace", "Armory"), TranslationManager.GetTranslationStatic("MoreSpaceTitlte", "Armory"), string.Empty) as PopUpUseRessources;
-        popup.SetMissingRessources(10, Currencies.Currency.Gems, interactable: true);
+        popup.SetMissingRessources(10, Currencies.Currency.Gems, true);
         popup.OnExchange += popup_OnExhange;
     }
 

@@ -778,7 +778,7 @@ public class EquipmentSelectorManager : MenuHolder, IGoogleEvent
 		EquipmentSelectorManager.instance.RefreshEquipmentList();
 	}
 
-	public static void RequestRecalculateSpace(EquipmentType equipmentType, bool destroy)
+	public static void RequestRecalculateSpace(EquipmentType equipmentType, bool destroy = false)
 	{
 		if (EquipmentSelectorManager.instance == null)
 		{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
-using NewDatabase;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

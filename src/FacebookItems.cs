@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Facebook.Unity;
 using UnityEngine;
-using NewDatabase;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 [Serializable]
@@ -29,7 +28,7 @@ public class FBRequest
 		{
 			FB.API("/" + fromID + "/picture?height=120&width=120", HttpMethod.GET, FBAPICallback);
 		}
-		else if (MenusNavigator.GetCurrentStateStatic() == MenuHolder.Menus.Friends)
+		else if (MenusNavigator.GetCurrentStateStatic() == MenuHolder.Menus.Room)
 		{
 			GameManager.instance.friends.RaiseEvent();
 		}

@@ -128,7 +128,7 @@
             Debug.Log("Player 1 : " + (FighterManager.instance.IsP1Winner ? "Win" : "Loose") + ", Player 2 : " + (FighterManager.instance.IsP2Winner ? "Win" : "Loose"));
             if (FighterManager.instance.IsP1Winner && FighterManager.instance.IsP2Winner)
             {
-                if(!PhotonConnectionManager.instance.FriendDuel)
+                if(!ConnectionManager.instance.FriendDuel)
                 {
                     playerStats.Rank += Mathf.RoundToInt((currentPlayer.RankCalculator(adversaryStats.Rank, true) / 2f));
                     adversaryStats.Rank += Mathf.RoundToInt((user.RankCalculator(playerStats.Rank, true) / 2f));
@@ -142,7 +142,7 @@
             else if (FighterManager.instance.IsP1Winner)
             {
                 playerStats.Victory++;
-                if (!PhotonConnectionManager.instance.FriendDuel)
+                if (!ConnectionManager.instance.FriendDuel)
                 {
                     playerStats.Rank += currentPlayer.RankCalculator(adversaryStats.Rank, true);
                     adversaryStats.Rank -= user.RankCalculator(playerStats.Rank, true);
@@ -157,7 +157,7 @@
             {
                 playerStats.Defeat++;
 
-                if(!PhotonConnectionManager.instance.FriendDuel)
+                if(!ConnectionManager.instance.FriendDuel)
                 {
                     playerStats.Rank -= currentPlayer.RankCalculator(adversaryStats.Rank, false);
                     adversaryStats.Rank += user.RankCalculator(playerStats.Rank, false);
@@ -176,7 +176,7 @@
 
 
 
-            if (!PhotonConnectionManager.instance.FriendDuel)
+            if (!ConnectionManager.instance.FriendDuel)
             {
                 _rankP1Diff = playerStats.Rank - previousPlayerRank;
                 _rankP2Diff = adversaryStats.Rank - previousAdversaryRank;
@@ -406,7 +406,7 @@
                     Destroy(IALogic.BaseBot.baseInstance.gameObject);
                     IALogic.BaseBot.baseInstance = null;
                 }
-                PhotonConnectionManager.Destroy();
+                ConnectionManager.Destroy();
 			}
 		}
 

@@ -39,7 +39,7 @@ public class FighterManager : MonoBehaviour {
 		_p1Winner = _p2Winner = false;
 
         if (GameManager.instance != null && GameManager.instance.useNetwork) {
-			PhotonConnectionManager.instance.playerDisconnected += OnOpponentDisconnected;
+			ConnectionManager.instance.playerDisconnected += OnOpponentDisconnected;
         }
 	}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DalreVik.Services.Core;
 using System.Collections;
 using System;
 

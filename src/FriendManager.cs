@@ -1,5 +1,3 @@
-using com.ootii.Cameras;
-using com.ootii.Messages;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -22,7 +22,7 @@ public class Friends : MultiItemSO
     }
   }
 
-  public void RequestFriend(int friendId, System.Action<object, Exception, object> callback)
+  public void RequestFriend(int friendId, System.Action<object, Exception, object> callback = null)
   {
     RestIO.instance.Request<FriendsS>("Friends", "Add", new int[] { GameManager.instance.playerProfil.user.userId, friendId }, new System.Action<object, Exception, object>[] { RequestCallback, callback }, friendId, true, true, RestIO.RESTMethod.POST);
   }
@@ -113,7 +113,7 @@ public class Friends : MultiItemSO
     }
   }
 
-  public void RefreshOne(FriendsS friend, System.Action<object, Exception, object> callback, object userState, bool displayLoader)
+  public void RefreshOne(FriendsS friend, System.Action<object, Exception, object> callback, object userState = null, bool displayLoader = true)
   {
     RestIO.instance.Request<FriendsS>("profil", "GetProfils", new ProfilS() { gameId = friend.gameId }, new System.Action<object, Exception, object>[] { RefreshOneCallback, callback }, userState, displayLoader, true, RestIO.RESTMethod.POST);
   }
@@ -274,7 +274,7 @@ public class Friends : MultiItemSO
     return list.Find(f => f.id == id);
   }
 
-  public void Search(ProfilS profilS, System.Action<object, Exception, object> callback, object userState, bool displayLoader = true)
+  public void Search(ProfilS profilS, System.Action<object, Exception, object> callback, object userState = null, bool displayLoader = true)
   {
     RestIO.instance.Request<FriendsS>("profil", "GetProfils", profilS, new System.Action<object, Exception, object>[] { SearchCallBack, callback }, userState, displayLoader, true, RestIO.RESTMethod.POST);
   }
@@ -291,7 +291,7 @@ public class Friends : MultiItemSO
     }
   }
 
-  public void GetProfilsFromFacebookId(object[] ids, System.Action<object, Exception, object> callback, object userState, bool displayLoader = true)
+  public void GetProfilsFromFacebookId(object[] ids, System.Action<object, Exception, object> callback, object userState = null, bool displayLoader = true)
   {
     string[] facebookIds = new string[ids.Length];
     for (int i = 0; i < ids.Length; i++)

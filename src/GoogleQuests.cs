@@ -421,7 +421,7 @@ public class GoogleQuests : MonoBehaviour
                     type = rewardType,
                     count = count
                 },
-                type = EmailsS.EmailType.ToAssess
+                type = (int)EmailsS.MessageType.AdminMessage
             }, GetrewardCallback);
     }
 

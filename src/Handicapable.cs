@@ -1,4 +1,3 @@
-using Battlehub.Dispatcher;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;

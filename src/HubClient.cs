@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 
 using SignalR.Client._20.Hubs;
 using Newtonsoft.Json.Linq;
-using UnityEngine.Networking;
 using System.Collections.Generic;
 
 public class HubClient : MonoBehaviour, IDisposable
@@ -16,7 +15,7 @@ public class HubClient : MonoBehaviour, IDisposable
     // -------------------------
     private HubConnection _hubConnection;
     private IHubProxy _hubProxy;
-    private string signalRUrl = "http://www.game-hub.example/signalr/hubs";
+    [SerializeField] private string signalRUrl = "http://www.game-hub.example/signalr/hubs";
     private Subscription _subscription;
     public bool opponentBusy = false;
     public bool isPaused = false;
@@ -260,7 +259,7 @@ public class HubClient : MonoBehaviour, IDisposable
                     EmailsS email = new EmailsS();
                     email.senderId = friend.id;
                     email.destinationId = GameManager.instance.playerProfil.user.userId;
-                    email.type = (int)EmailsS.MessageType.DuelRequest;
+                    email.type = (int)EmailsS.MessageType.Duel;
                     email.message = friend.name + " ##Inbox:DuelMessage##";
                     GameManager.instance.inGameMessages.Send(email, MessageSentcallback, friend);
                 }
@@ -279,13 +278,13 @@ public class HubClient : MonoBehaviour, IDisposable
 
             if (args[0] == MessageType.DUELOK.ToString())
             {
-                StartCoroutine(PhotonConnectionManager.AcceptInvitation(GameManager.instance.playerProfil.user.userId, int.Parse(args[1]), true));
+                StartCoroutine(ConnectionManager.AcceptInvitation(GameManager.instance.playerProfil.user.userId, int.Parse(args[1]), true));
                 return;
             }
 
             if (args[0] == MessageType.DUELCANCEL.ToString())
             {
-                PhotonConnectionManager.CancelInvitationProcedure();
+                ConnectionManager.CancelInvitationProcedure();
                 PopUpManager.Instance.Show(PopUpManager.PopUpType.Information, " " + TranslationManager.GetTranslationStatic("InvitCancel", "PopUpMisc"), " " + TranslationManager.GetTranslationStatic("DuelRequest", "PopUpMisc"));
                 return;
             }
@@ -391,7 +390,7 @@ public class HubClient : MonoBehaviour, IDisposable
       
             FriendsS friend = (FriendsS)userState; ;
             SendToClient(friend.signalId, MessageType.DUELOK + "|" + GameManager.instance.playerProfil.user.userId);
-            StartCoroutine(PhotonConnectionManager.AcceptInvitation(friend.id, friend.id, false));
+            StartCoroutine(ConnectionManager.AcceptInvitation(friend.id, friend.id, false));
             friend = null;
     }
 

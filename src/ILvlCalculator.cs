@@ -90,7 +90,7 @@ public class ILvlCalculator
         List<StatModifierStruct> modifiers = userEquipment.statModifier.GetStatsStruct();
         for (int i = 0; i < modifiers.Count; i++)
         {
-            if (modifiers[i].statValue == userEquipment.GetModifierRange((Caracteristics)modifiers[i].modifierType).maxRange)
+            if (modifiers[i].statValue == userEquipment.GetModifierRange((StatModifier.ModifierType)modifiers[i].modifierType).maxRange)
             {
                 iLvl += maxStatPoints;
             }

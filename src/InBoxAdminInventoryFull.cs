@@ -1,4 +1,3 @@
-using com.ootii.Messages;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using com.ootii.Graphics;
 
 public class InBoxFriendDuel : InBoxMessage {
 

@@ -1,4 +1,3 @@
-using com.ootii.Graphics;
 using UnityEngine;
 using UnityEngine.UI;
 

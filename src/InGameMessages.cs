@@ -14,7 +14,7 @@ public class InGameMessages : MultiItemSO
     list = receivedSo.list;
   }
 
-  public void SendToAll(EmailsS[] messages, System.Action<object, Exception, object> callback, object userState, bool displayLoader)
+  public void SendToAll(EmailsS[] messages, System.Action<object, Exception, object> callback, object userState = null, bool displayLoader = true)
   {
     for (int i = 0; i < messages.Length; i++)
     {
@@ -39,7 +39,7 @@ public class InGameMessages : MultiItemSO
     }
   }
   
-  public void Send(EmailsS msg, System.Action<object, Exception, object> callback, object userState, bool displayLoader)
+  public void Send(EmailsS msg, System.Action<object, Exception, object> callback, object userState = null, bool displayLoader = true)
   {
     if(msg.attachment != null)
     {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using CoopTools;
 
 public class InfoText : MonoBehaviour 
 {
@@ -35,11 +34,11 @@ public class InfoText : MonoBehaviour
 
             if(_curTimeout <= 0f)
             {
-                if(PhotonConnectionManager.instance != null)
+                if(ConnectionManager.instance != null)
                 {
-                    PhotonConnectionManager.instance.RageQuitCleanUp();
-                    PhotonConnectionManager.CleanNetwork();
-                    PhotonConnectionManager.Destroy();
+                    ConnectionManager.instance.RageQuitCleanUp();
+                    ConnectionManager.CleanNetwork();
+                    ConnectionManager.Destroy();
                 }
 
                 SceneLoader.LoadSceneStatic("Phase0", (userStateCallback) =>

@@ -34,7 +34,7 @@ public class InvocationManager : MonoBehaviour
 
             outroPref.transform.localScale = outroPref.transform.localScale.Abs();
 
-            if (fighterz.player % 2 == 0)
+            if ((int)fighterz.player % 2 == 0)
             {
                 outroPref.transform.localScale = outroPref.transform.localScale.Reverse(VectorExtension.Axe.X);
             }
@@ -60,7 +60,7 @@ public class InvocationManager : MonoBehaviour
 
         _invocationGo.transform.localScale = _invocationGo.transform.localScale.Abs();
 
-        if (fighterz.player % 2 == 0)
+        if ((int)fighterz.player % 2 == 0)
         {
             _invocationGo.transform.localScale = new Vector3(_invocationGo.transform.localScale.x * -1f, _invocationGo.transform.localScale.y, _invocationGo.transform.localScale.z);
         }

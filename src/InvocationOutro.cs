@@ -17,7 +17,7 @@ public class InvocationOutro : MonoBehaviour {
 
         int pos = 0;
 
-        if (fighterz.player % 2 == 0)
+        if ((int)fighterz.player % 2 == 0)
         {
             pos = -50;
             anim.SetTrigger("StartP2");

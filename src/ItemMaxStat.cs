@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using System.Linq;
-using BKDataBase;
-using BKManagers;
 
 public class ItemMaxStat : BKWatcher.ValueWatcher
 {

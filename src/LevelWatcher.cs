@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using BKDataBase;
 
 public class LevelWatcher : BKWatcher.ValueWatcher
 {

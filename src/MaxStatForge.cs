@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using BKManagers;
 using System.Linq;
-using BKDataBase;
 
 public class MaxStatForge : BKWatcher.ValueWatcher
 {

@@ -90,7 +90,7 @@ public class NetworkRPC
 			try 
 			{
 				testPing = false;
-				if( PhotonConnectionManager.IsRoomConnected())
+				if( ConnectionManager.IsRoomConnected())
 				{
 					Int32 indexAcknowledge = 0;
 					while(indexAcknowledge < _noAcknowledged.Count)
@@ -104,7 +104,7 @@ public class NetworkRPC
                             testPing = true;
 							if( currentAcknowledge.recipientId != string.Empty)
 							{
-								String currentRemote = PhotonConnectionManager.GetRemoteParticipant();
+								String currentRemote = ConnectionManager.GetRemoteParticipant();
 
 	                            if (currentRemote != currentAcknowledge.recipientId)
 	                            {
@@ -153,7 +153,7 @@ public class NetworkRPC
 			{
 				if(!_isConnected)
 				{
-					PhotonConnectionManager.SignalDisconection(true);
+					ConnectionManager.SignalDisconection(true);
 				}
 				_isConnected = true;
 			}
@@ -206,7 +206,7 @@ public class NetworkRPC
 			fragment.key = '\0';
 			fragment.messageId = _sentIndex;
 			fragment.type = 'U';
-			fragment.senderId = PhotonConnectionManager.GetLocalParticipant();
+			fragment.senderId = ConnectionManager.GetLocalParticipant();
 			fragment.sizeSenderId = (UInt32)fragment.senderId.Length;
 			fragment.recipientId = _ParticipantId;
 			fragment.sizeRecipientId = (UInt32)_ParticipantId.Length;
@@ -216,7 +216,7 @@ public class NetworkRPC
 			toAknowledge.messageId = _sentIndex;
 			toAknowledge.time = 0.0f;
 			toAknowledge.recipientId = _ParticipantId;
-			toAknowledge.senderId = PhotonConnectionManager.GetLocalParticipant();
+			toAknowledge.senderId = ConnectionManager.GetLocalParticipant();
 			_noAcknowledged.Add( toAknowledge);
 
 			_sentIndex++;
@@ -240,7 +240,7 @@ public class NetworkRPC
 
 			if(PlayGamesPlatform.Instance.IsAuthenticated())
 			{
-				fragment.senderId = PhotonConnectionManager.GetLocalParticipant();
+				fragment.senderId = ConnectionManager.GetLocalParticipant();
 				fragment.sizeSenderId =  (UInt32)fragment.senderId.Length;
 			}
 
@@ -267,7 +267,7 @@ public class NetworkRPC
             toAknowledge.messageId = _sentIndex;
             toAknowledge.time = 0.0f;
             toAknowledge.recipientId = _participantId;
-            toAknowledge.senderId = PhotonConnectionManager.GetLocalParticipant();
+            toAknowledge.senderId = ConnectionManager.GetLocalParticipant();
             _noAcknowledged.Add( toAknowledge);
 			_sentIndex++;
 		}
@@ -411,7 +411,7 @@ public class NetworkRPC
 		confirmation.key = _Key;
 		confirmation.messageId = _sentIndex;
 		confirmation.recipientId = senderId;
-		confirmation.senderId = PhotonConnectionManager.GetLocalParticipant();
+		confirmation.senderId = ConnectionManager.GetLocalParticipant();
 		confirmation.type = 'K';
 		Byte[] byteArray = ObjectSerializer.ObjectToByteArray(confirmation);
         NoAknowledgedData toAknowledge = new NoAknowledgedData();
@@ -419,7 +419,7 @@ public class NetworkRPC
         toAknowledge.messageId = _sentIndex;
         toAknowledge.time = 0.0f;
         toAknowledge.recipientId = senderId;
-        toAknowledge.senderId = PhotonConnectionManager.GetLocalParticipant();
+        toAknowledge.senderId = ConnectionManager.GetLocalParticipant();
         _noAcknowledged.Add( toAknowledge);
 		_sentIndex++;
 		return true;
@@ -442,7 +442,7 @@ public class NetworkRPC
 		}
 		else
 		{
-			string participantId = PhotonConnectionManager.GetRemoteParticipant();
+			string participantId = ConnectionManager.GetRemoteParticipant();
 			if( _SenderId != participantId)
 			{
 				_SenderId = participantId;

@@ -1,11 +1,9 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using Stores;
 
 public class NotificationManager : MonoBehaviour {
 

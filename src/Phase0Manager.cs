@@ -68,8 +68,8 @@ public class Phase0Manager : MonoBehaviour {
 	// ========== FIRST FUNCTIONS ==========
 	IEnumerator Start()
 	{
-		PhotonConnectionManager.instance.playerDisconnected += OnOpponentDisconnected;
-		PhotonConnectionManager.instance.playerFinded += OnOpponentFinded;
+		ConnectionManager.instance.playerDisconnected += OnOpponentDisconnected;
+		ConnectionManager.instance.playerFinded += OnOpponentFinded;
 
 		backButton.interactable = !TutorialManager.IsPresent;
 
@@ -86,7 +86,7 @@ public class Phase0Manager : MonoBehaviour {
 
 			if(_lauchIATimeout <= 0) {
 				_lauchIATimeout = -1;
-				PhotonConnectionManager.instance.MeetIA(OnIAMeeted);
+				ConnectionManager.instance.MeetIA(OnIAMeeted);
 			}
 		}
 		if(_readyCurrentLockTimeout > 0 && _readyCurrentLockTimeout != -1.0f)
@@ -132,15 +132,15 @@ public class Phase0Manager : MonoBehaviour {
 			Destroy(BaseBot.baseInstance.gameObject);
 			BaseBot.baseInstance = null;
 		}
-        PhotonConnectionManager.instance.playerFinded -= OnOpponentFinded;
-        PhotonConnectionManager.instance.playerDisconnected -= OnOpponentDisconnected;
-        PhotonConnectionManager.Destroy ();
+        ConnectionManager.instance.playerFinded -= OnOpponentFinded;
+        ConnectionManager.instance.playerDisconnected -= OnOpponentDisconnected;
+        ConnectionManager.Destroy ();
 	}
 
 	public void OnIAMeeted()
 	{
 		_isIA = true;
-		PhotonConnectionManager.instance.Quit ();
+		ConnectionManager.instance.Quit ();
 		if(TutorialManager.TutorialQuestion("NeedSpecificAI") && BaseBot.baseInstance != null) {
 			BaseBot.baseInstance.StartBot((int)TutorialManager.TutorialGetValue("GetAI"), null);
 		}else {
@@ -167,7 +167,7 @@ public class Phase0Manager : MonoBehaviour {
                     {
                         rules.Setup(rule.GetBossEventRule());
                         BaseBot.baseInstance.StartBot(GameManager.instance.bossEvents.GetAIProfil(), null);
-                        PhotonConnectionManager.instance.MeetIA(null);
+                        ConnectionManager.instance.MeetIA(null);
                         TutorialAsker.LaunchTutorial(TutorialAsker.Triggers.SpiritSelect);
                         Debug.Log("<color=lime>IAEvent triggered. " + currentBossEvent.name + " finded.</color>");
                     }
@@ -192,7 +192,7 @@ public class Phase0Manager : MonoBehaviour {
                         darkSpiritCanvasGO.SetActive(true);
                         BaseBot.baseInstance.StartBot(currentIADisplayRule.iaProfilId, currentIADisplayRule);
                         isEventFight = true;
-                        PhotonConnectionManager.instance.MeetIA(null);
+                        ConnectionManager.instance.MeetIA(null);
                         TutorialAsker.LaunchTutorial(TutorialAsker.Triggers.SpiritSelect);
                         Debug.Log("<color=lime>IAEvent triggered. " + currentIADisplayRule.name + " finded.</color>");
                     }
@@ -205,14 +205,14 @@ public class Phase0Manager : MonoBehaviour {
                 if (!isEventFight)
                 {
                     GameMode.FightMode = GameMode.Mode.Arena;
-                    PhotonConnectionManager.StartMatchmaking(playerProfile.user.level.Level);
+                    ConnectionManager.StartMatchmaking(playerProfile.user.level.Level);
                     _lauchIATimeout = onlineAITimeOut;
                 }
             }
             else
             {
                 GameMode.FightMode = GameMode.Mode.Arena;
-                PhotonConnectionManager.StartRoomFromInvitation((uint)hostID);
+                ConnectionManager.StartRoomFromInvitation((uint)hostID);
                 _currentFriendJoinTimeout = friendJoinTimeout;
                 timeoutBar.transform.parent.gameObject.SetActive(true);
                 _lauchIATimeout = 0;
@@ -286,10 +286,10 @@ public class Phase0Manager : MonoBehaviour {
 
 			if(Player2Mgr.instance.hostID > 0) {
 				timeoutBar.transform.parent.gameObject.SetActive(true);
-				PhotonConnectionManager.StartRoomFromInvitation ((uint)Player2Mgr.instance.hostID);
+				ConnectionManager.StartRoomFromInvitation ((uint)Player2Mgr.instance.hostID);
 				backButton.interactable = true;
 			} else {
-				PhotonConnectionManager.StartMatchmaking (playerProfile.user.level.Level);
+				ConnectionManager.StartMatchmaking (playerProfile.user.level.Level);
 				_lauchIATimeout = onlineAITimeOut;
 				backButton.interactable = true;
 			}
@@ -307,10 +307,10 @@ public class Phase0Manager : MonoBehaviour {
 
     private void OnDestroy()
     {
-        if (PhotonConnectionManager.instance != null)
+        if (ConnectionManager.instance != null)
         {
-            PhotonConnectionManager.instance.playerFinded -= OnOpponentFinded;
-            PhotonConnectionManager.instance.playerDisconnected -= OnOpponentDisconnected;
+            ConnectionManager.instance.playerFinded -= OnOpponentFinded;
+            ConnectionManager.instance.playerDisconnected -= OnOpponentDisconnected;
         }
 
         instance = null;

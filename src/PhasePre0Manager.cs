@@ -96,9 +96,9 @@ public class PhasePre0Manager : MenuHolder
     protected override void OnEnter()
     {
         RessourcesMgr.SelectResource(RessourcesDisplay.RessourceType.BattlePoint);
-        if(PhotonConnectionManager.instance != null)
+        if(ConnectionManager.instance != null)
         {
-            PhotonConnectionManager.CleanNetwork();
+            ConnectionManager.CleanNetwork();
         }
         _currentState = PhasePre0State.None;
         ChangeState(PhasePre0State.Initial);
@@ -425,7 +425,7 @@ public class PhasePre0Manager : MenuHolder
             }
             if (changeScene)
             {
-                PhotonConnectionManager.CancelInvitationProcedure();
+                ConnectionManager.CancelInvitationProcedure();
             }
             else
             {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using UnityEngine.Networking;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -81,7 +80,7 @@ public class PhotonGameNetwork : MonoBehaviour {
 		{
 			try
 			{
-				if (PhotonConnectionManager.IsRoomConnected())
+				if (ConnectionManager.IsRoomConnected())
 				{
 					int indexAcknowledge = 0;
 					while(indexAcknowledge < sentMessage.Count)
@@ -118,6 +117,12 @@ public class PhotonGameNetwork : MonoBehaviour {
 		_fighterInfo = null;
 		_opponentFighterInfo = null;
 		GameMessage.iterator = 0;
+	}
+
+	public void InitRPC()
+	{
+		sentMessage.Clear();
+		receivedMessage.Clear();
 	}
 
 	IEnumerator TimeOut(float seconds, System.Action action)
@@ -395,7 +400,7 @@ public class PhotonGameNetwork : MonoBehaviour {
         _opponentFighterInfo = new FighterInfo(fighterStruct);
 
 		Player2Mgr.instance.Connector_OnJoined(_opponentFighterInfo);
-		PhotonConnectionManager.SetRemoteGCMID(fighterStruct.gcmID);
+		ConnectionManager.SetRemoteGCMID(fighterStruct.gcmID);
 	}
 
 	[PunRPC]

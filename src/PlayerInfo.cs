@@ -27,7 +27,7 @@ public class PlayerInfo : MonoBehaviour
 		}
 
 		if (isP0 && player == Player.Player1) {
-			PhotonConnectionManager.instance.SetProfil();
+			ConnectionManager.instance.SetProfil();
 			FillInfo(PhotonGameNetwork.instance.FighterInfo);
 		}
 	}

@@ -12,7 +12,7 @@ public class PopUpMailInventoryFull : PopUpInfo
 
     private InBoxMessage _message = null;
 	private Equipment _equipment = null;
-    private Rarity _equipmentRarity = null;
+    private Rarity _equipmentRarity;
 	private bool _inventoryFull = false;
 
 	public void Display(Equipment equipmentItem, Rarity rarity, InBoxMessage message)

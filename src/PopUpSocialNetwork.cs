@@ -91,7 +91,7 @@ public class PopUpSocialNetwork : PopUp
         if (Facebook.Unity.FB.IsLoggedIn)
         {
             shouldWait = true;
-            FacebookLogout l = new FacebookLogout();
+            FacebookLogout l = new FacebookLogout(null);
             l.HandleRequest(null, CheckState);
             GameManager.instance.playerProfil.UpdateSO(args: null, callback: delegate (object o, Exception error, object userState)
             {
@@ -106,12 +106,12 @@ public class PopUpSocialNetwork : PopUp
         {
             shouldWait = true;
             FacebookInit i = null;
-            FacebookLoginRead rd = new FacebookLoginRead();
+            FacebookLoginRead rd = new FacebookLoginRead(null);
 
             if (!Facebook.Unity.FB.IsInitialized)
             {
 
-                i = new FacebookInit();
+                i = new FacebookInit(null);
                 i.SetSuccessor(rd);
                 i.HandleRequest(null, CheckState);
             }

@@ -1,4 +1,3 @@
-using Hellmade.Sound;
 
 public class RankGifts : MultiItemSO {
 	public Chests chests;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Hellmade.Sound;
 using UnityEngine;
 
 public class RankSkins : MultiItemSO {

@@ -1,6 +1,4 @@
-using Hellmade.Sound;
 using UnityEngine;
-using UnityEngine.U2D;
 
 public class RarityComponents : BaseSO
 {

@@ -43,7 +43,7 @@ public class RestIO : MonoBehaviour, IDisposable {
     #region Variables
     public static RestIO instance;
 
-    private string url = "https://www.game-server.example";
+    [SerializeField] private string url = "https://www.game-server.example";
     
     public GameObject loader;
 

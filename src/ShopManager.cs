@@ -63,7 +63,7 @@ public class ShopManager : MenuHolder, IGoogleEvent
         }
         _IsIAPReady = false;
 
-        ShopAdTimed.Init(maxDelayMultiplicatorAd);
+        P4AdTimer.Init(maxDelayMultiplicatorAd, P4AdTimer.maxMultiplicator);
 
         InitIAP();
 	}
@@ -677,8 +677,8 @@ public class ShopProductListItem : MonoBehaviour
             case UnityEngine.Advertisements.ShowResult.Finished:
                 Debug.Log("The ad was successfully shown.");
 
-                GameManager.instance.playerProfil.user.gems += ShopAdTimed.Multiplicator;
-                ShopAdTimed.IncreaseMultiplicator(1);
+                GameManager.instance.playerProfil.user.gems += P4AdTimer.Multiplicator;
+                P4AdTimer.IncreaseMultiplicator(1);
                 GameManager.instance.playerProfil.Commit(new object[] { new UpdateTag[] { UpdateTag.Gems } }, null, null, true);
                 break;
             case UnityEngine.Advertisements.ShowResult.Skipped:
@@ -725,12 +725,12 @@ public class ShopProductListItem : MonoBehaviour
 	private void UpdateAdTitle()
 	{
 		if (shopItem.moneyType == ShopItem.ShopMoneyType.Ad
-			&& ShopAdTimed.Multiplicator > 1)
+			&& P4AdTimer.Multiplicator > 1)
 		{
 			title.text = shopItem.name + "s";
-			title.text += " x" + (shopItem.count * ShopAdTimed.Multiplicator) + " ";
+			title.text += " x" + (shopItem.count * P4AdTimer.Multiplicator) + " ";
 
-			TimeSpan t = new TimeSpan(0, 0, 0, (int)(ShopAdTimed.GetRemainingTime()));
+			TimeSpan t = new TimeSpan(0, 0, 0, (int)(P4AdTimer.GetRemainingTime()));
 
 			title.text += "<size=35><color=#EE8823FF>";
 			if (t.Days > 0)

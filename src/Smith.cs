@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using BraveRia.Timers;
 
 public class Smith : BaseSO
 {

@@ -1,4 +1,3 @@
-using Hellmade.Sound;
 using Spine.Unity;
 using UnityEngine;
 

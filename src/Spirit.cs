@@ -1,4 +1,3 @@
-using Hellmade.Sound;
 using UnityEngine;
 using Spine.Unity;
 

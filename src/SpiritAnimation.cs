@@ -72,7 +72,7 @@ public class ParticleAnimation
 public class SpiritAnimation : BaseC
 {
     public enum Animations { Atk, Def, Hurt, SuperHurt, JinRaiAtk, JinRaiMag, CorpToCorp, Dash, DashBack, Run, Chain, Idle, Ko, Boost, Revive, JinRaiDef, Custom, HammerJump, Shield, JinRaiMagBad,HammerDash};
-    public enum Actions { AtkOk, AtkNok, Def, Hurt, EqOk, EqNok, Ko, JinRaiAtk, JinRaiDef, JinRaiMag, JinRaiClass, Wait, Tap, Hammer, Shield,Revive }
+    public enum Actions { AtkOk, AtkNok, Def, Hurt, EqOk, EqNok, Ko, JinRaiAtk, JinRaiDef, JinRaiMag, JinRaiClass, Wait, Tap, Hammer, Shield,Revive, Atk, ShougekiAtk, ShougekiDef }
     public List<Animations> animationsType;
     public bool isInvocation;
     public Actions action;

@@ -1,4 +1,3 @@
-using Hellmade.Sound;
 using Spine;
 using UnityEngine;
 using Spine.Unity;

@@ -129,7 +129,7 @@ public class Spirits : MultiItemSO
     /// </summary>
     /// <param name="excludedSpiritsId"></param>
     /// <returns></returns>
-    public Spirit[] GetIncludedSpirits(int[] excludedSpiritsId)
+    public Spirit[] GetIncludedSpirits(int[] excludedSpiritsId = null)
     {
         Spirit[] IncludedSpirits = list.FindAll(sp => sp.isAvailable && sp.isPlayable).ToArray();
         //retrieves spirits that are not in excludedSpiritsIds list if excluding list is not null

@@ -99,3 +99,9 @@ public class IASymbolList
         symbolList = new List<Symbol.SymbolType>();
     }
 }
+
+[Serializable]
+public class SharedIASymbolList : SharedVariable<IASymbolList>
+{
+    public static implicit operator SharedIASymbolList(IASymbolList value) { return new SharedIASymbolList { Value = value }; }
+}

@@ -9,6 +9,14 @@ using UnityEngine.SceneManagement;
 /// Tool to start a tutorial
 /// </summary>
 public static class TutorialAsker {
+    public enum Triggers { SpiritSelect }
+
+    /// Launch the tutorial of the trigger of that name
+    public static void LaunchTutorial(Triggers trigger) {
+        TutorialTrigger tt = GameManager.instance.tutorialTriggers.GetFromName(trigger.ToString());
+        if (tt != null) LaunchTutorial(tt.id);
+    }
+
     /// <summary>
     /// Launch the current tutorial
     /// </summary>

@@ -96,14 +96,14 @@ public class TutorialJinraiInFight : TutorialObject {
             case "EndGame" :
                 this.Deactive();
 
-                if(PhotonConnectionManager.instance != null)
+                if(ConnectionManager.instance != null)
                 {
-                    FighterManager.instance.SetWinner(true);
+                    FighterManager.instance.SetWinner(true, false);
                     FightSystem.instance.GoToP4();
                 }
                 else
                 {
-                    Debug.LogWarning("TutoFF : PhotonConnectionManager is null");
+                    Debug.LogWarning("TutoFF : ConnectionManager is null");
                 }
                 break;
 

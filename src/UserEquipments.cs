@@ -447,7 +447,7 @@ public class UserEquipments : MultiItemSO, ILimiter {
                 type = ((equipment.equipmentType == EquipmentType.Weapon) ? EmailsS.AttachmentType.Weapon : EmailsS.AttachmentType.Shield),
                 other = rarity.ToString()
             };
-            GameManager.instance.inGameMessages.Send(new EmailsS() { destinationId = GameManager.instance.playerProfil.user.userId, senderId = GameManager.instance.playerProfil.user.userId, message = "##Emails:EquipmentInventoryFullMessage##", attachment = attachment, type = (int)EmailsS.MessageType.INGAME }, OnMessageSent, null, false);
+            GameManager.instance.inGameMessages.Send(new EmailsS() { destinationId = GameManager.instance.playerProfil.user.userId, senderId = GameManager.instance.playerProfil.user.userId, message = "##Emails:EquipmentInventoryFullMessage##", attachment = attachment, type = (int)EmailsS.MessageType.InventoryFull }, OnMessageSent, null, false);
         }
         return userEquipment;
     }

@@ -66,7 +66,7 @@ namespace IALogic
 
         private void ReceiveReactPanelDisplayed()
         {
-            SymFightStatsNetwork profil = new SymFightStatsNetwork() { symbolsFights = FightSystem.instance.ConvertForNetwork(), statMod = GameManager.instance.statsManager._modifierStats[1] };
+            SymFightStatsNetwork profil = new SymFightStatsNetwork() { symbolsFights = FightSystem.instance.ConvertForNetwork(FightSystem.instance.CurrentSlot), statMod = GameManager.instance.statsManager._modifierStats[1] };
             ReceiveSymbolFightAndStats(profil);
 
             if (profil.symbolsFights.fightType == SymbolFightNetwork.FightType.Draw)

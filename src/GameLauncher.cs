@@ -1,0 +1,92 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// First scene's driver: logs in, starts the hub, has each server-backed data set fetch itself
+/// and leaves the splash screen once every set has called back.
+/// </summary>
+public class GameLauncher : MonoBehaviour
+{
+    public enum Platform
+    {
+        Android, IOS
+    }
+
+    public static GameLauncher instance;
+
+    private HashSet<string> _waitedSets = new HashSet<string>();
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    void Start()
+    {
+        Debug.Log("Log in as " + PlayerPrefs.GetString("email"));
+        StartCoroutine(RestIO.instance.GetToken(TokenCallback));
+    }
+
+    void TokenCallback(object token, Exception error, object userState)
+    {
+        if (error != null)
+        {
+            ShowError(error);
+            return;
+        }
+        Debug.Log("Token received");
+        GameManager.instance.playerProfil.UpdateSO(null, ProfilCallback);
+    }
+
+    void ProfilCallback(object obj, Exception error, object userState)
+    {
+        if (error != null)
+        {
+            ShowError(error);
+            return;
+        }
+        RestIO.instance.userId = GameManager.instance.playerProfil.user.userId;
+        Debug.Log("Logged in as user " + RestIO.instance.userId);
+        HubClient.instance.StartSignalR();
+
+        GameManager gm = GameManager.instance;
+        BaseSO[] sets = { gm.userWeapons, gm.userShields, gm.smith, gm.userSpiritSkins, gm.friends, gm.inGameMessages, gm.dailyRewards, gm.bossEvents, gm.userSpirits, gm.JinraisCodex };
+        foreach (BaseSO set in sets)
+        {
+            _waitedSets.Add(set.name);
+        }
+        foreach (BaseSO set in sets)
+        {
+            set.UpdateSO(null, UpdateSOCallback, set.name, false);
+        }
+    }
+
+    public void UpdateSOCallback(object obj, Exception error, object userState)
+    {
+        string setName = userState as string;
+        if (setName == null || !_waitedSets.Remove(setName))
+        {
+            return;
+        }
+        if (error != null)
+        {
+            Debug.LogError(setName + " not loaded : " + error.Message);
+        }
+        else
+        {
+            Debug.Log(setName + " loaded");
+        }
+        if (_waitedSets.Count == 0)
+        {
+            SmoothSceneLoader.SwitchToScene("Main Menu", null);
+        }
+    }
+
+    void ShowError(Exception error)
+    {
+        Debug.LogError("Login failed : " + error.Message);
+        PopUpManager.Instance.Show(PopUpManager.PopUpType.YesNo, TranslationManager.GetTranslationStatic("AuthErrorMessage", "Errors")
+            + ". Error code : " + error.Message, TranslationManager.GetTranslationStatic("NetworkErrorTitle", "Errors"));
+    }
+}
