@@ -10,12 +10,13 @@ using UnityEngine.UI;
 
 public static class GamePlayer
 {
-    // For each scene the game loads, the root components that drive it (notes: jobs-and-server.md §1.4).
+    // For each scene the game loads, the root components that drive it (notes: jobs-and-server.md §1.4),
+    // with the values its inspector holds ("Type field=value").
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
         { "SplashScreen", new[] { "GameManager", "RestIO", "HubClient", "SaveManager", "GCMRegister", "GplayManager", "EnergyMgr", "SoundManager", "PhotonGameNetwork", "PopUpManager", "SmoothSceneLoader", "GameLauncher" } },
         { "Loading", new[] { "TextureMemoryManager", "GameObjectMemoryManager", "PopUpManager" } },
-        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr", "MenusNavigator" } },
+        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory", "ShopManager menuName=Shop", "FriendManager menuName=Room", "PhasePre0Manager menuName=Arena", "GamblingMachineHolder menuName=GamblingMachine", "MenusNavigator" } },
         { "Phase0", new[] { "PopUpManager", "Phase0Manager", "Player2Mgr" } },
         { "SystemFight", new[] { "PopUpManager", "FaderIO", "FighterManager", "FightSystem", "FightSystemUI", "FightInterpretor", "DrawGameplayManager", "ComboManager", "RoundSetter" } },
         { "Phase4", new[] { "PopUpManager", "FightOptions", "Phase4Bonus", "RankManager" } },
@@ -32,11 +33,14 @@ public static class GamePlayer
             string[] roots = scene.Value;
             Engine.RegisterScene(scene.Key, () =>
             {
-                foreach (string name in roots)
+                foreach (string root in roots)
                 {
-                    Type type = game.GetType(name);
-                    if (type == null) { Console.WriteLine("[host] " + scene.Key + ": no class " + name + " in the build"); continue; }
-                    new GameObject(name).AddComponent(type);
+                    string[] words = root.Split(' ');
+                    Type type = game.GetType(words[0]);
+                    if (type == null) { Console.WriteLine("[host] " + scene.Key + ": no class " + words[0] + " in the build"); continue; }
+                    Component c = new GameObject(words[0]).AddComponent(type);
+                    foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))
+                        SetField(c, pair[0], Convert(pair[1], type.GetField(pair[0]).FieldType));
                 }
             });
         }

@@ -540,8 +540,14 @@ namespace UnityEngine.Host
         {
             foreach (FieldInfo f in Fields(owner.GetType()))
             {
-                if (f.DeclaringType.Assembly == typeof(Engine).Assembly || f.IsDefined(typeof(HideInInspector), true) || f.GetValue(owner) != null) continue;
+                if (f.DeclaringType.Assembly == typeof(Engine).Assembly || f.IsDefined(typeof(HideInInspector), true)) continue;
                 Type t = f.FieldType;
+                if (f.GetValue(owner) is Array sized && typeof(Component).IsAssignableFrom(t.GetElementType()))
+                {
+                    FillElements(owner, sized, t.GetElementType(), depth);
+                    continue;
+                }
+                if (f.GetValue(owner) != null) continue;
                 object value = null;
                 if (t == typeof(string)) value = "";
                 else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
@@ -568,6 +574,27 @@ namespace UnityEngine.Host
                 }
                 else value = Placeholder(t, f.Name);
                 f.SetValue(owner, value);
+            }
+        }
+
+        /// An array of components made with its size in code (`new MenuHolder[8]`): the scene's instances of that type fill
+        /// its empty slots, as the editor would have linked them; a concrete type with none in the scene gets a new child per slot.
+        static void FillElements(MonoBehaviour owner, Array array, Type t, int depth)
+        {
+            var present = objects.SelectMany(g => g.components)
+                .Where(c => t.IsInstanceOfType(c) && !c.destroyed && !madeByFill.Contains(c) && Array.IndexOf(array, c) < 0).ToList();
+            for (int i = 0; i < array.Length; i++)
+            {
+                if (array.GetValue(i) != null) continue;
+                if (present.Count > 0) { array.SetValue(present[0], i); present.RemoveAt(0); continue; }
+                if (t.IsAbstract || typeof(Transform).IsAssignableFrom(t) || depth >= 3 || !typeof(MonoBehaviour).IsAssignableFrom(t)) continue;
+                var child = new GameObject(t.Name + i);
+                child.transform.SetParent(owner.transform, false);
+                Component c = NewComponent(child, t);
+                madeByFill.Add(c);
+                FillReferences((MonoBehaviour)c, depth + 1);
+                if (child.activeInHierarchy) Activate(c);
+                array.SetValue(c, i);
             }
         }
 
