@@ -14,10 +14,10 @@ public static class GamePlayer
     // with the values its inspector holds ("Type field=value").
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
-        { "SplashScreen", new[] { "GameManager", "RestIO", "HubClient", "SaveManager", "GCMRegister", "GplayManager", "EnergyMgr", "SoundManager", "PhotonGameNetwork", "PopUpManager", "SmoothSceneLoader", "GameLauncher" } },
+        { "SplashScreen", new[] { "GameManager", "RestIO", "HubClient", "SaveManager", "GCMRegister", "GplayManager", "EnergyMgr", "SoundManager audioGroups=AudioSource*4", "PopUpManager scrollable.scrollableItemPrefab=ScrollableItem", "SmoothSceneLoader", "GameLauncher" } },
         { "Loading", new[] { "TextureMemoryManager", "GameObjectMemoryManager", "PopUpManager" } },
-        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory", "ShopManager menuName=Shop", "FriendManager menuName=Room", "PhasePre0Manager menuName=Arena", "GamblingMachineHolder menuName=GamblingMachine", "MenusNavigator" } },
-        { "Phase0", new[] { "PopUpManager", "Phase0Manager", "Player2Mgr" } },
+        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr mailbox=InBoxManager*1 dailyRewards=DailyRewardPopUp*1 dailyRewards.active=false", "NotificationManager", "RessourcesMgr medals.ressourceType=BattlePoint gems.ressourceType=Gems energy.ressourceType=Wazabi jinraiParchment.ressourceType=JinraiParchment spiritRune.ressourceType=SpiritRune forgeScrap.ressourceType=ForgeScrap", "EnergyDisplayer", "PopUpSettings", "PopUpLanguage languageItemPrefab=PopUpLanguageItem", "MainMenuNotifiableRoom", "MainMenuNotifiableMail", "MainMenuNotifiableArmory", "MainMenuNotifiableDropDownMenu", "MainMenuNotificationManager", "FaceBookManager", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory spiritListItemPrefab=EquipmentSelectorSpiritListItem equipmentListItemPrefab=EquipmentSelectorEquipmentItem equipmentListEmptyPrefab=EquipmentSelectorEmptyEquipment rarityBackgrounds=5 rarityBorders=5 raritySetBorders=5 spiritEquipmentDisplayer.active=false equipmentDisplayer.active=false equipmentForge.active=false", "ShopManager menuName=Shop shopItemPrefab=ShopProductListItem shopSkinItemPrefab=ShopProductListItem", "FriendManager menuName=Room friendBoxPrefab=FriendBox scrollableZones=LayoutElementDisplayer*3 gridSizeAdaptor=GridSizeAdaptor*3 states=2 chatManager=Chats*1", "PhasePre0Manager menuName=Arena arena=ArenaSpirits*1 jinraiSelector=ArenaJinrais*1 jinraisAnchors=RectTransform*3 bossEvent=BossEventPanel*1", "GamblingMachineHolder menuName=GamblingMachine", "SpiritSelectorManager menuName=Tower spiritItemPrefab=SpiritItem details.active=false jinraiSelector=JinraiPanel*1 jinraiSelector.active=false", "MenusNavigator" } },
+        { "Phase0", new[] { "PopUpManager", "PhotonGameNetwork+ConnectionManager", "IALogic.BaseBot", "PlayerInfo", "Phase0Manager readyLockTimeout=3 versus.active=false darkSpiritCanvasGO.active=false", "Player2Mgr playerInfo=PlayerInfo+Animator*1 playerInfo.player=Player2" } },
         { "SystemFight", new[] { "PopUpManager", "FaderIO", "FighterManager", "FightSystem", "FightSystemUI", "FightInterpretor", "DrawGameplayManager", "ComboManager", "RoundSetter" } },
         { "Phase4", new[] { "PopUpManager", "FightOptions", "Phase4Bonus", "RankManager" } },
     };
@@ -36,20 +36,48 @@ public static class GamePlayer
                 foreach (string root in roots)
                 {
                     string[] words = root.Split(' ');
-                    Type type = game.GetType(words[0]);
+                    string[] names = words[0].Split('+');   // "A+B": one object holding both
+                    Type type = game.GetType(names[0]);
                     if (type == null) { Console.WriteLine("[host] " + scene.Key + ": no class " + words[0] + " in the build"); continue; }
-                    Component c = new GameObject(words[0]).AddComponent(type);
+                    Component c = new GameObject(names[0]).AddComponent(type);
+                    foreach (string other in names.Skip(1)) c.gameObject.AddComponent(game.GetType(other));
                     foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))
-                        SetField(c, pair[0], Convert(pair[1], type.GetField(pair[0]).FieldType));
+                        if (pair[0].Contains('.')) (Later.TryGetValue(c, out var l) ? l : Later[c] = new List<string[]>()).Add(pair);
+                        else SetField(c, pair[0], Convert(pair[1], type.GetField(pair[0]).FieldType, c, pair[0]));
                 }
             });
         }
         Engine.Configure = Configure;
     }
 
+    // "field.active=false": a referenced object the scene keeps inactive; "field.member=value": a value of the referenced
+    // component; both set once the references are filled.
+    static readonly Dictionary<Component, List<string[]>> Later = new Dictionary<Component, List<string[]>>();
+
     // What the scene's inspector would hold: the server addresses.
     static void Configure(Component c)
     {
+        if (Later.Remove(c, out var later))
+            foreach (string[] p in later)
+            {
+                object o = c.GetType().GetField(p[0].Split('.')[0]).GetValue(c);
+                string member = p[0].Split('.')[1];
+                if (member == "active") (o as GameObject ?? ((Component)o).gameObject).SetActive(bool.Parse(p[1]));
+                else SetField(o, member, Convert(p[1], o.GetType().GetField(member).FieldType));
+            }
+        if (c is SoundManager sound) // a clip for each music track
+            sound.musics = Enum.GetValues(typeof(SoundManager.MusicSound)).Cast<SoundManager.MusicSound>().Select(m => new SoundMusic { track = m, clip = new AudioClip { name = m.ToString() } }).ToList();
+        else if (c is MainMenuNotificationManager badges) // the main menu's badges
+            badges.notifiables = UnityEngine.Object.FindObjectsOfType<MainMenuSimpleNotifiable>().Select(b => new MainMenuNotificationManager.Notifiable { notifObject = b.gameObject }).ToArray();
+        else if (c is MenusNavigator navigator) // while a menu's panel shows, the back key is the menu's, not the exit popup's
+            UnityEngine.Object.FindObjectOfType<MainMenuMgr>()._notQuitActiveObjects = navigator.menus.Where(m => m != null && m.menuName != MenuHolder.Menus.MainMenu).Select(m => m.holderObject).ToArray();
+        else if (c is Phase0Manager phase0) // the friend-duel timeout bar sits in a panel shown only while waiting for a friend
+        {
+            var panel = new GameObject("friendTimeout");
+            panel.transform.SetParent(phase0.transform, false);
+            phase0.timeoutBar.transform.SetParent(panel.transform, false);
+            panel.SetActive(false);
+        }
         if (Server == null) return;
         if (c is RestIO) { SetField(c, "url", Server); ((RestIO)c).connectedRequestInterval = 30; }
         else if (c is HubClient) SetField(c, "signalRUrl", Server + "/signalr/hubs");
@@ -65,9 +93,12 @@ public static class GamePlayer
     {
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
-        Component component = Engine.AllObjects().Where(g => g.activeInHierarchy)
+        int nth = typeName.Contains('#') ? int.Parse(typeName.Substring(typeName.IndexOf('#') + 1)) : 0;   // Type#n: the n-th (from 0) in `show` order
+        typeName = typeName.Split('#')[0];
+        UnityEngine.Object component = typeName.Contains('/') ? Engine.AllObjects().FirstOrDefault(g => Path(g.transform) == typeName)   // an object's path: its GameObject (SetActive)
+            : Engine.AllObjects().Where(g => g.activeInHierarchy)
             .SelectMany(g => g.GetComponents<Component>())
-            .FirstOrDefault(c => c != null && c.GetType().Name == typeName && (!(c is Behaviour) || ((Behaviour)c).enabled));
+            .Where(c => c != null && c.GetType().Name == typeName && (!(c is Behaviour) || ((Behaviour)c).enabled)).Skip(nth).FirstOrDefault();
         if (component == null) return "no active " + typeName;
         MethodInfo m = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length);
@@ -81,26 +112,89 @@ public static class GamePlayer
         return "called " + target + (result != null ? " -> " + result : "");
     }
 
-    static object Convert(string s, Type t)
+    // Objects the inspectors link, by name: the components of one object, "Type field=value" as in Scenes.
+    public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
+    {
+        { "FriendBox", new[] { "FriendItemList RequestButtons=Button*2 AcceptedButtons=Button+InteractableButtonManager*4 addFriend=Button+InteractableButtonManager*1 addFriend.active=false" } },
+        { "Chats", new[] { "ChatManager chatPref=ChatWindow" } },
+        { "ChatWindow", new[] { "Chat colorText=2 chatMessage=ChatLine" } },
+        { "ChatLine", new[] { "Text", "LayoutElement" } },
+        { "ArenaSpirits", new[] { "PhasePre0SpiritSelection spiritItemPrefab=PhasePre0SpiritLiteInfo+Button gridSpirit=GridSizeAdaptor*1 spiritAffinitnySprites=3 imageJinrais=Image*3 imageJinraisAffinity=Image*3" } },
+        { "BossEventPanel", new[] { "BossEventManager playerPrefab=WorldRankItem scrollZones=LayoutElementDisplayer*2 gridSizeAdaptors=GridSizeAdaptor*2 tabButtons=Image*2" } },
+        { "ArenaJinrais", new[] { "PhasePre0JinraisSelection jinraiItemPrefab=PhasePre0JinraiLiteInfo+Animator scrollZoneJinrais=GridSizeAdaptor*1 buttonsSorting=Button+Image*3 jinraiLocker=JinraiSlotLocker*3" } },
+        { "SpiritItem", new[] { "SpiritSelectorItemList purchasePopUp=PopUpSpiritPurchase" } },
+        { "JinraiPanel", new[] { "JinraiSelectorManager jinraiItemPrefab=JinraiSelectorJinraiListItem" } },
+        { "DailyRewardPopUp", new[] { "PopUpDailyReward scrollableItemPrefab=ScrollableRewardItem", "LayoutElementDisplayer" } },
+    };
+
+    // Adds to go the components a Prefabs entry (or "Type+Type") names, with their field values.
+    static void Build(GameObject go, string name)
+    {
+        foreach (string spec in Prefabs.TryGetValue(name, out string[] specs) ? specs : name.Split('+'))
+        {
+            string[] words = spec.Split(' ');
+            Type type = typeof(RestIO).Assembly.GetType(words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine.UI." + words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine." + words[0]);
+            Component c = go.AddComponent(type);
+            foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))
+                if (pair[0].EndsWith(".active")) (type.GetField(pair[0].Split('.')[0]).GetValue(c) is GameObject g ? g : ((Component)type.GetField(pair[0].Split('.')[0]).GetValue(c)).gameObject).SetActive(bool.Parse(pair[1]));
+                else SetField(c, pair[0], Convert(pair[1], type.GetField(pair[0]).FieldType, c, pair[0]));
+        }
+    }
+
+    static object Convert(string s, Type t, Component owner = null, string field = null)
     {
         if (t.IsEnum) return Enum.Parse(t, s, true);
+        // "Name*N": N child objects of the owner made by Build (one unless the field is an array).
+        if (owner != null && s.Contains('*'))
+        {
+            string[] p = s.Split('*');
+            Type e = t.IsArray ? t.GetElementType() : t;
+            Array parts = Array.CreateInstance(e, int.Parse(p[1]));
+            for (int i = 0; i < parts.Length; i++)
+            {
+                GameObject go = new GameObject(t.IsArray ? field + i : field);
+                go.transform.SetParent(owner.transform, false);
+                Build(go, p[0]);
+                parts.SetValue(e == typeof(GameObject) ? go : (object)go.GetComponent(e), i);
+            }
+            return t.IsArray ? parts : parts.GetValue(0);
+        }
+        // A prefab field: a prefab asset holding that game component; an art array: that many placeholders.
+        if (t == typeof(GameObject)) { GameObject prefab = Engine.CreatePrefab(s); Build(prefab, s); return prefab; }
+        if (typeof(Component).IsAssignableFrom(t)) { GameObject prefab = Engine.CreatePrefab(s); Build(prefab, s); return prefab.GetComponent(t); }
+        if (t.IsArray && int.TryParse(s, out int n))
+        {
+            Array a = Array.CreateInstance(t.GetElementType(), n);
+            for (int i = 0; i < n; i++) a.SetValue(Activator.CreateInstance(t.GetElementType(), true), i);
+            for (int i = 0; i < n; i++) if (a.GetValue(i) is UnityEngine.Object o) o.name = field + i;
+            return a;
+        }
         if (t == typeof(string)) return s;
         return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
     }
 
-    // show [Component]: the active objects with the state of their UI widgets.
+    // show [Component or object name]: the active objects with the state of their UI widgets.
     public static string Show(string typeName)
     {
         var lines = new List<string>();
         foreach (GameObject g in Engine.AllObjects().Where(g => g.activeInHierarchy))
         {
             Component[] components = g.GetComponents<Component>();
-            if (typeName != null && !components.Any(c => c != null && c.GetType().Name == typeName)) continue;
+            if (typeName != null && g.name != typeName && !components.Any(c => c != null && c.GetType().Name == typeName)) continue;
             string state = string.Join(" ", components.Select(Describe).Where(d => d != null));
             if (typeName == null && state.Length == 0 && g.transform.parent != null) continue;
             lines.Add(Path(g.transform) + " [" + string.Join(",", components.Where(c => c != null && !(c is Transform)).Select(c => c.GetType().Name)) + "] " + state);
         }
         return string.Join("\n", lines);
+    }
+
+    // type <object path> <text>: what the player types into a text field (its InputField, else its Text).
+    public static string TypeInto(string path, string text)
+    {
+        GameObject g = Engine.AllObjects().FirstOrDefault(o => o.activeInHierarchy && Path(o.transform) == path);
+        if (g == null) return "no active " + path;
+        if (g.GetComponent<InputField>() is InputField f) f.text = text; else g.GetComponent<Text>().text = text;
+        return "typed into " + path;
     }
 
     static string Describe(Component c)
@@ -110,7 +204,7 @@ public static class GamePlayer
         if (c is Slider s) return "value=" + s.value.ToString(CultureInfo.InvariantCulture);
         if (c is Toggle o) return "isOn=" + o.isOn;
         if (c is Button b) return "interactable=" + b.interactable;
-        if (c is Image i) return "fill=" + i.fillAmount.ToString(CultureInfo.InvariantCulture) + (i.sprite != null ? " sprite=" + i.sprite.name : "");
+        if (c is Image i) return "fill=" + i.fillAmount.ToString(CultureInfo.InvariantCulture) + (i.sprite != null ? " sprite=" + i.sprite.name : "") + (i.enabled ? "" : " enabled=False");
         return null;
     }
 
@@ -161,6 +255,8 @@ public static class GamePlayer
                     case "call": Console.WriteLine(Call(words[1], words.Skip(2).ToArray())); Engine.Frame(); break;
                     case "wait": Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "show": Console.WriteLine(Show(words.Length > 1 ? words[1] : null)); break;
+                    case "type": Console.WriteLine(TypeInto(words[1], string.Join(" ", words.Skip(2)))); Engine.Frame(); break;
+                    case "key": Input.SetKey(Enum.Parse<KeyCode>(words[1], true), true); Engine.Frame(); Input.SetKey(Enum.Parse<KeyCode>(words[1], true), false); Engine.Frame(); Console.WriteLine("pressed " + words[1]); break;
                     case "quit": Engine.QuitRequested = true; break;
                     default: Console.WriteLine("unknown command " + words[0]); break;
                 }

@@ -74,7 +74,7 @@ public class AchievementItem : BaseC
     {
         if (success)
         {
-            GameManager.instance.inGameMessages.Send(new EmailsS() { destinationId = GameManager.instance.playerProfil.user.userId, senderId = GameManager.instance.playerProfil.user.userId, message = "##Achievements:AchievementMessage##", attachment = reward, type = (int)EmailsS.MessageType.AdminMessage }, OnMessageSent);
+            GameManager.instance.inGameMessages.Send(new EmailsS() { destinationId = GameManager.instance.playerProfil.user.userId, senderId = GameManager.instance.playerProfil.user.userId, message = "##Achievements:AchievementMessage##", attachment = reward, type = (int)EmailsS.MessageType.Gift }, OnMessageSent);
         }
     }
 

@@ -2,6 +2,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+[RequireComponent(typeof(Text))]
 public class AnimTextValueChange : MonoBehaviour
 {
 	public float duration = 0.5f;

@@ -8,10 +8,12 @@ public class BKTimerManager : MonoBehaviour
     private static readonly Dictionary<string, BKTimer> Timers = new Dictionary<string, BKTimer>();
     private static BKTimerManager _checker;
 
-    /// The clock the timers run on.
+    private static readonly DateTime Origin = DateTime.Now.AddSeconds(-Time.realtimeSinceStartup);
+
+    /// The clock the timers run on: the device clock, carried on by the game's real time since the first reading.
     public static DateTime GetDate()
     {
-        return DateTime.Now;
+        return Origin.AddSeconds(Time.realtimeSinceStartup);
     }
 
     /// Creates (or replaces) the timer of that name.

@@ -18,8 +18,8 @@ public class EquipmentSelectorEmptyEquipment : MonoBehaviour
         {
             switch (equipmentType)
             {
-                case EquipmentType.Weapon: GameManager.instance.playerProfil.Commit(new UpdateTag[] { UpdateTag.InventoryWeapons }, Callback, bypassCommitFlag: true); break;
-                case EquipmentType.Shield: GameManager.instance.playerProfil.Commit(new UpdateTag[] { UpdateTag.InventoryShields }, Callback, bypassCommitFlag: true); break;
+                case EquipmentType.Weapon: GameManager.instance.playerProfil.user.inventoryWeapons += 5; GameManager.instance.playerProfil.Commit(new UpdateTag[] { UpdateTag.InventoryWeapons }, Callback, bypassCommitFlag: true); break;
+                case EquipmentType.Shield: GameManager.instance.playerProfil.user.inventoryShields += 5; GameManager.instance.playerProfil.Commit(new UpdateTag[] { UpdateTag.InventoryShields }, Callback, bypassCommitFlag: true); break;
             }
         }
     }

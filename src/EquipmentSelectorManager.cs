@@ -934,7 +934,7 @@ public class EquipmentSelectorManager : MenuHolder, IGoogleEvent
 	{
 		EquipmentSelectorEquipmentItem[] equipmentsToRemove = this._equipmentToDestroy.ToArray();
 		this.destroyedSelectedCount = 0;
-		this.destroyedScrapToGive = 0;
+		this.destroyedScrapToGive = equipmentsToRemove.Sum((EquipmentSelectorEquipmentItem e) => e.GetCompoByRecycle());
 		this.RemoveEquipments(EquipmentType.Weapon, equipmentsToRemove, new Action<object, Exception, object>(this.OnDestroySelected), null);
 		this.RemoveEquipments(EquipmentType.Shield, equipmentsToRemove, new Action<object, Exception, object>(this.OnDestroySelected), null);
 		if (this.checkGoogleEvent != null)
@@ -956,6 +956,8 @@ public class EquipmentSelectorManager : MenuHolder, IGoogleEvent
 			if (this.destroyedSelectedCount >= 2)
 			{
 				this.destroyedSelectedCount = 0;
+				RessourcesMgr.instance.forgeScrap.Provision(this.destroyedScrapToGive);
+				GameManager.instance.playerProfil.Commit(new object[] { new UpdateTag[] { UpdateTag.ForgeScrap }, true }, null, null, true);
 				this.destroyedScrapToGive = 0;
 				this.SetDestroyMode(false);
 				this.RecalcultateSpace(EquipmentType.Weapon, true);
@@ -1021,6 +1023,7 @@ public class EquipmentSelectorManager : MenuHolder, IGoogleEvent
 		{
 			if (this._sorting == EquipmentSelectorManager.Sorting.Weapon)
 			{
+				GameManager.instance.playerProfil.user.inventoryWeapons += 5;
 				GameManager.instance.playerProfil.Commit(new object[]
 				{
 					new UpdateTag[] { UpdateTag.InventoryWeapons }
@@ -1028,6 +1031,7 @@ public class EquipmentSelectorManager : MenuHolder, IGoogleEvent
 			}
 			else if (this._sorting == EquipmentSelectorManager.Sorting.Shield)
 			{
+				GameManager.instance.playerProfil.user.inventoryShields += 5;
 				GameManager.instance.playerProfil.Commit(new object[]
 				{
 					new UpdateTag[] { UpdateTag.InventoryShields }

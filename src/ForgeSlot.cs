@@ -50,13 +50,12 @@ public class ForgeSlot
         return true;
     }
 
-    /// Gives the equipment back at once (the player paid gems for it).
+    /// Ends the forging now (the player paid gems for it); Retrieve then gives the equipment back.
     public bool RetrieveSooner(DateTime now)
     {
         if (slotState != State.Busy)
             return false;
         endForging = now;
-        Complete();
         return true;
     }
 

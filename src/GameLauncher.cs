@@ -1,6 +1,8 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 /// <summary>
 /// First scene's driver: logs in, starts the hub, has each server-backed data set fetch itself
@@ -24,6 +26,9 @@ public class GameLauncher : MonoBehaviour
 
     void Start()
     {
+        // The sets kept only in the local save: the bot's learnt sequences of the player, the shop inventory.
+        GameManager.instance.fightSymbolSequences.Restore(true, (status, message, state) => Debug.Log(message));
+        GameManager.instance.shopItemsInventory.Restore(false, (status, message, state) => Debug.Log(message));
         Debug.Log("Log in as " + PlayerPrefs.GetString("email"));
         StartCoroutine(RestIO.instance.GetToken(TokenCallback));
     }
@@ -56,6 +61,8 @@ public class GameLauncher : MonoBehaviour
         {
             _waitedSets.Add(set.name);
         }
+        _waitedSets.Add("dailyStep");
+        gm.dailyRewards.GetDailyStep(null, UpdateSOCallback, "dailyStep", false);
         foreach (BaseSO set in sets)
         {
             set.UpdateSO(null, UpdateSOCallback, set.name, false);
@@ -79,7 +86,23 @@ public class GameLauncher : MonoBehaviour
         }
         if (_waitedSets.Count == 0)
         {
+            GameManager.instance.smith.CreateTimers();
+            LogSets();
             SmoothSceneLoader.SwitchToScene("Main Menu", null);
+        }
+    }
+
+    /// One line per GameManager set: its asset (data/ file or server set) and its item count.
+    void LogSets()
+    {
+        foreach (FieldInfo field in typeof(GameManager).GetFields())
+        {
+            BaseSO set = field.GetValue(GameManager.instance) as BaseSO;
+            if (set == null)
+                continue;
+            FieldInfo list = set.GetType().GetField("list");
+            int count = list != null && list.GetValue(set) is ICollection items ? items.Count : 1;
+            Debug.Log("Set " + field.Name + " (" + set.name + ") : " + count + " items");
         }
     }
 

@@ -421,7 +421,7 @@ public class GoogleQuests : MonoBehaviour
                     type = rewardType,
                     count = count
                 },
-                type = (int)EmailsS.MessageType.AdminMessage
+                type = (int)EmailsS.MessageType.Gift
             }, GetrewardCallback);
     }
 

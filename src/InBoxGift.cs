@@ -5,8 +5,13 @@ using UnityEngine;
 
 public class InBoxGift : InBoxMessage
 {
+	private bool _taking;
+
 	protected override void OnOpenMessage()
 	{
+		// Taken once, however often the mail is pressed before the server answers.
+		if (_taking) return;
+		_taking = true;
 		EmailsS.Attachment attachment = message.attachment;
 		if (attachment == null || attachment.type == EmailsS.AttachmentType.None || attachment.count <= 0)
 		{

@@ -14,6 +14,15 @@ public class JinraiSelectorManager : MonoBehaviour
         public string description;
     }
 
+    /// The end of an item's "ChangeLevel" animation: its animation event.
+    public class LevelChanged : StateMachineBehaviour
+    {
+        public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            animator.GetComponentInParent<JinraiSelectorJinraiListItem>().OnAnimLevelChange();
+        }
+    }
+
     /// What learning a jinrai costs (jinrai parchments).
     public class UnlockConditions
     {
@@ -29,7 +38,7 @@ public class JinraiSelectorManager : MonoBehaviour
     public Button[] tabButtons = new Button[0];
 
     [Header("Internal Use Only")]
-    public JinraiSelectorJinraiListItem currentJinraiEditing;
+    [HideInInspector] public JinraiSelectorJinraiListItem currentJinraiEditing;
 
     private readonly List<JinraiSelectorJinraiListItem> _items = new List<JinraiSelectorJinraiListItem>();
     private UserSpirit _spirit;
@@ -92,6 +101,7 @@ public class JinraiSelectorManager : MonoBehaviour
             item.transform.SetParent(jinraiListParent, false);
             item.gameObject.SetActive(true);
             item.jinraiManager = this;
+            item.animator.AddBehaviour(ScriptableObject.CreateInstance<LevelChanged>(), "ChangeLevel");
             item.RefreshItem(info, info.infos != null);
             _items.Add(item);
         }

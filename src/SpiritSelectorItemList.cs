@@ -73,8 +73,11 @@ public class SpiritSelectorItemList : MonoBehaviour
         GameManager gm = GameManager.instance;
         UserEquipment weapon = gm.userWeapons.GetDefault();
         UserEquipment shield = gm.userShields.GetDefault();
+        SpiritSkin skin = gm.spiritSkins.GetSpiritSkins(spiritSkin.id).Find(s => s.isDefault) ?? gm.spiritSkins.GetSpiritSkins(spiritSkin.id).Find(s => true);
+        if (skin != null)
+            gm.userSpiritSkins.CommitOne(new UserSpiritSkin { name = skin.name, spiritSkinId = skin.id }, null);
         UserSpirit spirit = new UserSpirit();
-        spirit.Init(1, spiritSkin.jinraiAffinity, spiritSkin.id, weapon != null ? weapon.id : -1, shield != null ? shield.id : -1);
+        spirit.Init(1, spiritSkin.jinraiAffinity, spiritSkin.id, weapon != null ? weapon.id : -1, shield != null ? shield.id : -1, skin != null ? skin.id : -1);
         spirit.jinraiIdSlot1 = spirit.jinraiIdSlot2 = spirit.jinraiIdSlot3 = -1;
         spirit.id = gm.userSpirits.GetUnicId(gm.userSpirits.list);
         spirit.Name = spiritSkin.Name;

@@ -1,9 +1,9 @@
-// Missing game type, written from its callers: the spirit selector (spirit list, details, then the equipment or jinrai panel).
+// Missing game type, written from its callers: the spirit selector, the main menu's Tower (spirit list, details, then the equipment or jinrai panel).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class SpiritSelectorManager : MonoBehaviour
+public class SpiritSelectorManager : MenuHolder
 {
     public enum SpiritSelectorState
     {
@@ -30,7 +30,7 @@ public class SpiritSelectorManager : MonoBehaviour
     public Button detailBackButton;
 
     [Header("Internal Use Only")]
-    public SpiritSelectorItemList currentItemEdit;
+    [HideInInspector] public SpiritSelectorItemList currentItemEdit;
 
     private readonly List<SpiritSelectorItemList> _items = new List<SpiritSelectorItemList>();
     private SpiritSelectorState _state = SpiritSelectorState.eSpiritList;
@@ -41,10 +41,14 @@ public class SpiritSelectorManager : MonoBehaviour
         instance = this;
     }
 
-    void OnEnable()
+    protected override void OnEnter()
     {
         RefreshSpiritList();
     }
+
+    protected override void OnUpdate() { }
+
+    protected override void OnExit() { }
 
     void OnDestroy()
     {
@@ -155,6 +159,8 @@ public class SpiritSelectorManager : MonoBehaviour
             if (currentItemEdit != null && currentItemEdit.spiritSkin == spirit)
                 currentItemEdit = item;
         }
+        if (details.gameObject.activeSelf && currentItemEdit != null)
+            OpenDetails(currentItemEdit);
     }
 
     public SpiritSelectorItemList GetNextSpirit(SpiritSelectorItemList item)

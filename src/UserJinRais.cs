@@ -15,14 +15,14 @@ public class UserJinRais : MultiItemSO
         return GetFromId(list, id);
     }
 
-    /// The learned jinrais a spirit can use: its own ones and the invocations (jinrais of no spirit).
+    /// Copies of the learned jinrais a spirit can use: its own ones and the invocations (jinrais of no spirit); a bot's profile sets their levels.
     public List<UserJinRai> GetSpiritJinRais(int spiritId)
     {
         return list.FindAll(uj =>
         {
             JinRai jinrai = GameManager.instance.JinraisItems.GetFromId(uj.jinRaiId);
             return jinrai != null && (jinrai.spiritId == spiritId || jinrai.spiritId <= 0);
-        });
+        }).ConvertAll(uj => (UserJinRai)uj.Clone());
     }
 
     /// The most jinrais one of the player's spirits can use.

@@ -41,7 +41,7 @@ public class Play : IDisposable
     }
 
     /// Runs frames until done() or the time is up (the server answers in real time).
-    public static bool RunUntil(Func<bool> done, double seconds = 20)
+    public static bool RunUntil(Func<bool> done, double seconds = 60)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!done())

@@ -340,13 +340,15 @@ namespace GameServer
             var http = Context.GetHttpContext();
             int uid = http == null ? 0 : UserOf(s, http);
             if (uid == 0) { Context.Abort(); return Task.CompletedTask; }
+            bool first;
             lock (s.Lock)
             {
+                first = !s.Signal.ContainsKey(uid);
                 s.Connections[Context.ConnectionId] = uid;
                 s.Signal[uid] = Context.ConnectionId;
                 s.Paused.Remove(uid);
             }
-            return Task.CompletedTask;
+            return first ? Notify(Clients, s, uid, "CONNECTED") : Task.CompletedTask;   // friends see the user come online
         }
 
         public override Task OnDisconnectedAsync(Exception exception)

@@ -72,7 +72,7 @@ namespace UnityEngine.Host
             try { sceneBuilders[name](); }
             catch (Exception e) { Debug.LogException(e); }
             // Now that every root exists, fill the roots' references (a manager field then finds the real manager) and let the host configure them.
-            foreach (MonoBehaviour mb in built.Where(m => !m.destroyed))
+            foreach (MonoBehaviour mb in built.Where(m => !m.destroyed).ToList())
             {
                 FillReferences(mb, 0);
                 try { Configure?.Invoke(mb); } catch (Exception e) { Debug.LogException(e); }
@@ -214,6 +214,9 @@ namespace UnityEngine.Host
 
         static Component NewComponent(GameObject go, Type type)
         {
+            foreach (RequireComponent r in type.GetCustomAttributes<RequireComponent>(true))
+                foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                    if (req != null && go.GetComponent(req) == null) NewComponent(go, req);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = go;
             go.components.Add(c);
@@ -536,18 +539,28 @@ namespace UnityEngine.Host
         ///  - other engine objects (Sprite, Texture, AudioClip, Material, Font, RuntimeAnimatorController...): a blank placeholder;
         ///  - arrays and List<> fields: empty; strings: "" (Unity never leaves serialized ones null).
         /// Abstract and interface types and [HideInInspector] fields (set by code at run time) are left null.
-        static void FillReferences(MonoBehaviour owner, int depth)
+        ///  - the fields of a nested [Serializable] struct or class of the game, the same way.
+        static void FillReferences(MonoBehaviour owner, int depth) { FillFields(owner, owner, Fields(owner.GetType()), depth); }
+
+        static void FillFields(MonoBehaviour owner, object target, IEnumerable<FieldInfo> fields, int depth)
         {
-            foreach (FieldInfo f in Fields(owner.GetType()))
+            foreach (FieldInfo f in fields)
             {
                 if (f.DeclaringType.Assembly == typeof(Engine).Assembly || f.IsDefined(typeof(HideInInspector), true)) continue;
                 Type t = f.FieldType;
-                if (f.GetValue(owner) is Array sized && typeof(Component).IsAssignableFrom(t.GetElementType()))
+                if (f.GetValue(target) is Array sized && typeof(Component).IsAssignableFrom(t.GetElementType()))
                 {
                     FillElements(owner, sized, t.GetElementType(), depth);
                     continue;
                 }
-                if (f.GetValue(owner) != null) continue;
+                object nested = f.GetValue(target);
+                if (nested != null && depth < 3 && !(nested is Object) && t.IsSerializable && !t.IsPrimitive && !t.IsEnum && !t.IsArray && !t.IsGenericType && t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Engine).Assembly)
+                {
+                    FillFields(owner, nested, t.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(IsSerialized), depth + 1);
+                    if (t.IsValueType) f.SetValue(target, nested);
+                    continue;
+                }
+                if (nested != null || (target != owner && typeof(MonoBehaviour).IsAssignableFrom(t) && t.Assembly != typeof(Engine).Assembly)) continue;   // a nested game component is set by code
                 object value = null;
                 if (t == typeof(string)) value = "";
                 else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
@@ -557,7 +570,7 @@ namespace UnityEngine.Host
                 else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                 {
                     Component existing = SceneInstance(t);
-                    if (existing != null) { f.SetValue(owner, existing); continue; }
+                    if (existing != null) { f.SetValue(target, existing); continue; }
                     if (depth >= 3) continue;
                     var child = new GameObject(f.Name);
                     child.transform.SetParent(owner.transform, false);
@@ -566,6 +579,7 @@ namespace UnityEngine.Host
                     else
                     {
                         Component c = NewComponent(child, t);
+                        if (c is UI.Button) NewComponent(child, typeof(UI.Image));   // the editor's UI Button comes with its Image
                         madeByFill.Add(c);
                         if (c is MonoBehaviour mb) FillReferences(mb, depth + 1);
                         if (child.activeInHierarchy) Activate(c);
@@ -573,7 +587,7 @@ namespace UnityEngine.Host
                     }
                 }
                 else value = Placeholder(t, f.Name);
-                f.SetValue(owner, value);
+                f.SetValue(target, value);
             }
         }
 

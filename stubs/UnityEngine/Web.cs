@@ -15,6 +15,8 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        // Requests reach the server one after the other, in the order the game made them.
+        static Task queue = Task.CompletedTask;
 
         volatile bool done;
         byte[] data = new byte[0];
@@ -26,7 +28,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            Task.Run(() => Send(postData, headers));
+            lock (client) queue = queue.ContinueWith(_ => Send(postData, headers)).Unwrap();
         }
 
         async Task Send(byte[] postData, Dictionary<string, string> requestHeaders)
