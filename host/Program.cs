@@ -16,7 +16,7 @@ public static class GamePlayer
     {
         { "SplashScreen", new[] { "GameManager", "RestIO", "HubClient", "SaveManager", "GCMRegister", "GplayManager", "EnergyMgr", "SoundManager audioGroups=AudioSource*4", "PopUpManager scrollable.scrollableItemPrefab=ScrollableItem", "SmoothSceneLoader", "GameLauncher" } },
         { "Loading", new[] { "TextureMemoryManager", "GameObjectMemoryManager", "PopUpManager" } },
-        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr mailbox=InBoxManager*1 dailyRewards=DailyRewardPopUp*1 dailyRewards.active=false", "NotificationManager", "RessourcesMgr medals.ressourceType=BattlePoint gems.ressourceType=Gems energy.ressourceType=Wazabi jinraiParchment.ressourceType=JinraiParchment spiritRune.ressourceType=SpiritRune forgeScrap.ressourceType=ForgeScrap", "EnergyDisplayer", "PopUpSettings", "PopUpLanguage languageItemPrefab=PopUpLanguageItem", "MainMenuNotifiableRoom", "MainMenuNotifiableMail", "MainMenuNotifiableArmory", "MainMenuNotifiableDropDownMenu", "MainMenuNotificationManager", "FaceBookManager", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory spiritListItemPrefab=EquipmentSelectorSpiritListItem equipmentListItemPrefab=EquipmentSelectorEquipmentItem equipmentListEmptyPrefab=EquipmentSelectorEmptyEquipment rarityBackgrounds=5 rarityBorders=5 raritySetBorders=5 spiritEquipmentDisplayer.active=false equipmentDisplayer.active=false equipmentForge.active=false", "ShopManager menuName=Shop shopItemPrefab=ShopProductListItem shopSkinItemPrefab=ShopProductListItem", "FriendManager menuName=Room friendBoxPrefab=FriendBox scrollableZones=LayoutElementDisplayer*3 gridSizeAdaptor=GridSizeAdaptor*3 states=2 chatManager=Chats*1", "PhasePre0Manager menuName=Arena arena=ArenaSpirits*1 jinraiSelector=ArenaJinrais*1 jinraisAnchors=RectTransform*3 bossEvent=BossEventPanel*1", "GamblingMachineHolder menuName=GamblingMachine", "SpiritSelectorManager menuName=Tower spiritItemPrefab=SpiritItem details.active=false jinraiSelector=JinraiPanel*1 jinraiSelector.active=false", "MenusNavigator" } },
+        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr mailbox=InBoxManager*1 dailyRewards=DailyRewardPopUp*1 dailyRewards.active=false designerBtn=Designer*1", "NotificationManager", "RessourcesMgr medals.ressourceType=BattlePoint gems.ressourceType=Gems energy.ressourceType=Wazabi jinraiParchment.ressourceType=JinraiParchment spiritRune.ressourceType=SpiritRune forgeScrap.ressourceType=ForgeScrap", "EnergyDisplayer", "PopUpSettings", "PopUpLanguage languageItemPrefab=PopUpLanguageItem", "MainMenuNotifiableRoom", "MainMenuNotifiableMail", "MainMenuNotifiableArmory", "MainMenuNotifiableDropDownMenu", "MainMenuNotificationManager", "FaceBookManager", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory spiritListItemPrefab=EquipmentSelectorSpiritListItem equipmentListItemPrefab=EquipmentSelectorEquipmentItem equipmentListEmptyPrefab=EquipmentSelectorEmptyEquipment rarityBackgrounds=5 rarityBorders=5 raritySetBorders=5 spiritEquipmentDisplayer.active=false equipmentDisplayer.active=false equipmentForge.active=false", "ShopManager menuName=Shop shopItemPrefab=ShopProductListItem shopSkinItemPrefab=ShopProductListItem", "FriendManager menuName=Room friendBoxPrefab=FriendBox scrollableZones=LayoutElementDisplayer*3 gridSizeAdaptor=GridSizeAdaptor*3 states=2 chatManager=Chats*1", "PhasePre0Manager menuName=Arena arena=ArenaSpirits*1 jinraiSelector=ArenaJinrais*1 jinraisAnchors=RectTransform*3 bossEvent=BossEventPanel*1", "GamblingMachineHolder menuName=GamblingMachine", "SpiritSelectorManager menuName=Tower spiritItemPrefab=SpiritItem details.active=false jinraiSelector=JinraiPanel*1 jinraiSelector.active=false", "MenusNavigator", "EventSystems.EventSystem" } },
         { "Phase0", new[] { "PopUpManager", "PhotonGameNetwork+ConnectionManager", "IALogic.BaseBot", "PlayerInfo", "Phase0Manager readyLockTimeout=3 versus.active=false darkSpiritCanvasGO.active=false", "Player2Mgr playerInfo=PlayerInfo+Animator*1 playerInfo.player=Player2" } },
         { "SystemFight", new[] { "PopUpManager", "FaderIO", "FighterManager", "FightSystem", "FightSystemUI", "FightInterpretor", "DrawGameplayManager", "ComboManager", "RoundSetter" } },
         { "Phase4", new[] { "PopUpManager", "FightOptions", "Phase4Bonus", "RankManager" } },
@@ -37,7 +37,7 @@ public static class GamePlayer
                 {
                     string[] words = root.Split(' ');
                     string[] names = words[0].Split('+');   // "A+B": one object holding both
-                    Type type = game.GetType(names[0]);
+                    Type type = game.GetType(names[0]) ?? typeof(Button).Assembly.GetType("UnityEngine." + names[0]);
                     if (type == null) { Console.WriteLine("[host] " + scene.Key + ": no class " + words[0] + " in the build"); continue; }
                     Component c = new GameObject(names[0]).AddComponent(type);
                     foreach (string other in names.Skip(1)) c.gameObject.AddComponent(game.GetType(other));
@@ -71,6 +71,17 @@ public static class GamePlayer
             badges.notifiables = UnityEngine.Object.FindObjectsOfType<MainMenuSimpleNotifiable>().Select(b => new MainMenuNotificationManager.Notifiable { notifObject = b.gameObject }).ToArray();
         else if (c is MenusNavigator navigator) // while a menu's panel shows, the back key is the menu's, not the exit popup's
             UnityEngine.Object.FindObjectOfType<MainMenuMgr>()._notQuitActiveObjects = navigator.menus.Where(m => m != null && m.menuName != MenuHolder.Menus.MainMenu).Select(m => m.holderObject).ToArray();
+        else if (c is DesignerTool designer) // the creator's designer: a button per spirit and game setting; its sets saved when it closes
+        {
+            GameObject button = Engine.CreatePrefab("DesignerButton");
+            Build(button, "DesignerButton");
+            foreach (BaseC item in GameManager.instance.spirits.list.Concat<BaseC>(GameManager.instance.gameSettings.list))
+            {
+                DesignerButton b = UnityEngine.Object.Instantiate(button, designer.transform).GetComponent<DesignerButton>();
+                b.name = item.Name; b.item = item; b.designer = designer; b.SetTextContent(item.Name);
+            }
+            designer.GetComponent<ObjectToSave>().scriptables = new BaseSO[] { GameManager.instance.spirits, GameManager.instance.gameSettings };
+        }
         else if (c is Phase0Manager phase0) // the friend-duel timeout bar sits in a panel shown only while waiting for a friend
         {
             var panel = new GameObject("friendTimeout");
@@ -125,6 +136,9 @@ public static class GamePlayer
         { "SpiritItem", new[] { "SpiritSelectorItemList purchasePopUp=PopUpSpiritPurchase" } },
         { "JinraiPanel", new[] { "JinraiSelectorManager jinraiItemPrefab=JinraiSelectorJinraiListItem" } },
         { "DailyRewardPopUp", new[] { "PopUpDailyReward scrollableItemPrefab=ScrollableRewardItem", "LayoutElementDisplayer" } },
+        { "Designer", new[] { "DesignerTool", "ObjectToSave" } },
+        { "DesignerButton", new[] { "DesignerButton designerBoolPrefab=DesignerBool designerFloatPrefab=DesignerFloat designerIntPrefab=DesignerInt designerStringPrefab=DesignerString designerRangePrefab=DesignerRange designerEnumPrefab=DesignerEnum" } },
+        { "DesignerEnum", new[] { "DesignerEnumeration designButtonPrefab=DesignerButton+Button" } },
     };
 
     // Adds to go the components a Prefabs entry (or "Type+Type") names, with their field values.

@@ -47,7 +47,7 @@ public class Friends : MultiItemSO
 
   public void AcceptRequest(int friendId, System.Action<object, Exception, object> callback)
   {
-    if (GetGameFriendCount() < MAXFRIENDS)
+    if (GetGameFriendCount() <= MAXFRIENDS) // the list holds the request being accepted
     {
       bool displayAccept = true;
       if (SceneManager.GetActiveScene().name != "Main Menu")

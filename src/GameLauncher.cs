@@ -56,6 +56,11 @@ public class GameLauncher : MonoBehaviour
         HubClient.instance.StartSignalR();
 
         GameManager gm = GameManager.instance;
+        // The tutorials the player has done (the profile keeps their ids).
+        gm.tutorialTriggers.Reset(false);
+        foreach (int done in gm.playerProfil.user.doneTutorials)
+            if (gm.tutorialTriggers.GetFromId(done) != null)
+                gm.tutorialTriggers.SetFinished(done, false);
         BaseSO[] sets = { gm.userWeapons, gm.userShields, gm.smith, gm.userSpiritSkins, gm.friends, gm.inGameMessages, gm.dailyRewards, gm.bossEvents, gm.userSpirits, gm.JinraisCodex };
         foreach (BaseSO set in sets)
         {

@@ -1,5 +1,5 @@
 // Missing game type (design data of TutorialObject.infos), data/TutorialInfos.json: the steps of every tutorial, in order, each
-// naming its tutorial (the TutorialObject class), the object it isolates under the fog and whether it pauses the game.
+// naming its tutorial (the TutorialObject class), the object it isolates under the fog, whether it pauses the game and its dialogue.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,6 +14,8 @@ public class TutorialInfos : ScriptableObject
         // Name of the object shown above the fog; none: no fog.
         public string isolate;
         public bool pauseTime;
+        // The Dialogues asset the step shows; none: no new dialogue.
+        public string dialogue;
     }
 
     public List<Info> list = new List<Info>();

@@ -16,6 +16,22 @@ public abstract class TutorialObject : MonoBehaviour
     private int _currentStep = -1;
     private Transform _isolated;
     private Transform _isolatedParent;
+    private DialogueManager _dialogue;
+
+    /// The ends of the dialogue's animations (animation events in Unity): the speaker shown, then the text is written; the dialogue closed.
+    public class DialogueAnimationEvents : StateMachineBehaviour
+    {
+        public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            if (stateInfo.IsName("CloseDialogue"))
+                animator.SendMessage("OnClosedDialogue");
+            else if (stateInfo.IsName("ShowLeft") || stateInfo.IsName("ShowRight"))
+            {
+                animator.SendMessage("ChangeAvatar");
+                animator.SendMessage("ChangeDialogueState", DialogueManager.DialogueState.Writing);
+            }
+        }
+    }
 
     protected virtual void Start()
     {
@@ -74,6 +90,18 @@ public abstract class TutorialObject : MonoBehaviour
         }
 
         Time.timeScale = currentInfo.pauseTime ? 0f : 1f;
+        if (!string.IsNullOrEmpty(currentInfo.dialogue))
+            ShowDialogue(Resources.Load<Dialogues>(currentInfo.dialogue));
+    }
+
+    /// The step's dialogue, in a new DialogueManager of the tutorial (in place of the last one).
+    private void ShowDialogue(Dialogues dialogues)
+    {
+        if (_dialogue != null)
+            Destroy(_dialogue.gameObject);
+        _dialogue = Instantiate(Resources.Load<GameObject>("Tutorials/DialogueManager"), transform).GetComponent<DialogueManager>();
+        _dialogue.dialogues = dialogues;
+        _dialogue.gameObject.AddComponent<Animator>().AddBehaviour(ScriptableObject.CreateInstance<DialogueAnimationEvents>());
     }
 
     /// The object of the current step shown above the fog.

@@ -629,12 +629,15 @@ namespace UnityEngine.Host
             return go;
         }
 
-        /// Resources.Load<GameObject>: a blank prefab, one per path.
+        /// Resources.Load<GameObject>: a blank prefab, one per path; where the path's last part names a game MonoBehaviour
+        /// type, the prefab holds that component.
         internal static GameObject PrefabAsset(string path)
         {
             string key = "prefab:" + path;
             if (assets.TryGetValue(key, out Object cached) && cached != null) return (GameObject)cached;
             GameObject go = CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+            Type type = AppDomain.CurrentDomain.GetAssemblies().Where(a => a != typeof(Engine).Assembly).Select(a => a.GetType(go.name)).FirstOrDefault(t => t != null && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
+            if (type != null) NewComponent(go, type);
             assets[key] = go;
             return go;
         }

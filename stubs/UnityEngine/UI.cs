@@ -45,7 +45,6 @@ namespace UnityEngine.UI
         public Image image { get => targetGraphic as Image; set => target = value; }
     }
 
-    [RequireComponent(typeof(Image))] // as the editor makes a Button: with its Image
     public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
