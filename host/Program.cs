@@ -15,8 +15,8 @@ public static class GamePlayer
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
         { "SplashScreen", new[] { "GameManager", "RestIO", "HubClient", "SaveManager", "GCMRegister", "GplayManager", "EnergyMgr", "SoundManager audioGroups=AudioSource*4", "PopUpManager scrollable.scrollableItemPrefab=ScrollableItem", "SmoothSceneLoader", "GameLauncher" } },
-        { "Loading", new[] { "TextureMemoryManager", "GameObjectMemoryManager", "PopUpManager" } },
-        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr mailbox=InBoxManager*1 dailyRewards=DailyRewardPopUp*1 dailyRewards.active=false designerBtn=Designer*1", "NotificationManager", "RessourcesMgr medals.ressourceType=BattlePoint gems.ressourceType=Gems energy.ressourceType=Wazabi jinraiParchment.ressourceType=JinraiParchment spiritRune.ressourceType=SpiritRune forgeScrap.ressourceType=ForgeScrap", "EnergyDisplayer", "PopUpSettings", "PopUpLanguage languageItemPrefab=PopUpLanguageItem", "MainMenuNotifiableRoom", "MainMenuNotifiableMail", "MainMenuNotifiableArmory", "MainMenuNotifiableDropDownMenu", "MainMenuNotificationManager", "FaceBookManager", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory spiritListItemPrefab=EquipmentSelectorSpiritListItem equipmentListItemPrefab=EquipmentSelectorEquipmentItem equipmentListEmptyPrefab=EquipmentSelectorEmptyEquipment rarityBackgrounds=5 rarityBorders=5 raritySetBorders=5 spiritEquipmentDisplayer.active=false equipmentDisplayer.active=false equipmentForge.active=false", "ShopManager menuName=Shop shopItemPrefab=ShopProductListItem shopSkinItemPrefab=ShopProductListItem", "FriendManager menuName=Room friendBoxPrefab=FriendBox scrollableZones=LayoutElementDisplayer*3 gridSizeAdaptor=GridSizeAdaptor*3 states=2 chatManager=Chats*1", "PhasePre0Manager menuName=Arena arena=ArenaSpirits*1 jinraiSelector=ArenaJinrais*1 jinraisAnchors=RectTransform*3 bossEvent=BossEventPanel*1", "GamblingMachineHolder menuName=GamblingMachine", "SpiritSelectorManager menuName=Tower spiritItemPrefab=SpiritItem details.active=false jinraiSelector=JinraiPanel*1 jinraiSelector.active=false", "MenusNavigator", "EventSystems.EventSystem" } },
+        { "Loading", new[] { "TextureMemoryManager", "GameObjectMemoryManager", "PopUpManager", "GoogleAds" } },
+        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr howToPlayAnimator=HowToPlay*1 mailbox=InBoxManager*1 dailyRewards=DailyRewardPopUp*1 dailyRewards.active=false designerBtn=Designer*1", "NotificationManager", "RessourcesMgr medals.ressourceType=BattlePoint gems.ressourceType=Gems energy.ressourceType=Wazabi jinraiParchment.ressourceType=JinraiParchment spiritRune.ressourceType=SpiritRune forgeScrap.ressourceType=ForgeScrap", "EnergyDisplayer", "PopUpSettings", "PopUpLanguage languageItemPrefab=PopUpLanguageItem", "MainMenuNotifiableRoom", "MainMenuNotifiableMail", "MainMenuNotifiableArmory", "MainMenuNotifiableDropDownMenu", "MainMenuNotificationManager", "FaceBookManager", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory spiritListItemPrefab=EquipmentSelectorSpiritListItem equipmentListItemPrefab=EquipmentSelectorEquipmentItem equipmentListEmptyPrefab=EquipmentSelectorEmptyEquipment rarityBackgrounds=5 rarityBorders=5 raritySetBorders=5 spiritEquipmentDisplayer.active=false equipmentDisplayer.active=false equipmentForge.active=false", "ShopManager menuName=Shop shopItemPrefab=ShopProductListItem shopSkinItemPrefab=ShopProductListItem", "FriendManager menuName=Room friendBoxPrefab=FriendBox scrollableZones=LayoutElementDisplayer*3 gridSizeAdaptor=GridSizeAdaptor*3 states=2 chatManager=Chats*1", "PhasePre0Manager menuName=Arena arena=ArenaSpirits*1 jinraiSelector=ArenaJinrais*1 jinraisAnchors=RectTransform*3 bossEvent=BossEventPanel*1", "GamblingMachineHolder menuName=GamblingMachine", "SpiritSelectorManager menuName=Tower spiritItemPrefab=SpiritItem details.active=false jinraiSelector=JinraiPanel*1 jinraiSelector.active=false", "MenusNavigator", "EventSystems.EventSystem" } },
         { "Phase0", new[] { "PopUpManager", "PhotonGameNetwork+ConnectionManager", "IALogic.BaseBot", "PlayerInfo", "Phase0Manager readyLockTimeout=3 versus.active=false darkSpiritCanvasGO.active=false", "Player2Mgr playerInfo=PlayerInfo+Animator*1 playerInfo.player=Player2" } },
         { "SystemFight", new[] { "PopUpManager", "FaderIO", "FighterManager", "FightSystem", "FightSystemUI", "FightInterpretor", "DrawGameplayManager", "ComboManager", "RoundSetter" } },
         { "Phase4", new[] { "PopUpManager", "FightOptions", "Phase4Bonus", "RankManager" } },
@@ -48,6 +48,7 @@ public static class GamePlayer
             });
         }
         Engine.Configure = Configure;
+        Engine.BuildPrefab = go => { if (!Prefabs.ContainsKey(go.name)) return false; Build(go, go.name); return true; };
     }
 
     // "field.active=false": a referenced object the scene keeps inactive; "field.member=value": a value of the referenced
@@ -136,6 +137,9 @@ public static class GamePlayer
         { "SpiritItem", new[] { "SpiritSelectorItemList purchasePopUp=PopUpSpiritPurchase" } },
         { "JinraiPanel", new[] { "JinraiSelectorManager jinraiItemPrefab=JinraiSelectorJinraiListItem" } },
         { "DailyRewardPopUp", new[] { "PopUpDailyReward scrollableItemPrefab=ScrollableRewardItem", "LayoutElementDisplayer" } },
+        { "TutorialForge", new[] { "TutorialForge gems=Animator*1" } },
+        { "HowToPlay", new[] { "Animator", "HowToPlayMgr highlightedImageElements=Image*3 tutorialGOElements=HowToPlayTopic*3" } },
+        { "HowToPlayTopic", new[] { "CanvasGroup", "Image*2" } },
         { "Designer", new[] { "DesignerTool", "ObjectToSave" } },
         { "DesignerButton", new[] { "DesignerButton designerBoolPrefab=DesignerBool designerFloatPrefab=DesignerFloat designerIntPrefab=DesignerInt designerStringPrefab=DesignerString designerRangePrefab=DesignerRange designerEnumPrefab=DesignerEnum" } },
         { "DesignerEnum", new[] { "DesignerEnumeration designButtonPrefab=DesignerButton+Button" } },
@@ -147,6 +151,12 @@ public static class GamePlayer
         foreach (string spec in Prefabs.TryGetValue(name, out string[] specs) ? specs : name.Split('+'))
         {
             string[] words = spec.Split(' ');
+            if (words[0].Contains('*'))   // "Name*N": N children built as Name
+            {
+                string[] p = words[0].Split('*');
+                for (int i = 0; i < int.Parse(p[1]); i++) { var child = new GameObject(p[0] + i); child.transform.SetParent(go.transform, false); Build(child, p[0]); }
+                continue;
+            }
             Type type = typeof(RestIO).Assembly.GetType(words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine.UI." + words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine." + words[0]);
             Component c = go.AddComponent(type);
             foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))

@@ -8,7 +8,26 @@ using UnityEngine.Host;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object { }
+    /// Not Unity API inside: what a controller asset holds. Each state: the StateMachineBehaviours on it, its clip's events
+    /// (a method of the animator's object called at a time in seconds), a bool parameter that replays it while true, and the
+    /// state it goes on to when it ends (else Idle). With states, only triggers and Play naming one of them change the state.
+    public class RuntimeAnimatorController : Object
+    {
+        public class State
+        {
+            public string name, loop, then;
+            public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+            public List<AnimationEvent> events = new List<AnimationEvent>();
+        }
+        public List<State> states = new List<State>();
+    }
+
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public int intParameter;
+    }
     public class AnimationClip : Object { public float length = 0.5f; }
 
     public struct AnimatorClipInfo
@@ -45,6 +64,22 @@ namespace UnityEngine
         [NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
         [NonSerialized] string state = IdleState, next;
         [NonSerialized] float stateTime;
+        [NonSerialized] RuntimeAnimatorController attached;
+        [NonSerialized] int eventsFired;
+
+        // The controller's states, its behaviours attached to this animator as copies (Unity makes one set per animator).
+        RuntimeAnimatorController.State StateOf(string name)
+        {
+            if (runtimeAnimatorController == null || runtimeAnimatorController.states.Count == 0) return null;
+            if (attached != runtimeAnimatorController)
+            {
+                attached = runtimeAnimatorController;
+                foreach (RuntimeAnimatorController.State s in attached.states)
+                    foreach (StateMachineBehaviour b in s.behaviours) AddBehaviour((StateMachineBehaviour)b.ShallowCopy(), s.name);
+            }
+            return attached.states.FirstOrDefault(s => s.name == name);
+        }
+        bool HasStates { get { return runtimeAnimatorController != null && runtimeAnimatorController.states.Count > 0; } }
 
         public static int StringToHash(string name)
         {
@@ -54,11 +89,11 @@ namespace UnityEngine
             return h;
         }
 
-        public void SetTrigger(string name) { triggers.Add(name); next = name; }
+        public void SetTrigger(string name) { triggers.Add(name); if (!HasStates || StateOf(name) != null) next = name; }
         public void ResetTrigger(string name) { triggers.Remove(name); if (next == name) next = null; }
         public void SetBool(string name, bool value)
         {
-            if (value && !GetBool(name)) next = name;
+            if (value && !GetBool(name) && !HasStates) next = name;
             parameters[name] = value;
         }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
@@ -134,21 +169,28 @@ namespace UnityEngine
                 triggers.Remove(entering);
                 state = entering;
                 stateTime = 0f;
+                eventsFired = 0;
+                StateOf(entering);
                 Fire(entering, true);
                 return;
             }
             if (state == IdleState) return;
             stateTime += dt * speed;
+            RuntimeAnimatorController.State current = StateOf(state);
+            for (; current != null && eventsFired < current.events.Count && current.events[eventsFired].time <= stateTime; eventsFired++)
+                gameObject.SendMessage(current.events[eventsFired].functionName, current.events[eventsFired].intParameter, SendMessageOptions.DontRequireReceiver);
             if (stateTime < Engine.AnimationStateLength) return;
             string done = state;
             state = IdleState;
             stateTime = 0f;
             Fire(done, false);
+            if (next == null && current != null) next = current.loop != null && GetBool(current.loop) ? done : current.then;
             if (next == null) Fire(IdleState, true);
         }
 
         internal override void AfterClone(Component source)
         {
+            attached = ((Animator)source).attached;
             behaviours = ((Animator)source).behaviours.Select(p => new KeyValuePair<string, StateMachineBehaviour>(p.Key, (StateMachineBehaviour)p.Value.ShallowCopy())).ToList();
         }
     }

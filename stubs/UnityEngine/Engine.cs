@@ -19,6 +19,8 @@ namespace UnityEngine.Host
         public static string DataPath = FindDataPath();
         public static bool QuitRequested;
         public static Action<Component> Configure;
+        /// An optional hook that builds the Resources prefab of that name as the host knows it (true when it did).
+        public static Func<GameObject, bool> BuildPrefab;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -151,7 +153,7 @@ namespace UnityEngine.Host
             foreach (GameObject root in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(root);
             objects.Clear(); coroutines.Clear(); invokes.Clear(); startQueue.Clear(); destroyQueue.Clear();
             sceneNames.Clear(); sceneBuilders.Clear(); assets.Clear(); madeByFill.Clear();
-            deferredAwake = built = null; pendingScene = null; activeScene = ""; Configure = null;
+            deferredAwake = built = null; pendingScene = null; activeScene = ""; Configure = null; BuildPrefab = null;
             QuitRequested = quitSent = false;
             time = unscaledTime = realtime = deltaTime = unscaledDeltaTime = 0f;
             timeScale = 1f; frameCount = 0; FrameStep = 1f / 30f; AnimationStateLength = 0.5f;
@@ -629,15 +631,15 @@ namespace UnityEngine.Host
             return go;
         }
 
-        /// Resources.Load<GameObject>: a blank prefab, one per path; where the path's last part names a game MonoBehaviour
-        /// type, the prefab holds that component.
+        /// Resources.Load<GameObject>: a blank prefab, one per path, built by the host's hook if it knows it; else, where the
+        /// path's last part names a game MonoBehaviour type, the prefab holds that component.
         internal static GameObject PrefabAsset(string path)
         {
             string key = "prefab:" + path;
             if (assets.TryGetValue(key, out Object cached) && cached != null) return (GameObject)cached;
             GameObject go = CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
             Type type = AppDomain.CurrentDomain.GetAssemblies().Where(a => a != typeof(Engine).Assembly).Select(a => a.GetType(go.name)).FirstOrDefault(t => t != null && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
-            if (type != null) NewComponent(go, type);
+            if (BuildPrefab?.Invoke(go) != true && type != null) NewComponent(go, type);
             assets[key] = go;
             return go;
         }
