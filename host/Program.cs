@@ -14,11 +14,14 @@ public static class GamePlayer
     // with the values its inspector holds ("Type field=value").
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
-        { "SplashScreen", new[] { "GameManager", "RestIO", "HubClient", "SaveManager", "GCMRegister", "GplayManager", "EnergyMgr", "SoundManager audioGroups=AudioSource*4", "PopUpManager scrollable.scrollableItemPrefab=ScrollableItem", "SmoothSceneLoader", "GameLauncher" } },
+        { "SplashScreen", new[] { "GameManager", "RestIO+GCMRegister", "HubClient", "SaveManager", "GplayManager", "EnergyMgr", "SoundManager audioGroups=AudioSource*4", "PopUpManager scrollable.scrollableItemPrefab=ScrollableItem", "SmoothSceneLoader", "GameLauncher" } },
         { "Loading", new[] { "TextureMemoryManager", "GameObjectMemoryManager", "PopUpManager", "GoogleAds" } },
-        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr howToPlayAnimator=HowToPlay*1 mailbox=InBoxManager*1 dailyRewards=DailyRewardPopUp*1 dailyRewards.active=false designerBtn=Designer*1", "NotificationManager", "RessourcesMgr medals.ressourceType=BattlePoint gems.ressourceType=Gems energy.ressourceType=Wazabi jinraiParchment.ressourceType=JinraiParchment spiritRune.ressourceType=SpiritRune forgeScrap.ressourceType=ForgeScrap", "EnergyDisplayer", "PopUpSettings", "PopUpLanguage languageItemPrefab=PopUpLanguageItem", "MainMenuNotifiableRoom", "MainMenuNotifiableMail", "MainMenuNotifiableArmory", "MainMenuNotifiableDropDownMenu", "MainMenuNotificationManager", "FaceBookManager", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory spiritListItemPrefab=EquipmentSelectorSpiritListItem equipmentListItemPrefab=EquipmentSelectorEquipmentItem equipmentListEmptyPrefab=EquipmentSelectorEmptyEquipment rarityBackgrounds=5 rarityBorders=5 raritySetBorders=5 spiritEquipmentDisplayer.active=false equipmentDisplayer.active=false equipmentForge.active=false", "ShopManager menuName=Shop shopItemPrefab=ShopProductListItem shopSkinItemPrefab=ShopProductListItem", "FriendManager menuName=Room friendBoxPrefab=FriendBox scrollableZones=LayoutElementDisplayer*3 gridSizeAdaptor=GridSizeAdaptor*3 states=2 chatManager=Chats*1", "PhasePre0Manager menuName=Arena arena=ArenaSpirits*1 jinraiSelector=ArenaJinrais*1 jinraisAnchors=RectTransform*3 bossEvent=BossEventPanel*1", "GamblingMachineHolder menuName=GamblingMachine", "SpiritSelectorManager menuName=Tower spiritItemPrefab=SpiritItem details.active=false jinraiSelector=JinraiPanel*1 jinraiSelector.active=false", "MenusNavigator", "EventSystems.EventSystem" } },
+        { "Main Menu", new[] { "PopUpManager", "MainMenuMgr howToPlayAnimator=HowToPlay*1 mailbox=InBoxManager*1 dailyRewards=DailyRewardPopUp*1 dailyRewards.active=false designerBtn=Designer*1", "NotificationManager", "RessourcesMgr medals.ressourceType=BattlePoint gems.ressourceType=Gems energy.ressourceType=Wazabi jinraiParchment.ressourceType=JinraiParchment spiritRune.ressourceType=SpiritRune forgeScrap.ressourceType=ForgeScrap", "EnergyDisplayer", "PopUpSettings", "PopUpLanguage languageItemPrefab=PopUpLanguageItem", "MainMenuNotifiableRoom", "MainMenuNotifiableMail", "MainMenuNotifiableArmory", "MainMenuNotifiableDropDownMenu", "MainMenuNotificationManager", "FaceBookManager", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory spiritListItemPrefab=EquipmentSelectorSpiritListItem equipmentListItemPrefab=EquipmentSelectorEquipmentItem equipmentListEmptyPrefab=EquipmentSelectorEmptyEquipment rarityBackgrounds=5 rarityBorders=5 raritySetBorders=5 spiritEquipmentDisplayer.active=false equipmentDisplayer.active=false equipmentForge.active=false", "ShopManager menuName=Shop shopItemPrefab=ShopProductListItem shopSkinItemPrefab=ShopProductListItem", "FriendManager menuName=Room friendBoxPrefab=FriendBox scrollableZones=LayoutElementDisplayer*3 gridSizeAdaptor=GridSizeAdaptor*3 states=2 chatManager=Chats*1", "PhasePre0Manager menuName=Arena arena=ArenaSpirits*1 jinraiSelector=ArenaJinrais*1 jinraisAnchors=RectTransform*3 bossEvent=BossEventPanel*1 rank=WorldRankPanel*1 rank.active=false", "GamblingMachineHolder menuName=GamblingMachine", "SpiritSelectorManager menuName=Tower spiritItemPrefab=SpiritItem details.active=false jinraiSelector=JinraiPanel*1 jinraiSelector.active=false", "MenusNavigator", "EventSystems.EventSystem" } },
         { "Phase0", new[] { "PopUpManager", "PhotonGameNetwork+ConnectionManager", "IALogic.BaseBot", "PlayerInfo", "Phase0Manager readyLockTimeout=3 versus.active=false darkSpiritCanvasGO.active=false", "Player2Mgr playerInfo=PlayerInfo+Animator*1 playerInfo.player=Player2" } },
-        { "SystemFight", new[] { "PopUpManager", "FaderIO", "FighterManager", "FightSystem", "FightSystemUI", "FightInterpretor", "DrawGameplayManager", "ComboManager", "RoundSetter" } },
+        { "SystemFight", new[] { "PopUpManager", "FaderIO", "FighterManager fighterCount=2", "FightSystem percheminJ1=Perchemin*1 percheminJ2=Perchemin*1 jinraiAnimationManger=JinraiAnimations*1",
+            "FightSystemUI symbolPanelAnimation=SymbolPanel*1 reactPanelAnimation=ReactPanel*1 reactPrefab=Image introPerchemin.runtimeAnimatorController=Intro janKenPon.runtimeAnimatorController=JanKenPon",
+            "FightInterpretor", "DrawGameplayManager", "ComboManager HitPref=HitCounter ComboPref=ComboText BreakPref=BreakText TextPointPref=PointText", "RoundSetter+Animator timerAnimator=self roundSlots=Image*3 timerAnimator.runtimeAnimatorController=RoundTimer",
+            "LifeBarAnimator+Animator tag=LeftLB", "LifeBarAnimator+Animator tag=RightLB", "InfoText", "HandicapMgr", "FightCamera+Animator tag=FightCAM", "InvocationManager" } },
         { "Phase4", new[] { "PopUpManager", "FightOptions", "Phase4Bonus", "RankManager" } },
     };
 
@@ -43,6 +46,7 @@ public static class GamePlayer
                     foreach (string other in names.Skip(1)) c.gameObject.AddComponent(game.GetType(other));
                     foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))
                         if (pair[0].Contains('.')) (Later.TryGetValue(c, out var l) ? l : Later[c] = new List<string[]>()).Add(pair);
+                        else if (pair[0] == "tag") c.tag = pair[1];
                         else SetField(c, pair[0], Convert(pair[1], type.GetField(pair[0]).FieldType, c, pair[0]));
                 }
             });
@@ -82,6 +86,15 @@ public static class GamePlayer
                 b.name = item.Name; b.item = item; b.designer = designer; b.SetTextContent(item.Name);
             }
             designer.GetComponent<ObjectToSave>().scriptables = new BaseSO[] { GameManager.instance.spirits, GameManager.instance.gameSettings };
+        }
+        else if (c is FightCamera) // the camera under the fight's animated rig; the fighters' marks and the arena's limits
+        {
+            var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+            cam.AddComponent<Camera>();
+            cam.transform.SetParent(c.transform, false);
+            cam.transform.localPosition = new Vector3(0, 0, -10);
+            foreach (var (n, x) in new[] { ("Mark1", -3f), ("Mark2", 3f), ("limit-left", -6f), ("limit-right", 6f) })
+                new GameObject(n) { tag = n.StartsWith("Mark") ? n : "Untagged" }.transform.position = new Vector3(x, 0, 0);
         }
         else if (c is Phase0Manager phase0) // the friend-duel timeout bar sits in a panel shown only while waiting for a friend
         {
@@ -132,6 +145,7 @@ public static class GamePlayer
         { "ChatWindow", new[] { "Chat colorText=2 chatMessage=ChatLine" } },
         { "ChatLine", new[] { "Text", "LayoutElement" } },
         { "ArenaSpirits", new[] { "PhasePre0SpiritSelection spiritItemPrefab=PhasePre0SpiritLiteInfo+Button gridSpirit=GridSizeAdaptor*1 spiritAffinitnySprites=3 imageJinrais=Image*3 imageJinraisAffinity=Image*3" } },
+        { "WorldRankPanel", new[] { "WorldRankManager playerPrefab=WorldRankItem scrollZones=LayoutElementDisplayer*3 gridSizeAdaptors=GridSizeAdaptor*3 tabButtons=Image*4" } },
         { "BossEventPanel", new[] { "BossEventManager playerPrefab=WorldRankItem scrollZones=LayoutElementDisplayer*2 gridSizeAdaptors=GridSizeAdaptor*2 tabButtons=Image*2" } },
         { "ArenaJinrais", new[] { "PhasePre0JinraisSelection jinraiItemPrefab=PhasePre0JinraiLiteInfo+Animator scrollZoneJinrais=GridSizeAdaptor*1 buttonsSorting=Button+Image*3 jinraiLocker=JinraiSlotLocker*3" } },
         { "SpiritItem", new[] { "SpiritSelectorItemList purchasePopUp=PopUpSpiritPurchase" } },
@@ -141,9 +155,65 @@ public static class GamePlayer
         { "HowToPlay", new[] { "Animator", "HowToPlayMgr highlightedImageElements=Image*3 tutorialGOElements=HowToPlayTopic*3" } },
         { "HowToPlayTopic", new[] { "CanvasGroup", "Image*2" } },
         { "Designer", new[] { "DesignerTool", "ObjectToSave" } },
+        { "Perchemin", new[] { "Animator runtimeAnimatorController=Perchemin", "PercheminManager rock=Symbol*1 paper=Symbol*1 scissors=Symbol*1 unknow=SpriteRenderer*1" } },
+        { "Symbol", new[] { "SpriteRenderer", "SymbolAnimation" } },
+        { "SymbolPanel", new[] { "SymbolPanelAnimation" } },
+        { "ReactPanel", new[] { "ReactPanelAnimation reactTimer=ReactTimer*1" } },
+        { "ReactTimer", new[] { "MultiFillingColorBar fillingCap=0.25,0.5,0.75,1" } },
+        { "JinraiAnimations", new[] { "JinRaiAnimationManager globalAnim=JinraiIntro" } },
+        { "JinraiIntro", new[] { "Animator runtimeAnimatorController=JinraiIntro", "JinRaiAnimation anim=self" } },
+        { "HitCounter", new[] { "Animator", "HitText*1" } },
+        { "HitText", new[] { "RectTransform*1" } },
+        { "ComboText", new[] { "Text*1" } },
+        { "BreakText", new[] { "Text*3" } },
+        { "spirit", new[] { "Animator runtimeAnimatorController=Fighter", "Fighterz animator=self endSequence=true", "Spine.Unity.SkeletonAnimator", "MeshRenderer", "Spine.Unity.SkeletonUtility", "FightHammerLayering", "Rigidbody" } },
         { "DesignerButton", new[] { "DesignerButton designerBoolPrefab=DesignerBool designerFloatPrefab=DesignerFloat designerIntPrefab=DesignerInt designerStringPrefab=DesignerString designerRangePrefab=DesignerRange designerEnumPrefab=DesignerEnum" } },
         { "DesignerEnum", new[] { "DesignerEnumeration designButtonPrefab=DesignerButton+Button" } },
     };
+
+    // The animator controllers the inspectors link, by name: per state "State [loop=Bool] [then=State] [Method@seconds]...
+    // [Behaviour field=value...]...": the bool that replays it, the state after it, its clip's events, its StateMachineBehaviours.
+    public static readonly Dictionary<string, string[]> Controllers = new Dictionary<string, string[]>
+    {
+        { "Intro", new[] { "Start then=IntroToFight IOEventBehaviour state=Both actionName=Intro", "IntroToFight IOEventBehaviour state=Exit actionName=IntroToFight" } },
+        { "JanKenPon", new[] { "Start IOEventBehaviour state=Exit actionName=JanKenPon" } },
+        { "Perchemin", new[] { "Show", "Hide LaunchFighterAnimation@0.5" } },
+        { "RoundTimer", new[] { "SwitchRound DisplayNewRound@0.2 DisplayEnded@0.5" } },
+        { "JinraiIntro", new[] { "Start RaiseAniamtionFinished@0.5" } },
+        { "Fighter", new[] { "Idle EventBehaviour animation=Idle",
+            "Atk then=AtkEnd LaunchParticule@0.2 EventBehaviour animation=Atk stateType=Start CycleBehaviour animationType=Atk", "AtkEnd EventBehaviour animation=Atk stateType=End",
+            "Hurt loop=Chain then=HurtEnd EventBehaviour animation=Hurt stateType=Start", "HurtEnd EventBehaviour animation=Hurt stateType=End",
+            "Def loop=Chain then=DefEnd EventBehaviour animation=Def stateType=Start", "DefEnd EventBehaviour animation=Def stateType=End",
+            "Ko EventBehaviour animation=Ko stateType=Start",
+            "JinRaiAtk then=JinRaiAtkEnd LaunchParticule@0.2 EventBehaviour animation=JinRaiAtk stateType=Start CycleBehaviour animationType=JinRaiAtk", "JinRaiAtkEnd EventBehaviour animation=JinRaiAtk stateType=End",
+            "JinRaiDef then=JinRaiDefEnd EventBehaviour animation=JinRaiDef stateType=Start", "JinRaiDefEnd EventBehaviour animation=JinRaiDef stateType=End",
+            "JinRaiMag then=JinRaiMagEnd EventBehaviour animation=JinRaiMag stateType=Start", "JinRaiMagEnd EventBehaviour animation=JinRaiMag stateType=End",
+            "Revive then=ReviveEnd EventBehaviour animation=Revive stateType=Start", "ReviveEnd EventBehaviour animation=Revive stateType=End" } },
+    };
+
+    static readonly Dictionary<string, RuntimeAnimatorController> controllers = new Dictionary<string, RuntimeAnimatorController>();
+
+    static RuntimeAnimatorController Controller(string name)
+    {
+        if (controllers.TryGetValue(name, out var made)) return made;
+        var controller = controllers[name] = new RuntimeAnimatorController { name = name };
+        foreach (string[] words in Controllers[name].Select(spec => spec.Split(' ')))
+        {
+            var state = new RuntimeAnimatorController.State { name = words[0] };
+            StateMachineBehaviour behaviour = null;
+            foreach (string w in words.Skip(1))
+            {
+                string[] kv = w.Split('=');
+                if (w.Contains('@')) state.events.Add(new AnimationEvent { functionName = w.Split('@')[0], time = float.Parse(w.Split('@')[1], CultureInfo.InvariantCulture) });
+                else if (behaviour == null && kv[0] == "loop") state.loop = kv[1];
+                else if (behaviour == null && kv[0] == "then") state.then = kv[1];
+                else if (kv.Length == 1) state.behaviours.Add(behaviour = ScriptableObject.CreateInstance(typeof(RestIO).Assembly.GetType(w)) as StateMachineBehaviour);
+                else SetField(behaviour, kv[0], Convert(kv[1], behaviour.GetType().GetField(kv[0]).FieldType));
+            }
+            controller.states.Add(state);
+        }
+        return controller;
+    }
 
     // Adds to go the components a Prefabs entry (or "Type+Type") names, with their field values.
     static void Build(GameObject go, string name)
@@ -157,10 +227,11 @@ public static class GamePlayer
                 for (int i = 0; i < int.Parse(p[1]); i++) { var child = new GameObject(p[0] + i); child.transform.SetParent(go.transform, false); Build(child, p[0]); }
                 continue;
             }
-            Type type = typeof(RestIO).Assembly.GetType(words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine.UI." + words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine." + words[0]);
+            Type type = typeof(RestIO).Assembly.GetType(words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine.UI." + words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine." + words[0]) ?? typeof(Spine.Unity.SkeletonAnimator).Assembly.GetType(words[0]);
             Component c = go.AddComponent(type);
             foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))
                 if (pair[0].EndsWith(".active")) (type.GetField(pair[0].Split('.')[0]).GetValue(c) is GameObject g ? g : ((Component)type.GetField(pair[0].Split('.')[0]).GetValue(c)).gameObject).SetActive(bool.Parse(pair[1]));
+                else if (pair[0] == "tag") c.tag = pair[1];
                 else SetField(c, pair[0], Convert(pair[1], type.GetField(pair[0]).FieldType, c, pair[0]));
         }
     }
@@ -168,6 +239,9 @@ public static class GamePlayer
     static object Convert(string s, Type t, Component owner = null, string field = null)
     {
         if (t.IsEnum) return Enum.Parse(t, s, true);
+        if (s == "self") return t == typeof(GameObject) ? owner.gameObject : owner.GetComponent(t);   // a component of the owner's own object
+        if (t == typeof(RuntimeAnimatorController)) return Controller(s);
+        if (t.IsArray && s.Contains(',')) { string[] v = s.Split(','); Array a = Array.CreateInstance(t.GetElementType(), v.Length); for (int i = 0; i < v.Length; i++) a.SetValue(Convert(v[i], t.GetElementType()), i); return a; }
         // "Name*N": N child objects of the owner made by Build (one unless the field is an array).
         if (owner != null && s.Contains('*'))
         {
