@@ -14,15 +14,15 @@ public static class GamePlayer
     // with the values its inspector holds ("Type field=value").
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
-        { "SplashScreen", new[] { "GameManager", "RestIO+GCMRegister", "HubClient", "SaveManager", "GplayManager", "EnergyMgr", "SoundManager audioGroups=AudioSource*4", "PopUpManager scrollable.scrollableItemPrefab=ScrollableItem", "SmoothSceneLoader", "GameLauncher" } },
+        { "SplashScreen", new[] { "GameManager", "RestIO+GCMRegister", "HubClient", "SaveManager", "GplayManager+GoogleAchievements+GoogleQuests+GoogleEvents", "EnergyMgr", "SoundManager audioGroups=AudioSource*4", "PopUpManager scrollable.scrollableItemPrefab=ScrollableItem", "SmoothSceneLoader", "GameLauncher" } },
         { "Loading", new[] { "TextureMemoryManager", "GameObjectMemoryManager", "PopUpManager", "GoogleAds" } },
         { "Main Menu", new[] { "PopUpManager", "MainMenuMgr howToPlayAnimator=HowToPlay*1 mailbox=InBoxManager*1 dailyRewards=DailyRewardPopUp*1 dailyRewards.active=false designerBtn=Designer*1", "NotificationManager", "RessourcesMgr medals.ressourceType=BattlePoint gems.ressourceType=Gems energy.ressourceType=Wazabi jinraiParchment.ressourceType=JinraiParchment spiritRune.ressourceType=SpiritRune forgeScrap.ressourceType=ForgeScrap", "EnergyDisplayer", "PopUpSettings", "PopUpLanguage languageItemPrefab=PopUpLanguageItem", "MainMenuNotifiableRoom", "MainMenuNotifiableMail", "MainMenuNotifiableArmory", "MainMenuNotifiableDropDownMenu", "MainMenuNotificationManager", "FaceBookManager", "MainMenuHolder menuName=MainMenu", "EquipmentSelectorManager menuName=Armory spiritListItemPrefab=EquipmentSelectorSpiritListItem equipmentListItemPrefab=EquipmentSelectorEquipmentItem equipmentListEmptyPrefab=EquipmentSelectorEmptyEquipment rarityBackgrounds=5 rarityBorders=5 raritySetBorders=5 spiritEquipmentDisplayer.active=false equipmentDisplayer.active=false equipmentForge.active=false", "ShopManager menuName=Shop shopItemPrefab=ShopProductListItem shopSkinItemPrefab=ShopProductListItem", "FriendManager menuName=Room friendBoxPrefab=FriendBox scrollableZones=LayoutElementDisplayer*3 gridSizeAdaptor=GridSizeAdaptor*3 states=2 chatManager=Chats*1", "PhasePre0Manager menuName=Arena arena=ArenaSpirits*1 jinraiSelector=ArenaJinrais*1 jinraisAnchors=RectTransform*3 bossEvent=BossEventPanel*1 rank=WorldRankPanel*1 rank.active=false", "GamblingMachineHolder menuName=GamblingMachine", "SpiritSelectorManager menuName=Tower spiritItemPrefab=SpiritItem details.active=false jinraiSelector=JinraiPanel*1 jinraiSelector.active=false", "MenusNavigator", "EventSystems.EventSystem" } },
-        { "Phase0", new[] { "PopUpManager", "PhotonGameNetwork+ConnectionManager", "IALogic.BaseBot", "PlayerInfo", "Phase0Manager readyLockTimeout=3 versus.active=false darkSpiritCanvasGO.active=false", "Player2Mgr playerInfo=PlayerInfo+Animator*1 playerInfo.player=Player2" } },
+        { "Phase0", new[] { "PopUpManager", "PhotonGameNetwork+ConnectionManager", "IALogic.BaseBot+BehaviorDesigner.Runtime.BehaviorTree", "PlayerInfo", "Phase0Manager readyLockTimeout=3 versus.active=false darkSpiritCanvasGO.active=false", "Player2Mgr playerInfo=PlayerInfo+Animator*1 playerInfo.player=Player2" } },
         { "SystemFight", new[] { "PopUpManager", "FaderIO", "FighterManager fighterCount=2", "FightSystem percheminJ1=Perchemin*1 percheminJ2=Perchemin*1 jinraiAnimationManger=JinraiAnimations*1",
             "FightSystemUI symbolPanelAnimation=SymbolPanel*1 reactPanelAnimation=ReactPanel*1 reactPrefab=Image introPerchemin.runtimeAnimatorController=Intro janKenPon.runtimeAnimatorController=JanKenPon",
-            "FightInterpretor", "DrawGameplayManager", "ComboManager HitPref=HitCounter ComboPref=ComboText BreakPref=BreakText TextPointPref=PointText", "RoundSetter+Animator timerAnimator=self roundSlots=Image*3 timerAnimator.runtimeAnimatorController=RoundTimer",
-            "LifeBarAnimator+Animator tag=LeftLB", "LifeBarAnimator+Animator tag=RightLB", "InfoText", "HandicapMgr", "FightCamera+Animator tag=FightCAM", "InvocationManager" } },
-        { "Phase4", new[] { "PopUpManager", "FightOptions", "Phase4Bonus", "RankManager" } },
+            "FightInterpretor", "DrawGameplayManager recognizerObjects=DrawTap*1,DrawSlice*1,DrawGameplayShape*1 holderUI=DrawIntro*1", "ComboManager HitPref=HitCounter ComboPref=ComboText BreakPref=BreakText TextPointPref=PointText", "RoundSetter+Animator timerAnimator=self roundSlots=Image*3 timerAnimator.runtimeAnimatorController=RoundTimer",
+            "LifeBarAnimator+Animator tag=LeftLB", "LifeBarAnimator+Animator tag=RightLB", "InfoText label.enabled=false", "HandicapMgr", "FightCamera+Animator tag=FightCAM", "InvocationManager fighterz=null" } },
+        { "Phase4", new[] { "PopUpManager", "FightOptions bonusManager.active=false player1Infos=PlayerInfo*1 player2Infos=PlayerInfo*1 player1Infos.isP0=false player2Infos.isP0=false player2Infos.player=Player2", "Phase4Bonus", "RankManager", "RewardAnimator", "P4TalkManager emoteSprites=4 talksPopUp=P4TalksPopUp", "Phase4GamblingMachine" } },
     };
 
     public static string Server = "http://127.0.0.1:5080";
@@ -43,7 +43,7 @@ public static class GamePlayer
                     Type type = game.GetType(names[0]) ?? typeof(Button).Assembly.GetType("UnityEngine." + names[0]);
                     if (type == null) { Console.WriteLine("[host] " + scene.Key + ": no class " + words[0] + " in the build"); continue; }
                     Component c = new GameObject(names[0]).AddComponent(type);
-                    foreach (string other in names.Skip(1)) c.gameObject.AddComponent(game.GetType(other));
+                    foreach (string other in names.Skip(1)) c.gameObject.AddComponent(game.GetType(other) ?? typeof(Animator).Assembly.GetType("UnityEngine." + other) ?? typeof(Spine.Unity.SkeletonAnimator).Assembly.GetType(other));
                     foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))
                         if (pair[0].Contains('.')) (Later.TryGetValue(c, out var l) ? l : Later[c] = new List<string[]>()).Add(pair);
                         else if (pair[0] == "tag") c.tag = pair[1];
@@ -68,7 +68,7 @@ public static class GamePlayer
                 object o = c.GetType().GetField(p[0].Split('.')[0]).GetValue(c);
                 string member = p[0].Split('.')[1];
                 if (member == "active") (o as GameObject ?? ((Component)o).gameObject).SetActive(bool.Parse(p[1]));
-                else SetField(o, member, Convert(p[1], o.GetType().GetField(member).FieldType));
+                else SetField(o, member, Convert(p[1], o.GetType().GetField(member)?.FieldType ?? o.GetType().GetProperty(member).PropertyType));
             }
         if (c is SoundManager sound) // a clip for each music track
             sound.musics = Enum.GetValues(typeof(SoundManager.MusicSound)).Cast<SoundManager.MusicSound>().Select(m => new SoundMusic { track = m, clip = new AudioClip { name = m.ToString() } }).ToList();
@@ -86,6 +86,16 @@ public static class GamePlayer
                 b.name = item.Name; b.item = item; b.designer = designer; b.SetTextContent(item.Name);
             }
             designer.GetComponent<ObjectToSave>().scriptables = new BaseSO[] { GameManager.instance.spirits, GameManager.instance.gameSettings };
+        }
+        else if (c is IALogic.BaseBot bot && bot.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>() is BehaviorDesigner.Runtime.BehaviorTree tree) // its tree asset, run when the bot plays
+        {
+            tree.startWhenEnabled = false;
+            Tree(tree, "Bot");
+        }
+        else if (c is DrawGameplayManager draw) // the drawing game's intro tells the manager it is over (an EventSender's wiring)
+        {
+            EventSender sender = draw.holderUI.GetComponent<EventSender>();
+            sender.AddCustomEvent(new EventSender.MethodPath(sender, "selfEvent1"), new[] { new EventSender.MethodPath(draw, "OnEndDrawAnim") });
         }
         else if (c is FightCamera) // the camera under the fight's animated rig; the fighters' marks and the arena's limits
         {
@@ -110,7 +120,8 @@ public static class GamePlayer
 
     static void SetField(object o, string name, object value)
     {
-        o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
+        FieldInfo f = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (f != null) f.SetValue(o, value); else o.GetType().GetProperty(name).SetValue(o, value);   // or a property (Behaviour.enabled)
     }
 
     // call <Component>.<Method> [args]: what a scene-wired button does.
@@ -146,6 +157,7 @@ public static class GamePlayer
         { "ChatLine", new[] { "Text", "LayoutElement" } },
         { "ArenaSpirits", new[] { "PhasePre0SpiritSelection spiritItemPrefab=PhasePre0SpiritLiteInfo+Button gridSpirit=GridSizeAdaptor*1 spiritAffinitnySprites=3 imageJinrais=Image*3 imageJinraisAffinity=Image*3" } },
         { "WorldRankPanel", new[] { "WorldRankManager playerPrefab=WorldRankItem scrollZones=LayoutElementDisplayer*3 gridSizeAdaptors=GridSizeAdaptor*3 tabButtons=Image*4" } },
+        { "P4TalksPopUp", new[] { "PopUpScrollable scrollableItemPrefab=PopUpTalksItem" } },
         { "BossEventPanel", new[] { "BossEventManager playerPrefab=WorldRankItem scrollZones=LayoutElementDisplayer*2 gridSizeAdaptors=GridSizeAdaptor*2 tabButtons=Image*2" } },
         { "ArenaJinrais", new[] { "PhasePre0JinraisSelection jinraiItemPrefab=PhasePre0JinraiLiteInfo+Animator scrollZoneJinrais=GridSizeAdaptor*1 buttonsSorting=Button+Image*3 jinraiLocker=JinraiSlotLocker*3" } },
         { "SpiritItem", new[] { "SpiritSelectorItemList purchasePopUp=PopUpSpiritPurchase" } },
@@ -158,28 +170,34 @@ public static class GamePlayer
         { "Perchemin", new[] { "Animator runtimeAnimatorController=Perchemin", "PercheminManager rock=Symbol*1 paper=Symbol*1 scissors=Symbol*1 unknow=SpriteRenderer*1" } },
         { "Symbol", new[] { "SpriteRenderer", "SymbolAnimation" } },
         { "SymbolPanel", new[] { "SymbolPanelAnimation" } },
-        { "ReactPanel", new[] { "ReactPanelAnimation reactTimer=ReactTimer*1" } },
+        { "ReactPanel", new[] { "Animator runtimeAnimatorController=ReactPanel", "ReactPanelAnimation reactTimer=ReactTimer*1 reactPanelAnimator=self" } },
         { "ReactTimer", new[] { "MultiFillingColorBar fillingCap=0.25,0.5,0.75,1" } },
+        { "Projectile", new[] { "Projectile target=null" } },
         { "JinraiAnimations", new[] { "JinRaiAnimationManager globalAnim=JinraiIntro" } },
         { "JinraiIntro", new[] { "Animator runtimeAnimatorController=JinraiIntro", "JinRaiAnimation anim=self" } },
         { "HitCounter", new[] { "Animator", "HitText*1" } },
+        { "DrawIntro", new[] { "Animator runtimeAnimatorController=DrawIntro updateMode=UnscaledTime", "EventSender" } },
+        { "DrawTap", new[] { "DrawGameplayTapFullscreen taps=RectTransform*3" } },
+        { "DrawSlice", new[] { "DrawGameplaySlice slices=RectTransform*3" } },
         { "HitText", new[] { "RectTransform*1" } },
         { "ComboText", new[] { "Text*1" } },
         { "BreakText", new[] { "Text*3" } },
-        { "spirit", new[] { "Animator runtimeAnimatorController=Fighter", "Fighterz animator=self endSequence=true", "Spine.Unity.SkeletonAnimator", "MeshRenderer", "Spine.Unity.SkeletonUtility", "FightHammerLayering", "Rigidbody" } },
+        { "spirit", new[] { "Animator runtimeAnimatorController=Fighter", "Fighterz animator=self endSequence=true opponent=null", "Spine.Unity.SkeletonAnimator", "MeshRenderer", "Spine.Unity.SkeletonUtility", "FightHammerLayering", "Rigidbody" } },
         { "DesignerButton", new[] { "DesignerButton designerBoolPrefab=DesignerBool designerFloatPrefab=DesignerFloat designerIntPrefab=DesignerInt designerStringPrefab=DesignerString designerRangePrefab=DesignerRange designerEnumPrefab=DesignerEnum" } },
         { "DesignerEnum", new[] { "DesignerEnumeration designButtonPrefab=DesignerButton+Button" } },
     };
 
-    // The animator controllers the inspectors link, by name: per state "State [loop=Bool] [then=State] [Method@seconds]...
+    // The animator controllers the inspectors link, by name: per state "State [default] [loop=Bool] [then=State] [Method(int)@seconds]...
     // [Behaviour field=value...]...": the bool that replays it, the state after it, its clip's events, its StateMachineBehaviours.
     public static readonly Dictionary<string, string[]> Controllers = new Dictionary<string, string[]>
     {
         { "Intro", new[] { "Start then=IntroToFight IOEventBehaviour state=Both actionName=Intro", "IntroToFight IOEventBehaviour state=Exit actionName=IntroToFight" } },
         { "JanKenPon", new[] { "Start IOEventBehaviour state=Exit actionName=JanKenPon" } },
         { "Perchemin", new[] { "Show", "Hide LaunchFighterAnimation@0.5" } },
+        { "ReactPanel", new[] { "Show Displayed@0.5", "Hide Hided@0.5" } },
         { "RoundTimer", new[] { "SwitchRound DisplayNewRound@0.2 DisplayEnded@0.5" } },
         { "JinraiIntro", new[] { "Start RaiseAniamtionFinished@0.5" } },
+        { "DrawIntro", new[] { "Show default Launch(1)@0.5" } },
         { "Fighter", new[] { "Idle EventBehaviour animation=Idle",
             "Atk then=AtkEnd LaunchParticule@0.2 EventBehaviour animation=Atk stateType=Start CycleBehaviour animationType=Atk", "AtkEnd EventBehaviour animation=Atk stateType=End",
             "Hurt loop=Chain then=HurtEnd EventBehaviour animation=Hurt stateType=Start", "HurtEnd EventBehaviour animation=Hurt stateType=End",
@@ -190,6 +208,34 @@ public static class GamePlayer
             "JinRaiMag then=JinRaiMagEnd EventBehaviour animation=JinRaiMag stateType=Start", "JinRaiMagEnd EventBehaviour animation=JinRaiMag stateType=End",
             "Revive then=ReviveEnd EventBehaviour animation=Revive stateType=Start", "ReviveEnd EventBehaviour animation=Revive stateType=End" } },
     };
+
+    // The behaviour trees the bots' BehaviorTree components hold, by name: one task a line, "Type field=value...", a composite
+    // "Type*N" taking the next N tasks as its children; a SharedVariable field's value names the tree's variable.
+    public static readonly Dictionary<string, string[]> Trees = new Dictionary<string, string[]>
+    {
+        // The opponent bot, run each slot once it has the player's symbol: the symbol beating the player's pattern, else a random one.
+        { "Bot", new[] { "Selector*2", "SymbolPatternReconizer symbolToPlay=BotSymbol playerSymbolList=PlayerSymbols patternMaxSize=3", "SetSharedSymbol symbol=BotSymbol randomValue=true", "SendSymbol symbol=BotSymbol jinrai=BotJinrai" } },
+    };
+
+    static void Tree(BehaviorDesigner.Runtime.Behavior tree, string name)
+    {
+        var lines = new Queue<string[]>(Trees[name].Select(l => l.Split(' ')));
+        BehaviorDesigner.Runtime.Tasks.Task Next()
+        {
+            string[] words = lines.Dequeue();
+            var task = (BehaviorDesigner.Runtime.Tasks.Task)Activator.CreateInstance(typeof(RestIO).Assembly.GetType(words[0].Split('*')[0]) ?? typeof(BehaviorDesigner.Runtime.Behavior).Assembly.GetType("BehaviorDesigner.Runtime.Tasks." + words[0].Split('*')[0]));
+            for (int i = 0; words[0].Contains('*') && i < int.Parse(words[0].Split('*')[1]); i++) ((BehaviorDesigner.Runtime.Tasks.ParentTask)task).Children.Add(Next());
+            foreach (string[] kv in words.Skip(1).Select(w => w.Split('=')))
+            {
+                FieldInfo f = task.GetType().GetField(kv[0]);
+                if (!typeof(BehaviorDesigner.Runtime.SharedVariable).IsAssignableFrom(f.FieldType)) { f.SetValue(task, Convert(kv[1], f.FieldType)); continue; }
+                if (tree.GetVariable(kv[1]) == null) tree.SetVariable(kv[1], (BehaviorDesigner.Runtime.SharedVariable)Activator.CreateInstance(f.FieldType));
+                f.SetValue(task, tree.GetVariable(kv[1]));
+            }
+            return task;
+        }
+        while (lines.Count > 0) tree.Tasks.Add(Next());
+    }
 
     static readonly Dictionary<string, RuntimeAnimatorController> controllers = new Dictionary<string, RuntimeAnimatorController>();
 
@@ -204,7 +250,8 @@ public static class GamePlayer
             foreach (string w in words.Skip(1))
             {
                 string[] kv = w.Split('=');
-                if (w.Contains('@')) state.events.Add(new AnimationEvent { functionName = w.Split('@')[0], time = float.Parse(w.Split('@')[1], CultureInfo.InvariantCulture) });
+                if (w.Contains('@')) state.events.Add(new AnimationEvent { functionName = w.Split('@', '(')[0], intParameter = w.Contains('(') ? int.Parse(w.Split('(', ')')[1]) : 0, time = float.Parse(w.Split('@')[1], CultureInfo.InvariantCulture) });
+                else if (behaviour == null && w == "default") controller.defaultState = state.name;
                 else if (behaviour == null && kv[0] == "loop") state.loop = kv[1];
                 else if (behaviour == null && kv[0] == "then") state.then = kv[1];
                 else if (kv.Length == 1) state.behaviours.Add(behaviour = ScriptableObject.CreateInstance(typeof(RestIO).Assembly.GetType(w)) as StateMachineBehaviour);
@@ -239,9 +286,10 @@ public static class GamePlayer
     static object Convert(string s, Type t, Component owner = null, string field = null)
     {
         if (t.IsEnum) return Enum.Parse(t, s, true);
+        if (s == "null") { FieldInfo f = owner.GetType().GetField(field); Engine.LeftEmpty.Add((f.DeclaringType, f.Name)); return null; }   // set by code at run time
         if (s == "self") return t == typeof(GameObject) ? owner.gameObject : owner.GetComponent(t);   // a component of the owner's own object
         if (t == typeof(RuntimeAnimatorController)) return Controller(s);
-        if (t.IsArray && s.Contains(',')) { string[] v = s.Split(','); Array a = Array.CreateInstance(t.GetElementType(), v.Length); for (int i = 0; i < v.Length; i++) a.SetValue(Convert(v[i], t.GetElementType()), i); return a; }
+        if (t.IsArray && s.Contains(',')) { string[] v = s.Split(','); Array a = Array.CreateInstance(t.GetElementType(), v.Length); for (int i = 0; i < v.Length; i++) a.SetValue(Convert(v[i], t.GetElementType(), owner, field), i); return a; }
         // "Name*N": N child objects of the owner made by Build (one unless the field is an array).
         if (owner != null && s.Contains('*'))
         {

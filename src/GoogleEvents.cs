@@ -1,9 +1,11 @@
 // Missing game type, written from its callers: the game's Google Play Games events; each increment is recorded with Google Play Games
-// and told to the listeners (achievement watchers, quests).
+// and told to the listeners (achievement watchers, quests). On each scene load it listens to the scene's IGoogleEvent screens.
 using System;
+using System.Linq;
 using GooglePlayGames;
+using UnityEngine;
 
-public static class GoogleEvents
+public class GoogleEvents : MonoBehaviour
 {
     public enum GoogleEventType
     {
@@ -48,5 +50,15 @@ public static class GoogleEvents
         {
             eventIncremented(eventId, (int)steps);
         }
+    }
+
+    void OnLevelWasLoaded(int level)
+    {
+        foreach (IGoogleEvent screen in FindObjectsOfType<MonoBehaviour>().OfType<IGoogleEvent>())
+            screen.checkGoogleEvent += (eventType, steps) =>
+            {
+                if (screen.CheckEventCompleted(eventType))
+                    IncrementEvent(eventType, (uint)steps);
+            };
     }
 }

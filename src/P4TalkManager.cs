@@ -8,7 +8,9 @@ public class P4TalkManager : MonoBehaviour
 {
     private static P4TalkManager _instance;
 
-    public List<P4Talk> talks = new List<P4Talk>();
+    public P4Talks talks;
+    // The list of talks to choose from (items: PopUpTalksItem).
+    public PopUpScrollable talksPopUp;
     // One sprite per P4Talk.Emotes value.
     public Sprite[] emoteSprites = new Sprite[4];
 
@@ -40,13 +42,24 @@ public class P4TalkManager : MonoBehaviour
         if (_instance == null)
             return false;
 
-        P4Talk talk = _instance.talks.Find(t => t.id == sentenceID);
+        P4Talk talk = _instance.talks.list.Find(t => t.id == sentenceID);
         if (talk != null)
         {
             _instance.opponentSentence.text = talk.GetTranslatedSentence();
             _instance.opponentEmote.sprite = GetSprite(talk.emot);
         }
         return true;
+    }
+
+    /// The talk button: lists the talks; the one clicked goes to the opponent.
+    public void OpenTalks()
+    {
+        PopUpScrollable popUp = Instantiate(talksPopUp);
+        popUp.LoadScrollabledList(talks.list.ConvertAll(t => new PopUpElement.ScrollableObject { parametters = new object[] { t } }), talk =>
+        {
+            PhotonGameNetwork.instance.SendP4Talks(talk.objectId);
+            popUp.Hide();
+        });
     }
 
     public static Sprite GetSprite(P4Talk.Emotes emote)

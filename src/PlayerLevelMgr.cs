@@ -35,10 +35,10 @@ public class PlayerLevelMgr
         }
     }
 
-    /// Adds a fraction of a level (0.5 = half a level); every full level gained raises levelUp.
+    /// Adds a percentage of a level (50 = half a level); every full level gained raises levelUp.
     public void AddXpPercent(float percent)
     {
-        xp += percent;
+        xp += percent / 100f;
         while (xp >= 1f)
         {
             xp -= 1f;

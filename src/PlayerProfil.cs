@@ -19,7 +19,8 @@ public class PlayerProfil : BaseSO
         { UpdateTag.Runes, "runes" },
         { UpdateTag.Energy, "energy" },
         { UpdateTag.SpiritRune, "spiritRune" },
-        { UpdateTag.PassiveBonus, "passiveId" }
+        { UpdateTag.PassiveBonus, "passiveId" },
+        { UpdateTag.Level, "level" }
     };
 
     public UserNetwork user = new UserNetwork();

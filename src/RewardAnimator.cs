@@ -1,5 +1,5 @@
 // Missing game type, written from its callers: the end-of-fight rewards on the results screen; gives the battle points and
-// experience of the fight (FightReward design data), commits them with the fight's rank result and counts them up.
+// experience of the fight (FightReward design data), commits them with the fight's rank result, counts them up and shows the rank move.
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,6 +9,7 @@ public class RewardAnimator : MonoBehaviour
 	public FightReward fightReward;
 	public AnimTextValueChange battlePointsAnim;
 	public Text xpText;
+	public RankManager rankManager;
 
 	private bool _given;
 
@@ -24,7 +25,10 @@ public class RewardAnimator : MonoBehaviour
 		float xp = fightReward.GetExperiencePoints(user.level.Level, user.level.Level, won);
 		user.battlePoint += battlePoints;
 		user.level.AddXpPercent(xp);
-		GameManager.instance.playerProfil.Commit(new object[] { new UpdateTag[] { UpdateTag.BattlePoint, UpdateTag.Rank, UpdateTag.totalBattles }, true });
+		GameManager.instance.playerProfil.Commit(new object[] { new UpdateTag[] { UpdateTag.BattlePoint, UpdateTag.Rank, UpdateTag.totalBattles, UpdateTag.Level }, true });
+
+		int rankDiff = FightOptions.instance != null ? FightOptions.instance.RankP1Diff : 0;
+		rankManager.Init(user.stats.Rank - rankDiff, user.stats.Rank, rankDiff);
 
 		battlePointsAnim.Add(battlePoints);
 		xpText.text = "+" + xp + " XP";

@@ -16,5 +16,6 @@ public enum UpdateTag
     Runes = 1 << 8,
     Energy = 1 << 9,
     SpiritRune = 1 << 10,
-    PassiveBonus = 1 << 11
+    PassiveBonus = 1 << 11,
+    Level = 1 << 12
 }

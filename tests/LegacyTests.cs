@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Older classes joined where the program has a place for them: the AdMob banner of the `Loading` scene.</summary>
+/// <summary>Older classes joined where the program has a place for them: the AdMob banner of the `Loading` scene, the GCM push id.</summary>
 public class LegacyTests : IDisposable
 {
     readonly Play play = new Play();
@@ -23,5 +23,16 @@ public class LegacyTests : IDisposable
 
         Assert.True(Play.RunUntil(() => SceneManager.GetActiveScene().name == "Main Menu"));
         Assert.True(GoogleAds.instance == null);
+    }
+
+    [Fact]
+    public void ThePushIdOfTheSplashOutlivesItAndGoesIntoTheFightersProfile()
+    {
+        play.ToMainMenu();
+        Play.Call("MenusNavigator.ChangeState", "Arena");
+        Play.Call("PhasePre0Manager.OnStartClick");
+        Assert.True(Play.RunUntil(() => SceneManager.GetActiveScene().name == "Phase0" && PhotonGameNetwork.instance != null && PhotonGameNetwork.instance.FighterInfo != null));
+
+        Assert.Equal(GCMClient.LocalRegistrationId, new FighterStruct(PhotonGameNetwork.instance.FighterInfo).gcmID);
     }
 }

@@ -2,8 +2,8 @@
 // (BaseBot.baseInstance, Player2): while it is Started, PhotonGameNetwork hands it what would go to the opponent
 // and it answers through the same Send* calls with IA = true. MainBot, the bot playing for the local player,
 // derives from it and gets its choices through its own panels (MainBot.ChooseSymbol / ReactSymbol).
-// Its play: the symbol that beats the one the learnt sequences of its opponent (GameManager.fightSymbolSequences)
-// predict, else a random one; sometimes an affordable jinrai; a reaction whose success and speed follow its difficulty.
+// Its play: its behaviour tree's symbol (the BehaviorTree on its object, run each slot), else the symbol that beats the
+// one the learnt sequences of its opponent (GameManager.fightSymbolSequences) predict, else a random one; sometimes an affordable jinrai; a reaction whose success and speed follow its difficulty.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -80,8 +80,6 @@ namespace IALogic
         /// The fight begins.
         public void StartBehaviour()
         {
-            if (_behaviorTree != null)
-                _behaviorTree.EnableBehavior();
             if (behaviourEnabled != null)
                 behaviourEnabled();
         }
@@ -90,9 +88,18 @@ namespace IALogic
 
         Player BotPlayer { get { return IsMainBot ? Player.Player1 : Player.Player2; } }
 
-        /// The opponent has played his symbol: the bot plays its own.
+        bool HasTree { get { return _behaviorTree != null && _behaviorTree.Tasks.Count > 0; } }
+
+        /// The opponent has played his symbol: the bot plays its own (a bot with a tree runs it: it picks and sends the symbol).
         public void ReceiveSymbol(Symbol.SymbolType opponentSymbol, bool opponentJinrai)
         {
+            if (HasTree && !IsMainBot)
+            {
+                LearnOpponentSymbol(opponentSymbol);
+                _behaviorTree.SetVariableValue("BotJinrai", new IASymbol(ChooseJinrai()));
+                _behaviorTree.EnableBehavior();
+                return;
+            }
             Symbol.SymbolType predicted = PredictOpponentSymbol();
             Symbol.SymbolType symbol = predicted != Symbol.SymbolType.None ? predicted.GetBenefit()
                 : (Symbol.SymbolType)UnityEngine.Random.Range((int)Symbol.SymbolType.Rock, (int)Symbol.SymbolType.Scissors + 1);
@@ -179,6 +186,15 @@ namespace IALogic
                 bool ok = ReactsRight();
                 MainBot.ReactSymbol(ok ? right : wrong, ReactFill());
                 return;
+            }
+
+            if (HasTree)
+            {
+                // The tree sees the player's symbols up to the last slot.
+                SharedIASymbolList played = (SharedIASymbolList)_behaviorTree.GetVariable("PlayerSymbols");
+                if (played.Value == null)
+                    played.Value = new IASymbolList();
+                played.Value.symbolList.Add(theirs.firstPlayerSymbol);
             }
 
             SymbolFightNetwork mine = new SymbolFightNetwork();

@@ -7,7 +7,6 @@ public class SynchronizerData
     [Flags]
     public enum BeatType
     {
-        None = 0,
         OnBeat = 1
     }
 }

@@ -213,6 +213,25 @@ namespace BehaviorDesigner.Runtime.Tasks
     {
     }
 
+    public abstract class Composite : ParentTask
+    {
+        protected TaskStatus lastChild = TaskStatus.Inactive;
+        public override void OnChildExecuted(TaskStatus childStatus) { lastChild = childStatus; }
+        public override void OnEnd() { lastChild = TaskStatus.Inactive; }
+    }
+
+    // Runs its children in order until one fails.
+    public class Sequence : Composite
+    {
+        public override bool CanExecute() { return lastChild != TaskStatus.Failure; }
+    }
+
+    // Runs its children in order until one succeeds.
+    public class Selector : Composite
+    {
+        public override bool CanExecute() { return lastChild != TaskStatus.Success; }
+    }
+
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {

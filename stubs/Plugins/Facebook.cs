@@ -7,21 +7,18 @@ using UnityEngine;
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
-    public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
     public enum HttpMethod
     {
         GET,
-        POST,
         DELETE
     }
 
     public enum OGActionType
     {
         SEND,
-        ASKFOR,
-        TURN
+        ASKFOR
     }
 
     public interface IResult
@@ -34,7 +31,6 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
@@ -44,7 +40,6 @@ namespace Facebook.Unity
 
     public interface IAppRequestResult : IResult
     {
-        string RequestID { get; }
     }
 
     public interface IAppInviteResult : IResult
@@ -55,9 +50,7 @@ namespace Facebook.Unity
     {
         public static AccessToken CurrentAccessToken { get; internal set; }
 
-        public string TokenString { get; internal set; }
         public string UserId { get; internal set; }
-        public IEnumerable<string> Permissions { get; internal set; }
     }
 
     internal class LocalResult : ILoginResult, IGraphResult, IAppRequestResult, IAppInviteResult
@@ -66,9 +59,7 @@ namespace Facebook.Unity
         public IDictionary<string, object> ResultDictionary { get; set; }
         public string RawResult { get; set; }
         public bool Cancelled { get; set; }
-        public AccessToken AccessToken { get; set; }
         public Texture2D Texture { get; set; }
-        public string RequestID { get; set; }
 
         public static LocalResult Of(Dictionary<string, object> dict, string error = null)
         {
@@ -79,19 +70,16 @@ namespace Facebook.Unity
     public static class FB
     {
         public const string LocalUserId = "local-fb-user";
-        public const string LocalUserName = "Local Player";
         private static int requestCount;
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
             if (onInitComplete != null) onInitComplete();
         }
-
-        public static void ActivateApp() { }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
@@ -105,9 +93,8 @@ namespace Facebook.Unity
 
         private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            AccessToken.CurrentAccessToken = new AccessToken { TokenString = "local-fb-token", UserId = LocalUserId, Permissions = permissions ?? new string[0] };
+            AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId };
             LocalResult r = LocalResult.Of(new Dictionary<string, object> { { "access_token", "local-fb-token" }, { "user_id", LocalUserId } });
-            r.AccessToken = AccessToken.CurrentAccessToken;
             if (callback != null) callback(r);
         }
 
@@ -116,8 +103,8 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        // /me → the local user; /me/friends and /me/apprequests → empty lists; /<id>/picture → a blank texture; DELETE → success.
-        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        // /me/friends and /me/apprequests → empty lists; /<id>/picture → a blank texture; DELETE → success.
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
             LocalResult r;
             string path = query.Split('?')[0].TrimEnd('/');
@@ -132,8 +119,6 @@ namespace Facebook.Unity
                 r = LocalResult.Of(new Dictionary<string, object>());
                 r.Texture = new Texture2D(120, 120);
             }
-            else if (path == "/me")
-                r = LocalResult.Of(new Dictionary<string, object> { { "id", LocalUserId }, { "name", LocalUserName } });
             else
                 r = LocalResult.Of(new Dictionary<string, object> { { "error", new Dictionary<string, object> { { "type", "GraphMethodException" } } } }, "Unsupported get request: " + query);
             if (callback != null) callback(r);
@@ -153,7 +138,6 @@ namespace Facebook.Unity
         {
             string id = "local-request-" + (++requestCount);
             LocalResult r = LocalResult.Of(new Dictionary<string, object> { { "request", id }, { "to", new List<string>(to ?? new string[0]) } });
-            r.RequestID = id;
             if (callback != null) callback(r);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plug-in (legacy 0.9.x API: GooglePlayGames, .BasicApi, .Quests, .Multiplayer): a local player signs in at once; achievements, events and quests are kept in memory.
+// Stand-in for the Google Play Games plug-in (legacy 0.9.x API: GooglePlayGames, .BasicApi, .Quests, .Multiplayer): a local player signs in at once; achievements and events are kept in memory; no quests exist.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -14,20 +14,13 @@ namespace GooglePlayGames
         private bool authenticated;
         private readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
         private readonly LocalQuests quests = new LocalQuests();
-        private readonly LocalEvents events;
+        private readonly LocalEvents events = new LocalEvents();
         private readonly LocalRealTime realTime = new LocalRealTime();
-
-        private PlayGamesPlatform()
-        {
-            events = new LocalEvents(quests);
-        }
 
         public static PlayGamesPlatform Instance
         {
             get { if (instance == null) instance = new PlayGamesPlatform(); return instance; }
         }
-
-        public static PlayGamesPlatform Activate() { return Instance; }
 
         public IQuestsClient Quests { get { return quests; } }
         public IEventsClient Events { get { return events; } }
@@ -71,75 +64,47 @@ namespace GooglePlayGames
         }
     }
 
+    // Quests live on Google's servers: none exist here, so a fetch finds nothing and accepting or claiming fails.
     public class LocalQuests : IQuestsClient
     {
-        public readonly List<IQuest> quests = new List<IQuest>();
-
         public void Fetch(DataSource source, string questId, Action<ResponseStatus, IQuest> callback)
         {
-            IQuest q = quests.Find(x => x.Id == questId);
-            callback(q != null ? ResponseStatus.Success : ResponseStatus.InternalError, q);
+            callback(ResponseStatus.InternalError, null);
         }
 
         public void FetchMatchingState(DataSource source, QuestFetchFlags flags, Action<ResponseStatus, List<IQuest>> callback)
         {
-            callback(ResponseStatus.Success, new List<IQuest>(quests));
+            callback(ResponseStatus.Success, new List<IQuest>());
         }
 
         public void Accept(IQuest quest, Action<QuestAcceptStatus, IQuest> callback)
         {
-            Quest q = quest as Quest;
-            if (q == null || q.State != QuestState.Open)
-            {
-                callback(QuestAcceptStatus.QuestNotStarted, quest);
-                return;
-            }
-            q.State = QuestState.Accepted;
-            callback(QuestAcceptStatus.Success, q);
+            callback(QuestAcceptStatus.QuestNotStarted, quest);
         }
 
         public void ClaimMilestone(IQuestMilestone milestone, Action<QuestClaimMilestoneStatus, IQuest, IQuestMilestone> callback)
         {
-            IQuest q = quests.Find(x => x.Milestone == milestone);
-            QuestMilestone m = milestone as QuestMilestone;
-            if (q == null || m == null || q.State != QuestState.Completed || m.Claimed)
-            {
-                callback(QuestClaimMilestoneStatus.MilestoneClaimFailed, q, milestone);
-                return;
-            }
-            m.Claimed = true;
-            callback(QuestClaimMilestoneStatus.Success, q, milestone);
+            callback(QuestClaimMilestoneStatus.MilestoneClaimFailed, null, milestone);
         }
     }
 
     public class LocalEvents : IEventsClient
     {
-        private readonly LocalQuests quests;
         public readonly Dictionary<string, ulong> counts = new Dictionary<string, ulong>();
 
-        internal LocalEvents(LocalQuests quests) { this.quests = quests; }
-
-        // Counts the event and advances the accepted quests whose milestone follows it.
+        // Counts the event.
         public void IncrementEvent(string eventId, uint stepsToIncrement)
         {
             ulong c;
             counts.TryGetValue(eventId, out c);
             counts[eventId] = c + stepsToIncrement;
-            foreach (IQuest iq in quests.quests)
-            {
-                Quest q = iq as Quest;
-                QuestMilestone m = q != null ? q.Milestone as QuestMilestone : null;
-                if (m == null || q.State != QuestState.Accepted || m.EventId != eventId) continue;
-                m.CurrentCount = Math.Min(m.TargetCount, m.CurrentCount + stepsToIncrement);
-                if (m.CurrentCount >= m.TargetCount) q.State = QuestState.Completed;
-            }
         }
     }
 
     // Real-time rooms need Google's servers: nothing connects and the listener is never called.
     internal class LocalRealTime : IRealTimeMultiplayerClient
     {
-        private readonly Participant self = new Participant("local-participant", "Local Player");
+        private readonly Participant self = new Participant("local-participant");
 
         public void CreateQuickGame(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener) { }
         public void CreateWithInvitationScreen(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener) { }
@@ -168,7 +133,6 @@ namespace GooglePlayGames.BasicApi
     public enum ResponseStatus
     {
         Success = 1,
-        SuccessWithStale = 2,
         InternalError = -2
     }
 
@@ -191,21 +155,14 @@ namespace GooglePlayGames.BasicApi.Quests
 {
     public enum QuestState
     {
-        Upcoming = 1,
         Open = 2,
         Accepted = 3,
-        Completed = 4,
-        Expired = 5,
-        Failed = 6
+        Completed = 4
     }
 
     [Flags]
     public enum QuestFetchFlags
     {
-        Upcoming = 1,
-        Open = 2,
-        Accepted = 4,
-        Completed = 8,
         All = -1
     }
 
@@ -246,40 +203,18 @@ namespace GooglePlayGames.BasicApi.Quests
         void Accept(IQuest quest, Action<QuestAcceptStatus, IQuest> callback);
         void ClaimMilestone(IQuestMilestone milestone, Action<QuestClaimMilestoneStatus, IQuest, IQuestMilestone> callback);
     }
-
-    // In-memory quest data (none exist unless the game or a test adds them to the client).
-    public class QuestMilestone : IQuestMilestone
-    {
-        public string EventId { get; set; }
-        public ulong CurrentCount { get; set; }
-        public ulong TargetCount { get; set; }
-        public byte[] CompletionRewardData { get; set; }
-        public bool Claimed { get; set; }
-    }
-
-    public class Quest : IQuest
-    {
-        public string Id { get; set; }
-        public string Name { get; set; }
-        public string Description { get; set; }
-        public string IconUrl { get; set; }
-        public QuestState State { get; set; }
-        public IQuestMilestone Milestone { get; set; }
-    }
 }
 
 namespace GooglePlayGames.BasicApi.Multiplayer
 {
     public class Participant
     {
-        public Participant(string participantId, string displayName)
+        public Participant(string participantId)
         {
             ParticipantId = participantId;
-            DisplayName = displayName;
         }
 
         public string ParticipantId { get; private set; }
-        public string DisplayName { get; private set; }
     }
 
     public interface RealTimeMultiplayerListener

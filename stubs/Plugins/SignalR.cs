@@ -196,7 +196,7 @@ namespace SignalR.Client._20.Hubs
 
 namespace SignalR.Client._20.Transports
 {
-    // Transport choice is left to the real client (WebSockets, then SSE/long polling).
+    // Transport choice is left to the real client (WebSockets, then SSE/long polling); the type keeps this namespace, which Test.cs names.
     public interface IClientTransport
     {
     }

@@ -12,7 +12,6 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool isSupported => true;
         public static bool isInitialized { get; private set; }
         public static void Initialize(string gameId) { isInitialized = true; }
         public static bool IsReady() => isInitialized;

@@ -20,7 +20,10 @@ namespace UnityEngine
             public List<AnimationEvent> events = new List<AnimationEvent>();
         }
         public List<State> states = new List<State>();
+        public string defaultState;   // entered whenever the animator's object becomes active
     }
+
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
     public class AnimationEvent
     {
@@ -58,6 +61,7 @@ namespace UnityEngine
         static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
 
         public float speed = 1f;
+        public AnimatorUpdateMode updateMode;
         public RuntimeAnimatorController runtimeAnimatorController;
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         [NonSerialized] List<KeyValuePair<string, StateMachineBehaviour>> behaviours = new List<KeyValuePair<string, StateMachineBehaviour>>();
@@ -65,7 +69,7 @@ namespace UnityEngine
         [NonSerialized] string state = IdleState, next;
         [NonSerialized] float stateTime;
         [NonSerialized] RuntimeAnimatorController attached;
-        [NonSerialized] int eventsFired;
+        [NonSerialized] int eventsFired, lastTick = -2;
 
         // The controller's states, its behaviours attached to this animator as copies (Unity makes one set per animator).
         RuntimeAnimatorController.State StateOf(string name)
@@ -161,6 +165,8 @@ namespace UnityEngine
         /// Called by the engine once per frame after Update.
         internal void Tick(float dt)
         {
+            if (lastTick != Engine.frameCount - 1 && state == IdleState && next == null && HasStates) next = runtimeAnimatorController.defaultState;
+            lastTick = Engine.frameCount;
             if (next != null)
             {
                 string entering = next;

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine's art assets (Sprite, Texture, Texture2D, Material); Unity is not on this machine, so they hold sizes and names, no pixels.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Texture : Object
@@ -49,9 +47,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Texture mainTexture { get; set; }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
+        public void SetFloat(string name, float value) { }
     }
 }

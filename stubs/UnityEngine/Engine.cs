@@ -21,6 +21,8 @@ namespace UnityEngine.Host
         public static Action<Component> Configure;
         /// An optional hook that builds the Resources prefab of that name as the host knows it (true when it did).
         public static Func<GameObject, bool> BuildPrefab;
+        /// Fields (declaring type, name) that scenes and prefabs leave empty, for code to set at run time: never filled.
+        public static readonly HashSet<(Type, string)> LeftEmpty = new HashSet<(Type, string)>();
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -108,7 +110,7 @@ namespace UnityEngine.Host
             RunInvokes();
             RunCoroutines(false);
             foreach (Animator a in objects.ToList().SelectMany(g => g.components.OfType<Animator>()).ToList())
-                if (a.isActiveAndEnabled) a.Tick(deltaTime);
+                if (a.isActiveAndEnabled) a.Tick(a.updateMode == AnimatorUpdateMode.UnscaledTime ? unscaledDeltaTime : deltaTime);
             foreach (MonoBehaviour m in live) if (m.isActiveAndEnabled) Call(m, "LateUpdate");
             RunCoroutines(true);
             while (destroyQueue.Count > 0)
@@ -539,7 +541,7 @@ namespace UnityEngine.Host
         ///  - a GameObject: a blank child named after the field;
         ///  - a ScriptableObject type: the asset from DataPath (`<field>.json`, else `<Type>.json`; a blank instance if none);
         ///  - other engine objects (Sprite, Texture, AudioClip, Material, Font, RuntimeAnimatorController...): a blank placeholder;
-        ///  - arrays and List<> fields: empty; strings: "" (Unity never leaves serialized ones null).
+        ///  - arrays and List<> fields: empty; strings: ""; a [Serializable] class of the game: a new one (Unity never leaves serialized ones null).
         /// Abstract and interface types and [HideInInspector] fields (set by code at run time) are left null.
         ///  - the fields of a nested [Serializable] struct or class of the game, the same way.
         static void FillReferences(MonoBehaviour owner, int depth) { FillFields(owner, owner, Fields(owner.GetType()), depth); }
@@ -548,7 +550,7 @@ namespace UnityEngine.Host
         {
             foreach (FieldInfo f in fields)
             {
-                if (f.DeclaringType.Assembly == typeof(Engine).Assembly || f.IsDefined(typeof(HideInInspector), true)) continue;
+                if (f.DeclaringType.Assembly == typeof(Engine).Assembly || f.IsDefined(typeof(HideInInspector), true) || LeftEmpty.Contains((f.DeclaringType, f.Name))) continue;
                 Type t = f.FieldType;
                 if (f.GetValue(target) is Array sized && typeof(Component).IsAssignableFrom(t.GetElementType()))
                 {
@@ -556,6 +558,8 @@ namespace UnityEngine.Host
                     continue;
                 }
                 object nested = f.GetValue(target);
+                if (nested == null && depth < 3 && t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && !t.IsGenericType && t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Engine).Assembly && t.GetConstructor(Type.EmptyTypes) != null)
+                    f.SetValue(target, nested = Activator.CreateInstance(t));   // Unity never leaves a serialized [Serializable] class null
                 if (nested != null && depth < 3 && !(nested is Object) && t.IsSerializable && !t.IsPrimitive && !t.IsEnum && !t.IsArray && !t.IsGenericType && t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Engine).Assembly)
                 {
                     FillFields(owner, nested, t.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(IsSerialized), depth + 1);

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
         protected virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.zero);
         /// <summary>World-space box from the local box, the transform's scale and position.</summary>
         public Bounds bounds
@@ -36,24 +35,17 @@ namespace UnityEngine
         public Vector2 size { get; set; } = Vector2.one;
     }
 
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Impulse = 1 }
 
-    /// <summary>Keeps velocity; AddForce changes it as Unity would over one physics step.</summary>
+    /// <summary>Keeps velocity; AddForce changes it as Unity would (an impulse).</summary>
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public float mass { get; set; } = 1f;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
-            const float step = 0.02f; // Unity's default fixed time step
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force * (step / mass); break;
-                case ForceMode.Acceleration: velocity += force * step; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
+            velocity += force / mass;
         }
     }
 }

@@ -10,6 +10,7 @@ namespace UnityEngine
         /// art a placeholder named after the path.
         public static Object Load(string path, Type type)
         {
+            if (string.IsNullOrEmpty(path)) return null;   // an empty path names no asset
             string name = path.Substring(path.LastIndexOf('/') + 1);
             if (typeof(ScriptableObject).IsAssignableFrom(type)) return Engine.LoadAsset(type, name);
             if (type == typeof(Object)) type = typeof(Texture2D);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's WWW and Ping (Unity is not on this machine): real HTTP through HttpClient, real ICMP ping, both in the background.
+// Stand-in for UnityEngine's WWW and Ping (Unity is not on this machine): real HTTP through HttpClient in the background; a ping is done at once.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -8,11 +8,11 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     /// <summary>
-    /// GET, or POST when postData is given. A coroutine yielding it waits until isDone.
+    /// GET, or POST when postData is given. A coroutine yielding it waits until the answer is in.
     /// responseHeaders holds the response's headers plus "STATUS" (e.g. "HTTP/1.1 400 Bad Request"); it is empty when no response came.
     /// error is set when no response came or the status is not 2xx (e.g. "400 Bad Request").
     /// </summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         // Requests reach the server one after the other, in the order the game made them.
@@ -68,28 +68,18 @@ namespace UnityEngine
             done = true;
         }
 
-        public bool isDone => done;
         public override bool keepWaiting => !done;
         public string error => done ? err : null;
-        public byte[] bytes => done ? data : new byte[0];
         public string text => done ? System.Text.Encoding.UTF8.GetString(data) : "";
         public Dictionary<string, string> responseHeaders => done ? headers : new Dictionary<string, string>();
         /// <summary>No image decoding here: a blank texture.</summary>
         public Texture2D texture => new Texture2D(100, 100);
-        public void Dispose() { }
     }
 
     public sealed class Ping
     {
-        // No ICMP here: only this machine answers, at once; any other address gives no reply.
-        public string ip { get; }
-        /// <summary>Round trip in ms, -1 when there was no reply.</summary>
-        public int time { get; private set; } = -1;
-        public Ping(string address)
-        {
-            ip = address;
-            if (System.Net.IPAddress.TryParse(address, out var a) && System.Net.IPAddress.IsLoopback(a)) time = 0;
-        }
+        // No ICMP here: done at once.
+        public Ping(string address) { }
         public bool isDone => true;
         public void DestroyPing() { }
     }
