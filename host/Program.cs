@@ -180,8 +180,9 @@ public static class GamePlayer
         { "DrawTap", new[] { "DrawGameplayTapFullscreen taps=RectTransform*3" } },
         { "DrawSlice", new[] { "DrawGameplaySlice slices=RectTransform*3" } },
         { "HitText", new[] { "RectTransform*1" } },
-        { "ComboText", new[] { "Text*1" } },
-        { "BreakText", new[] { "Text*3" } },
+        { "ComboText", new[] { "TextHolder*1" } },
+        { "BreakText", new[] { "TextHolder*3" } },
+        { "TextHolder", new[] { "Text*1" } },
         { "spirit", new[] { "Animator runtimeAnimatorController=Fighter", "Fighterz animator=self endSequence=true opponent=null", "Spine.Unity.SkeletonAnimator", "MeshRenderer", "Spine.Unity.SkeletonUtility", "FightHammerLayering", "Rigidbody" } },
         { "DesignerButton", new[] { "DesignerButton designerBoolPrefab=DesignerBool designerFloatPrefab=DesignerFloat designerIntPrefab=DesignerInt designerStringPrefab=DesignerString designerRangePrefab=DesignerRange designerEnumPrefab=DesignerEnum" } },
         { "DesignerEnum", new[] { "DesignerEnumeration designButtonPrefab=DesignerButton+Button" } },
@@ -200,8 +201,8 @@ public static class GamePlayer
         { "DrawIntro", new[] { "Show default Launch(1)@0.5" } },
         { "Fighter", new[] { "Idle EventBehaviour animation=Idle",
             "Atk then=AtkEnd LaunchParticule@0.2 EventBehaviour animation=Atk stateType=Start CycleBehaviour animationType=Atk", "AtkEnd EventBehaviour animation=Atk stateType=End",
-            "Hurt loop=Chain then=HurtEnd EventBehaviour animation=Hurt stateType=Start", "HurtEnd EventBehaviour animation=Hurt stateType=End",
-            "Def loop=Chain then=DefEnd EventBehaviour animation=Def stateType=Start", "DefEnd EventBehaviour animation=Def stateType=End",
+            "Hurt then=HurtLoop EventBehaviour animation=Hurt stateType=Start", "HurtLoop loop=Chain then=HurtEnd", "HurtEnd EventBehaviour animation=Hurt stateType=End",
+            "Def then=DefLoop EventBehaviour animation=Def stateType=Start", "DefLoop loop=Chain then=DefEnd", "DefEnd EventBehaviour animation=Def stateType=End",
             "Ko EventBehaviour animation=Ko stateType=Start",
             "JinRaiAtk then=JinRaiAtkEnd LaunchParticule@0.2 EventBehaviour animation=JinRaiAtk stateType=Start CycleBehaviour animationType=JinRaiAtk", "JinRaiAtkEnd EventBehaviour animation=JinRaiAtk stateType=End",
             "JinRaiDef then=JinRaiDefEnd EventBehaviour animation=JinRaiDef stateType=Start", "JinRaiDefEnd EventBehaviour animation=JinRaiDef stateType=End",
@@ -326,9 +327,13 @@ public static class GamePlayer
         foreach (GameObject g in Engine.AllObjects().Where(g => g.activeInHierarchy))
         {
             Component[] components = g.GetComponents<Component>();
-            if (typeName != null && g.name != typeName && !components.Any(c => c != null && c.GetType().Name == typeName)) continue;
+            bool match = typeName == null || g.name == typeName || components.Any(c => c != null && c.GetType().Name == typeName);
+            bool inside = false;   // a widget inside a matching object
+            for (Transform t = g.transform.parent; t != null && !match && !inside; t = t.parent)
+                inside = t.name == typeName || t.GetComponents<Component>().Any(c => c != null && c.GetType().Name == typeName);
+            if (!match && !inside) continue;
             string state = string.Join(" ", components.Select(Describe).Where(d => d != null));
-            if (typeName == null && state.Length == 0 && g.transform.parent != null) continue;
+            if ((typeName == null || inside) && state.Length == 0 && g.transform.parent != null) continue;
             lines.Add(Path(g.transform) + " [" + string.Join(",", components.Where(c => c != null && !(c is Transform)).Select(c => c.GetType().Name)) + "] " + state);
         }
         return string.Join("\n", lines);

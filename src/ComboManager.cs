@@ -77,9 +77,9 @@ public class ComboManager : MonoBehaviour
         breakPrefab.SetActive(false);
 
         GameObject comboPrefab = Instantiate(ComboPref) as GameObject;
-        comboPrefab.SetActive(false);
         comboPrefab.transform.SetParent(comboCanvas.transform, false);
         _comboTxt = comboPrefab.transform.GetChild(0).GetComponentInChildren<Text>();
+        comboPrefab.SetActive(false);
 
 		yield return null;
 	}

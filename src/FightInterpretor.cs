@@ -169,7 +169,7 @@ public class FightInterpretor : MonoBehaviour, IGoogleEvent {
         SpiritAnimation.Actions spiritActionP2 = SpiritAnimation.Actions.Wait;
         
         spiritActionP1 = GetSpiritAction(fightSymbolP1, 0, _reactCategoryP1);
-        spiritActionP2 = GetSpiritAction(fightSymbolP2, 1, _reactCategoryP2); Debug.Log("H10DBG " + fightSymbolP1.fightType + "/" + fightSymbolP1.fightSuccess + " " + fightSymbolP2.fightType + "/" + fightSymbolP2.fightSuccess + " react " + _successReactP1 + " " + _successReactP2 + " g " + DrawGameplayManager.GetLocalGestureResult()?.score + " " + DrawGameplayManager.GetRemoteGestureResult()?.score);
+        spiritActionP2 = GetSpiritAction(fightSymbolP2, 1, _reactCategoryP2);
 
         _actionTracker[_fightSlot][0] = spiritActionP1;
         _actionTracker[_fightSlot][1] = spiritActionP2;

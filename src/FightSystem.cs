@@ -190,7 +190,7 @@ public class FightSystem : MonoBehaviour
             {
                 float fillRock = PhotonGameNetwork.instance.playerProfil.user.stats.Rock;
                 float fillPaper = PhotonGameNetwork.instance.playerProfil.user.stats.Paper;
-                float fillScissors = PhotonGameNetwork.instance.playerProfil.user.stats.Paper;
+                float fillScissors = PhotonGameNetwork.instance.playerProfil.user.stats.Scissor;
 
                 if (fillRock > fillPaper)
                 {
@@ -202,7 +202,7 @@ public class FightSystem : MonoBehaviour
                 else
                 {
                     if (fillPaper > fillScissors)
-                        _choosenSymbolP1 = Symbol.SymbolType.Rock;
+                        _choosenSymbolP1 = Symbol.SymbolType.Paper;
                     else
                         _choosenSymbolP1 = Symbol.SymbolType.Scissors;
                 }

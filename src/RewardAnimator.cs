@@ -23,6 +23,7 @@ public class RewardAnimator : MonoBehaviour
 
 		int battlePoints = fightReward.GetBattlePoints(won);
 		float xp = fightReward.GetExperiencePoints(user.level.Level, user.level.Level, won);
+		battlePointsAnim.GetComponent<Text>().text = user.battlePoint.ToSpaceString();
 		user.battlePoint += battlePoints;
 		user.level.AddXpPercent(xp);
 		GameManager.instance.playerProfil.Commit(new object[] { new UpdateTag[] { UpdateTag.BattlePoint, UpdateTag.Rank, UpdateTag.totalBattles, UpdateTag.Level }, true });
