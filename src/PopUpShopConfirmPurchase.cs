@@ -135,6 +135,7 @@ public class PopUpShopConfirmPurchase : PopUpSell
                     int gemsCost = GameManager.instance.currencies.Convert((_sellingPrice - playerBattlePoint), Currencies.Currency.Gold, Currencies.Currency.Gems);
                     popUp.SetMissingRessources(gemsCost, Currencies.Currency.Gems, true);
                     popUp.SetCloseCallBack(OnPopUpGemsClose);
+                    popUp.OnExchange += (success, gemsPaid, currencyType) => { if (success) { Exchange(true, playerBattlePoint); GameManager.instance.playerProfil.Commit(new object[] { new UpdateTag[] { UpdateTag.BattlePoint }, true }, OnPlayerProfilSent); } };
                 }
                 else if (canBuyWithGems)
                 {

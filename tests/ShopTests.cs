@@ -51,7 +51,7 @@ public class ShopTests : IDisposable
     }
 
     [Fact]
-    public void WithoutEnoughGemsNothingIsBoughtAndMissingBattlePointsOfferGems()
+    public void WithoutEnoughGemsNothingIsBought()
     {
         lock (play.server.Store.Lock) play.server.Store.Profiles[1]["gems"] = 10;
         OpenShop("Skins");
@@ -62,12 +62,19 @@ public class ShopTests : IDisposable
         Play.RunUntil(() => false, 1);
         Assert.Same(confirm, Shown<PopUpShopConfirmPurchase>());
         Assert.Equal(10, Stored("gems"));
+    }
 
-        confirm.OnCancelClick();
+    [Fact]
+    public void MissingBattlePointsPaidWithGemsBuyTheChest()
+    {
+        OpenShop("Skins");
         Click("Wooden Chest");
         Play.Call("PopUpShopConfirmPurchase.OnConfirmClick");
         Assert.True(Play.RunUntil(() => Shown<PopUpUseRessources>() != null));
-        Assert.Equal(1000, Stored("battlePoint"));
+        Play.Call("PopUpUseRessources.Exchange");
+
+        Assert.True(Play.RunUntil(() => Stored("gems") == 45 && Stored("battlePoint") == 0));
+        Assert.True(Play.RunUntil(() => { if (Shown<PopUpInfo>() != null) Play.Call("PopUpInfo.Hide"); return Shown<PopUpChest>() != null; }));
     }
 
     [Fact]
