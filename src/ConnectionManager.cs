@@ -389,7 +389,7 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
                 {
                     NetworkTest();
                     bool _IsLocalDisconection = roomData.LastDeconectionTime > 0 && Time.time - roomData.LastDeconectionTime > maxDisconnectionDelay;
-                    _IsLocalDisconection = _IsLocalDisconection || Time.time - roomData.LastMessageReceivedTime > maxDisconnectionDelay;
+                    _IsLocalDisconection = _IsLocalDisconection || (roomData.LastMessageReceivedTime > 0 && Time.time - roomData.LastMessageReceivedTime > maxDisconnectionDelay);
 
                     if (_IsLocalDisconection)
                     {

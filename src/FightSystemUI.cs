@@ -207,7 +207,11 @@ public class FightSystemUI : MonoBehaviour
             FighterManager.instance.Fighters[0].fighterGo.Revive();
         }
         else
+        {
+            LifeFighter boss = FighterManager.instance.Fighters[1].LifeFighter;
+            GameManager.instance.bossEvents.ComitScore(Mathf.RoundToInt(boss.LifeMax - boss.pCurrentLifePoints), null, null);
             StartCoroutine(FightSystem.instance.EndFightInstant());
+        }
     }
 
     public IEnumerator StartThunderAnim()

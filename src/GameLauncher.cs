@@ -92,6 +92,7 @@ public class GameLauncher : MonoBehaviour
         if (_waitedSets.Count == 0)
         {
             GameManager.instance.smith.CreateTimers();
+            IABossEventUpdater.CheckPlayerPrefs();
             LogSets();
             SmoothSceneLoader.SwitchToScene("Main Menu", null);
         }

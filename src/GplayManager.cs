@@ -1,4 +1,4 @@
-// Missing game type, written from its callers: signs the local player in to Google Play Games and tells the listeners once done.
+// Missing game type, written from its callers: makes Google Play Games the social platform, signs the local player in to Google Play Games and tells the listeners once done.
 using System;
 using System.Collections;
 using GooglePlayGames;
@@ -27,7 +27,7 @@ public class GplayManager : MonoBehaviour
         yield return null;
 
         if (instance == this)
-            PlayGamesPlatform.Instance.Authenticate(OnAuthenticated, false);
+            PlayGamesPlatform.Activate().Authenticate(OnAuthenticated, false);
     }
 
     void OnAuthenticated(bool success)

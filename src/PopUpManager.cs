@@ -91,6 +91,7 @@ public class PopUpManager : MonoBehaviour
 		template.gameObject.SetActive(false);
 		Animator animator = template.GetComponent<Animator>();
 		if (animator == null) animator = template.gameObject.AddComponent<Animator>();
+		animator.updateMode = AnimatorUpdateMode.UnscaledTime;   // a popup also opens and closes while the clock is stopped (a lost opponent)
 		animator.AddBehaviour(ScriptableObject.CreateInstance<HideEnd>(), "Hide");
 	}
 

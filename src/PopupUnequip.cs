@@ -68,6 +68,8 @@ public class PopupUnequip : PopUpSell {
 		{
 			if (GameManager.instance.playerProfil.user.gems >= _cost)
 			{
+				equipmentDescription.item.Unlink(true);
+				Exchange(true, _cost);
 				GameManager.instance.playerProfil.Commit(new object[] { new UpdateTag[] { UpdateTag.Gems }, true }, OnPlayerProfilSent);
 			}
 			else
@@ -93,8 +95,6 @@ public class PopupUnequip : PopUpSell {
 		
 		if (ex == null)
 		{
-            equipmentDescription.item.Unlink(true);
-            Exchange(true, _cost);
             TutorialManager.TutorialNextStep();
 
 			Destroy(this.gameObject);

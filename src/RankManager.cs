@@ -84,7 +84,7 @@ public class RankManager : MonoBehaviour
             else
             {
                 rankTxt.text = current.ToString();
-                deltaTxt.text = "(-" + delta.ToString() + ")";
+                deltaTxt.text = "(" + delta.ToString() + ")";
                 deltaTxt.color = looseColor;
                 progressBar.Init(new ProgressValue()
                 {

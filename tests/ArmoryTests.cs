@@ -5,7 +5,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The armory: equipping the spirit, the smith's timed forge, recycling and inventory space.</summary>
+/// <summary>The armory: equipping the spirit, moving a linked hammer, the smith's timed forge, recycling and inventory space.</summary>
 public class ArmoryTests : IDisposable
 {
     readonly Play play = new Play();
@@ -72,6 +72,20 @@ public class ArmoryTests : IDisposable
         Play.Wait(0.5f);
         Assert.True(spirit.EquipedHammer.userEquipment.isDefault);
         Assert.Contains(Armory.equipmentList, i => i.userEquipment.id == 10);
+    }
+
+    [Fact]
+    public void MovingALinkedHammerToAnotherSpiritPaysItsUnlinkGemsOnTheServer()
+    {
+        lock (play.server.Store.Lock)
+            play.server.Store.Items["spirits"].Add(new JsonObject { ["id"] = 6, ["userId"] = 1, ["spiritId"] = 2, ["spiritSkinId"] = 3, ["weaponId"] = 0, ["shieldId"] = 0, ["jinraiIdSlot1"] = 0, ["jinraiIdSlot2"] = 0, ["jinraiIdSlot3"] = 0 });
+        OpenArmory();
+        Equip(17, Armory.spiritList[0].EquipedHammer);
+        Armory.spiritList[0].EquipedHammer.OnItemClick();
+        Play.Call("EquipmentSelectorEquipmentDisplayer.OnEquipClick");   // off the spirit, still linked to it
+        Play.Wait(0.5f);
+        Equip(17, Armory.spiritList[1].EquipedHammer);   // the linked popup: 5 gems (Common)
+        Assert.True(Server(() => Profile("gems") == 45 && Store.I(Stored("spirits", 6)["weaponId"]) == 17));
     }
 
     [Fact]

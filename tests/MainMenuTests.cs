@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
 
-/// <summary>The main menu: navigation and back, the exit question, resources, avatar commit, settings kept, creator buttons.</summary>
+/// <summary>The main menu: navigation and back, the exit question, resources, avatar commit, settings kept, Facebook link, creator buttons.</summary>
 public class MainMenuTests : IDisposable
 {
     readonly Play play = new Play();
@@ -107,6 +107,22 @@ public class MainMenuTests : IDisposable
         Assert.False(settings.notifToggle.isOn);
         Assert.True(SoundManager.instance.mixer.GetFloat("MusicVolume", out float db));
         Assert.Equal((1f - settings.dbCurve.curve.Evaluate(0.3f)) * -80f, db, 3);
+    }
+
+    [Fact]
+    public void TheSocialPopUpLinksFacebookToTheProfileAndUnlinksIt()
+    {
+        play.ToMainMenu();
+        PopUpSocialNetwork social = Find<PopUpSocialNetwork>();
+        string StoredFbId() { lock (play.server.Store.Lock) return (string)play.server.Store.Profiles[1]["fbId"]; }
+
+        Play.Call("PopUpSocialNetwork.OnFaceboookClick");
+        Assert.True(Play.RunUntil(() => StoredFbId() == Facebook.Unity.FB.LocalUserId && social.facebookState.text == "Active", 5));
+        Assert.Equal("Unlink", social.facebookBtnTxt.text);
+
+        Play.Call("PopUpSocialNetwork.OnFaceboookClick");
+        Assert.True(Play.RunUntil(() => StoredFbId() == "" && social.facebookState.text == "NotActive", 5));
+        Assert.Equal("Link", social.facebookBtnTxt.text);
     }
 
     [Theory]

@@ -83,6 +83,7 @@ namespace GameServer
                 await next();
             });
             app.MapHub<TestHub>("/signalr/hubs/TestHub");
+            Rooms.Map(app);
             app.MapPost("/token", (Delegate)((HttpContext ctx) => Token(ctx, store)));
             app.Map("/{controller}/{method}", (HttpContext ctx, string controller, string method) => Handle(ctx, controller, method, store));
             return app;

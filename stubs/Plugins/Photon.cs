@@ -1,7 +1,12 @@
-// Stand-in for Photon PUN 1.x (global namespace): PhotonView relays RPCs between clients in this process, no server.
+// Stand-in for Photon PUN 1.x (global namespace): PhotonView relays RPCs between clients in this process, and through the
+// game server to the other member of the real-time room the Google Play Games stand-in joined.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using GooglePlayGames;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 public enum PhotonTargets
@@ -21,8 +26,10 @@ public class PunRPC : Attribute
 }
 
 // Every PhotonView registers under its viewID. RPC puts the call in the inbox of each target view with the same
-// viewID (Others: all but the sender); a view delivers its inbox in its next Update by calling the [PunRPC] method
-// of that name on the components of its GameObject (or of a parent).
+// viewID (Others: all but the sender), and while a real-time room is connected sends it (as JSON) to the room's other
+// member, whose views with that viewID get it in their inboxes in the order sent; a view delivers its inbox in its next
+// Update by calling the [PunRPC] method of that name (arguments from JSON turned into its parameters' types) on the
+// components of its GameObject (or of a parent).
 public class PhotonView : MonoBehaviour
 {
     private static readonly List<PhotonView> views = new List<PhotonView>();
@@ -53,11 +60,21 @@ public class PhotonView : MonoBehaviour
         Awake();
         bool toSelf = target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered;
         object[] args = parameters == null ? new object[0] : (object[])parameters.Clone();
+        LocalRealTime room = PlayGamesPlatform.Instance.RealTime as LocalRealTime;
+        if (room != null && room.IsRoomConnected()) room.SendRpc(JsonConvert.SerializeObject(new object[] { viewIdField, methodName, args }));
         foreach (PhotonView view in views.ToArray())
         {
             if (view == null || view.viewIdField != viewIdField || (view == this && !toSelf)) continue;
             view.inbox.Enqueue(new KeyValuePair<string, object[]>(methodName, args));
         }
+    }
+
+    // An RPC from the room's other member: [viewID, method, [arguments]].
+    internal static void Receive(string text)
+    {
+        JArray call = JArray.Parse(text);
+        foreach (PhotonView view in views.ToArray())
+            if (view != null && view.viewIdField == (int)call[0]) view.inbox.Enqueue(new KeyValuePair<string, object[]>((string)call[1], call[2].ToArray<object>()));
     }
 
     protected virtual void Update()
@@ -86,7 +103,7 @@ public class PhotonView : MonoBehaviour
                 if (m.Name != methodName || m.GetParameters().Length != args.Length || !m.IsDefined(typeof(PunRPC), true)) continue;
                 try
                 {
-                    m.Invoke(component, args);
+                    m.Invoke(component, args.Select((a, i) => a is JToken json ? json.ToObject(m.GetParameters()[i].ParameterType) : a).ToArray());
                 }
                 catch (TargetInvocationException e)
                 {

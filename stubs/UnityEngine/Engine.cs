@@ -505,32 +505,33 @@ namespace UnityEngine.Host
                     if (IsSerialized(f)) yield return f;
         }
 
-        /// Copies serialized field values; references into the cloned hierarchy point at the clones; arrays and lists are new.
+        /// Copies serialized field values as Unity does: references into the cloned hierarchy point at the clones, others are kept;
+        /// arrays, lists and [Serializable] classes and structs are new copies, their fields copied the same way (10 levels deep).
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
-            foreach (FieldInfo f in Fields(from.GetType()))
-            {
-                object v = f.GetValue(from);
-                if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
-                else if (v is Array a)
-                {
-                    Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                    for (int i = 0; i < a.Length; i++) n.SetValue(Remap(a.GetValue(i), map), i);
-                    v = n;
-                }
-                else if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-                {
-                    IList n = (IList)Activator.CreateInstance(v.GetType());
-                    foreach (object e in l) n.Add(Remap(e, map));
-                    v = n;
-                }
-                f.SetValue(to, v);
-            }
+            foreach (FieldInfo f in Fields(from.GetType())) f.SetValue(to, Copy(f.GetValue(from), map, 0));
         }
 
-        static object Remap(object v, Dictionary<Object, Object> map)
+        static object Copy(object v, Dictionary<Object, Object> map, int depth)
         {
-            return v is Object o && map.TryGetValue(o, out Object m) ? m : v;
+            if (v is Object o) return map.TryGetValue(o, out Object m) ? m : v;
+            if (v is Array a)
+            {
+                Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i), map, depth), i);
+                return n;
+            }
+            if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList n = (IList)Activator.CreateInstance(v.GetType());
+                foreach (object e in l) n.Add(Copy(e, map, depth));
+                return n;
+            }
+            Type t = v?.GetType();
+            if (t == null || depth >= 10 || !t.IsSerializable || t.IsPrimitive || t.IsEnum || t.Namespace?.StartsWith("System") == true) return v;   // .NET's own types: not Unity's to copy
+            object copy = t.IsValueType ? v : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
+            foreach (FieldInfo f in Fields(t)) f.SetValue(copy, Copy(f.GetValue(v), map, depth + 1));
+            return copy;
         }
 
         // ---- serialized references a scene or prefab would have set ----

@@ -147,9 +147,18 @@ namespace UnityEngine
         public static string TextArea(Rect position, string text) => text;
     }
 
-    /// <summary>The platform's social UI: nothing to show here (Google Play Games keeps achievements in its stand-in).</summary>
+    /// <summary>The social UI of the active platform (Google Play Games once activated); none by default.</summary>
     public static class Social
     {
-        public static void ShowAchievementsUI() { }
+        public static SocialPlatforms.ISocialPlatform Active { get; set; }
+        public static void ShowAchievementsUI() { if (Active != null) Active.ShowAchievementsUI(); }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ISocialPlatform
+    {
+        void ShowAchievementsUI();
     }
 }
