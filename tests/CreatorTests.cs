@@ -74,6 +74,19 @@ public class CreatorTests : IDisposable
         return map;
     }
 
+    // World 10 "Lava" and its floor 11 "Crater", saved; the world's setting.
+    static MapSetting SaveWorldAndFloor()
+    {
+        MapSetting world = Map(PVE.MapType.World, 10);
+        world.world = new WorldInfo { name = "Lava" };
+        world.Save();
+        MapSetting floor = Map(PVE.MapType.Floor, 11);
+        floor.floor = new FloorInfo { name = "Crater" };
+        floor.SetParent(10);
+        floor.Save();
+        return world;
+    }
+
     static void SaveStage(int id, int floorId)
     {
         MapSetting stage = Map(PVE.MapType.Stage, id);
@@ -88,13 +101,7 @@ public class CreatorTests : IDisposable
     public void AWorldBuiltInThePveMapCountsItsStagesStarsForSpiritUnlocks()
     {
         play.ToMainMenu();
-        MapSetting world = Map(PVE.MapType.World, 10);
-        world.world = new WorldInfo { name = "Lava" };
-        world.Save();
-        MapSetting floor = Map(PVE.MapType.Floor, 11);
-        floor.floor = new FloorInfo { name = "Crater" };
-        floor.SetParent(10);
-        floor.Save();
+        MapSetting world = SaveWorldAndFloor();
         SaveStage(12, 11);
 
         WorldsTree tree = GameManager.instance.spiritUnlockSteps.pveMap;
@@ -115,13 +122,7 @@ public class CreatorTests : IDisposable
         play.ToMainMenu();
         WorldsTree tree = GameManager.instance.spiritUnlockSteps.pveMap;
         tree.FindStage(3).stars.current = 3;
-        MapSetting world = Map(PVE.MapType.World, 10);
-        world.world = new WorldInfo { name = "Lava" };
-        world.Save();
-        MapSetting floor = Map(PVE.MapType.Floor, 11);
-        floor.floor = new FloorInfo { name = "Crater" };
-        floor.SetParent(10);
-        floor.Save();
+        SaveWorldAndFloor();
 
         SaveStage(3, 11);
 

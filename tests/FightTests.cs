@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BehaviorDesigner.Runtime.Tasks;
 using IALogic;
@@ -7,7 +8,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The fight: SystemFight against the arena's bot slot by slot to a KO and Phase4, the bot winning, the timeout pick,
-/// each outcome's damage, a jinrai, a handicap, the bot's pattern reconizer, and the fight's messages between two Photon peers.</summary>
+/// each outcome's damage, a jinrai, a handicap, the bot's pattern reconizer, the fight's messages between two Photon peers,
+/// the boss event's damage sent when a boss fight ends, and the dark spirit met in the arena after the drawn number of fights.</summary>
 public class FightTests : IDisposable
 {
     readonly Play play = new Play();
@@ -19,7 +21,7 @@ public class FightTests : IDisposable
     static FightSystem Fight => FightSystem.instance;
     static Fighter[] Fighters => FighterManager.instance.Fighters;
     static ReactPanelAnimation React => FightSystemUI.instance.reactPanelAnimation;
-    static bool Ended => Fight == null || Fight.IsFightEnded;
+    static bool Ended => Fight == null || Fight.IsFightEnded || PopUpManager.Instance.currentPopUp is PopUpContinue;   // or a boss event's "Continue ?"
 
     // From the main menu through the arena's bot to SystemFight, its fighters made; setUp may change the bot's profile in Phase0.
     void ToFight(Action<FighterInfo> setUp = null)
@@ -31,6 +33,12 @@ public class FightTests : IDisposable
         Play.Wait(31);
         Assert.True(Play.RunUntil(() => PhotonGameNetwork.instance.OpponentFighterInfo != null));
         setUp?.Invoke(PhotonGameNetwork.instance.OpponentFighterInfo);
+        InFight();
+    }
+
+    // Waits for SystemFight and its fighters, then counts the symbol panels shown.
+    static void InFight()
+    {
         Assert.True(Play.RunUntil(() => Scene == "SystemFight" && FighterManager.instance?.Fighters != null));
         BaseBot.baseInstance.jinraiChance = 0;
         panels = taken = 0;
@@ -255,5 +263,76 @@ public class FightTests : IDisposable
         me.SendSymbolFightAndStats(Fight.CurrentSlot);
         Assert.True(Play.RunUntil(() => me.sentMessage.Single().Acked, 5));
         Assert.Equal(33, Gm.statsManager._modifierStats[1].atkModifier);   // my stats came back as the opponent's
+    }
+
+    static void OpenBossEvent()
+    {
+        Play.Call("MenusNavigator.ChangeState", "Arena");
+        Play.Call("PhasePre0Manager.CloseArena");
+        Play.Call("PhasePre0Manager.OpenBossEvent");
+    }
+
+    [Fact]
+    public void ABossFightsDamageReachesTheServerAndThePanelWhenThePlayerGivesUp()
+    {
+        play.ToMainMenu();
+        OpenBossEvent();
+        Play.Call("PhasePre0Manager.OpenEvent");
+        Play.Call("PhasePre0Manager.OnStartClick");
+        Assert.True(Play.RunUntil(() => PhotonGameNetwork.instance?.OpponentFighterInfo != null));
+        PhotonGameNetwork.instance.OpponentFighterInfo.weapon.statModifier.atkModifier = 5000;   // the boss knocks the player out in one blow
+        InFight();
+        LifeFighter boss = Fighters[1].LifeFighter;
+        while (boss.pCurrentLifePoints == boss.LifeMax) Slot(SymbolFight.FightType.Benefit);
+        while (Slot("Rock", false) != null) { }
+
+        int damage = Mathf.RoundToInt(boss.LifeMax - boss.pCurrentLifePoints);
+        GameServer.Store store = play.server.Store;
+        Play.Call("PopUpContinue.CanceledExchange");   // declines "Continue ?"
+        Assert.True(Play.RunUntil(() => { lock (store.Lock) return Scene == "Phase4" && store.BossDamage.GetValueOrDefault(1) == damage; }));
+        lock (store.Lock) Assert.Equal(100000 - damage, GameServer.Store.I(store.BossEvent["currentLife"]));
+
+        Play.Call("FightOptions.GoToMainMenu");
+        Assert.True(Play.RunUntil(() => Scene == "Main Menu"));
+        OpenBossEvent();
+        BossEventManager panel = UnityEngine.Object.FindObjectOfType<BossEventManager>();
+        Assert.True(Play.RunUntil(() => panel.inflictedDamage.text == damage.ToSpaceString()));
+        Assert.Equal(damage.ToSpaceString(), panel.totalDamage.text);
+        Assert.Equal("1", panel.rank.text);
+        Assert.Equal((100000 - damage) / 1000 + "%", panel.healthPercent.text);
+    }
+
+    // From the main menu or Phase4, a fight in the arena won with one blow, to Phase4; true when the dark spirit's canvas showed in Phase0.
+    static bool ArenaFightWon()
+    {
+        if (Scene == "Phase4") Play.Call("FightOptions.GoToMainMenu");
+        Assert.True(Play.RunUntil(() => Scene == "Main Menu"));
+        Play.Call("MenusNavigator.ChangeState", "Arena");
+        Play.Call("PhasePre0Manager.OnStartClick");
+        Assert.True(Play.RunUntil(() => Scene == "Phase0" && PhotonGameNetwork.instance?.FighterInfo != null));
+        Play.Wait(1);   // the search starts
+        bool darkSpirit = Phase0Manager.instance.darkSpiritCanvasGO.activeSelf;
+        InFight();
+        while (!Ended) { Slot(SymbolFight.FightType.Benefit); SlotPlayed(); }
+        Assert.True(Play.RunUntil(() => Scene == "Phase4"));
+        Play.Wait(1);   // Phase4's objects start
+        return darkSpirit;
+    }
+
+    [Fact]
+    public void AfterTheDrawnNumberOfArenaFightsTheDarkSpiritComesAndAWonFightMarksItDefeated()
+    {
+        play.ToMainMenu();
+        Assert.InRange(PlayerPrefs.GetInt("IAEventFight"), 3, 6);   // drawn at start between BotMeetRndMinFight and BotMeetRndMaxFight
+        PlayerPrefs.SetInt("IAEventFight", 1);   // the last arena fight before the dark spirit
+        MyWeapon.statModifier.atkModifier = 5000;
+
+        Assert.False(ArenaFightWon());
+        Assert.Equal(0, PlayerPrefs.GetInt("IAEventFight"));
+
+        Assert.True(ArenaFightWon());
+        Assert.Equal("Dark Kitsune", Player2Mgr.instance.player2.user.userName);
+        Assert.Equal(1, PlayerPrefs.GetInt("DarkKitsune"));
+        Assert.InRange(PlayerPrefs.GetInt("IAEventFight"), 3, 6);   // drawn again
     }
 }
