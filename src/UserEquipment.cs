@@ -48,7 +48,13 @@ public class UserEquipment : BaseC
     public int LinkedSpiritId
     {
         get { return linkedSpiritId; }
-        set { linkedSpiritId = value; }
+        set
+        {
+            linkedSpiritId = value;
+            UserEquipments owner = GetOwner();
+            if (owner != null)
+                owner.CommitOne(this, false);
+        }
     }
 
     public bool IsNew

@@ -81,11 +81,13 @@ public class ArmoryTests : IDisposable
             play.server.Store.Items["spirits"].Add(new JsonObject { ["id"] = 6, ["userId"] = 1, ["spiritId"] = 2, ["spiritSkinId"] = 3, ["weaponId"] = 0, ["shieldId"] = 0, ["jinraiIdSlot1"] = 0, ["jinraiIdSlot2"] = 0, ["jinraiIdSlot3"] = 0 });
         OpenArmory();
         Equip(17, Armory.spiritList[0].EquipedHammer);
+        int first = Armory.spiritList[0].userSpirit.spiritId;
+        Assert.True(Server(() => Store.I(Stored("weapons", 17)["linkedSpirit"]) == first));   // the link is kept on the server
         Armory.spiritList[0].EquipedHammer.OnItemClick();
         Play.Call("EquipmentSelectorEquipmentDisplayer.OnEquipClick");   // off the spirit, still linked to it
         Play.Wait(0.5f);
         Equip(17, Armory.spiritList[1].EquipedHammer);   // the linked popup: 5 gems (Common)
-        Assert.True(Server(() => Profile("gems") == 45 && Store.I(Stored("spirits", 6)["weaponId"]) == 17));
+        Assert.True(Server(() => Profile("gems") == 45 && Store.I(Stored("spirits", 6)["weaponId"]) == 17 && Store.I(Stored("weapons", 17)["linkedSpirit"]) == 2));
     }
 
     [Fact]

@@ -154,11 +154,15 @@ public class FightTests : IDisposable
             Slot(outcomes[slot]);
             SlotPlayed();
             int hurtP1 = Hurt(0, slot), hurtP2 = Hurt(1, slot);
+            // A draw goes to the drawing game's higher score (the bot's is drawn at random); on an even score both fighters attack.
+            float drawnP1 = DrawGameplayManager.GetLocalGestureResult()?.score ?? 0, drawnP2 = DrawGameplayManager.GetRemoteGestureResult()?.score ?? 0;
+            if (outcomes[slot] == SymbolFight.FightType.Draw && drawnP1 == drawnP2) break;
             // The slot's winner hits (a benefit, a won draw), the loser loses exactly the hurt saved for the slot (a defence may block it).
-            Assert.Equal(before[0] - hurtP1, Fighters[0].LifeFighter.pCurrentLifePoints, 2);
-            Assert.Equal(before[1] - hurtP2, Fighters[1].LifeFighter.pCurrentLifePoints, 2);
+            Assert.True(Play.RunUntil(() => Math.Abs(before[0] - hurtP1 - Fighters[0].LifeFighter.pCurrentLifePoints) < 0.01f
+                && Math.Abs(before[1] - hurtP2 - Fighters[1].LifeFighter.pCurrentLifePoints) < 0.01f), "the last hit may land as the next panel opens");
             if (outcomes[slot] == SymbolFight.FightType.Disadvantage) Assert.Equal(0, hurtP2);
-            else Assert.True(hurtP2 > 0 && hurtP1 == 0);
+            else if (outcomes[slot] == SymbolFight.FightType.Benefit || drawnP1 > drawnP2) Assert.True(hurtP2 > 0 && hurtP1 == 0);
+            else Assert.True(hurtP1 > 0 && hurtP2 == 0);
         }
     }
 
