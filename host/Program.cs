@@ -43,7 +43,12 @@ public static class GamePlayer
                     Type type = game.GetType(names[0]) ?? typeof(Button).Assembly.GetType("UnityEngine." + names[0]);
                     if (type == null) { Console.WriteLine("[host] " + scene.Key + ": no class " + words[0] + " in the build"); continue; }
                     Component c = new GameObject(names[0]).AddComponent(type);
-                    foreach (string other in names.Skip(1)) c.gameObject.AddComponent(game.GetType(other) ?? typeof(Animator).Assembly.GetType("UnityEngine." + other) ?? typeof(Spine.Unity.SkeletonAnimator).Assembly.GetType(other));
+                    foreach (string other in names.Skip(1))
+                    {
+                        Type extra = game.GetType(other) ?? typeof(Animator).Assembly.GetType("UnityEngine." + other) ?? typeof(Spine.Unity.SkeletonAnimator).Assembly.GetType(other);
+                        if (extra == null) Console.WriteLine("[host] " + scene.Key + ": no class " + other + " in the build");
+                        else c.gameObject.AddComponent(extra);
+                    }
                     foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))
                         if (pair[0].Contains('.')) (Later.TryGetValue(c, out var l) ? l : Later[c] = new List<string[]>()).Add(pair);
                         else if (pair[0] == "tag") c.tag = pair[1];
@@ -277,6 +282,7 @@ public static class GamePlayer
                 continue;
             }
             Type type = typeof(RestIO).Assembly.GetType(words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine.UI." + words[0]) ?? typeof(Button).Assembly.GetType("UnityEngine." + words[0]) ?? typeof(Spine.Unity.SkeletonAnimator).Assembly.GetType(words[0]);
+            if (type == null) { Console.WriteLine("[host] " + name + ": no class " + words[0] + " in the build"); continue; }
             Component c = go.AddComponent(type);
             foreach (string[] pair in words.Skip(1).Select(w => w.Split('=')))
                 if (pair[0].EndsWith(".active")) (type.GetField(pair[0].Split('.')[0]).GetValue(c) is GameObject g ? g : ((Component)type.GetField(pair[0].Split('.')[0]).GetValue(c)).gameObject).SetActive(bool.Parse(pair[1]));
