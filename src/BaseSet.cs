@@ -112,6 +112,7 @@ public abstract class BaseSet : ScriptableObject
         else
         {
             Debug.LogError("Download ERROR "+ e.Error.Message);
+            threadCompleted = true;
         }
     }
 
