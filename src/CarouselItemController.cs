@@ -73,8 +73,10 @@ public class CarouselItemController : MonoBehaviour, IPointerClickHandler
                 UpdateAiming(position);
             else
             {
+                bool wasSelected = _selected;
                 _selected = false;
-                unselectedEvent(this);
+                if (wasSelected && unselectedEvent != null)
+                    unselectedEvent(this);
             }
         }
 
