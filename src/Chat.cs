@@ -66,8 +66,6 @@ public class Chat : MonoBehaviour, IDragHandler
 		}
 		txt.color = colorText[1];
 		
-		inputText.text = string.Empty;
-
 		textList.Add(txt);
 		resizer.Resize();
 
