@@ -110,6 +110,7 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
     [SerializeField]
 	public ConnectionManager.RoomData roomData;
     void Update() {
+        disconnectionTimer += Time.deltaTime;
         HandleDisconection();
     }
 
@@ -287,7 +288,9 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
                     PhotonGameNetwork.instance.InitRPC();
                 }
                 roomData.State = RoomConnectionState.Created;
-                PhotonGameNetwork.instance.SendProfil();
+                if(PhotonGameNetwork.instance != null) {
+                    PhotonGameNetwork.instance.SendProfil();
+                }
 
             } else if (roomData.CreationMode == RoomCreationMode.FromDisconection) {
                 roomData.State = RoomConnectionState.Created;
@@ -399,7 +402,7 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
 
                     if (roomData.LastDeconectionTime > 0)
                     {
-                        WarnDisconnectionInSystemFight();
+                        TryToReconnectToDisconnectedRoom();
                     }
                 }
                 else
