@@ -31,7 +31,10 @@ public class DailyRewards : MultiItemSO
                 return currenDailyReward.step;
            
             GetDailyStep(null, GetDailyStepCallback, null);
-            return currenDailyReward.step;
+            if (currenDailyReward != null)
+                return currenDailyReward.step;
+
+            return 0;
         }
     }
 
@@ -115,7 +118,7 @@ public class DailyRewards : MultiItemSO
     /// </summary>
     public void GetReward()
     {
-        if (!currenDailyReward.taken)
+        if (currenDailyReward != null && !currenDailyReward.taken)
         {
             currenDailyReward.taken = true;
 
