@@ -96,7 +96,11 @@ public class DesignerBool : DesignerItem {
 				}
 				listBool [_index] = toggle.isOn;
 
-				_fieldLinked.SetValue (_item, listBool);
+				if (_itemSO != null) {
+					_fieldLinked.SetValue (_itemSO, listBool);
+				} else {
+					_fieldLinked.SetValue (_item, listBool);
+				}
 			} else {
 				bool[] arrBool = null;
 				if (_itemSO != null) {
@@ -106,7 +110,11 @@ public class DesignerBool : DesignerItem {
 				}
 				arrBool[_index] = toggle.isOn;
 
-				_fieldLinked.SetValue (_item, arrBool);
+				if (_itemSO != null) {
+					_fieldLinked.SetValue (_itemSO, arrBool);
+				} else {
+					_fieldLinked.SetValue (_item, arrBool);
+				}
 			}
 		} else if (toggle != null) {
 			if (gameSettingData.index >= 0 && gameSettingData.setting != null && gameSettingData.gameSetting != null) {
