@@ -385,7 +385,7 @@ public class DesignerButton : MonoBehaviour {
 				if (generic.Length > 0 && generic[0].IsEnum) {
 					Type enumType = generic [0];
 
-					MethodInfo method = GetType().GetMethod("CreateArrayC");
+					MethodInfo method = GetType().GetMethod("CreateArraySO", BindingFlags.Instance | BindingFlags.NonPublic);
 					MethodInfo generateMethod = method.MakeGenericMethod (enumType);
 					generateMethod.Invoke (this, new object[] {field, designerEnumPrefab, true});
 				}
