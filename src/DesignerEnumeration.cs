@@ -55,9 +55,9 @@ public class DesignerEnumeration : DesignerItem
     public override void InitWithArray(BaseC _Item, FieldInfo _Field, int _Index, bool isList = false)
     {
         var genericArguments = _Field.FieldType.GetGenericArguments();
-        var generictype = genericArguments[0];
+        var generictype = _Field.FieldType.IsArray ? _Field.FieldType.GetElementType() : genericArguments[0];
         base.InitWithArray(_Item, _Field, _Index, isList);
-        _enumeratorType = (genericArguments[0]);
+        _enumeratorType = (generictype);
         DropDownMenu.onClickCallback = OnClickDropDown;
         _index = _Index;
         this.GetComponent<RectTransform>().SetAsLastSibling();
@@ -75,9 +75,9 @@ public class DesignerEnumeration : DesignerItem
     public override void InitWithArray(BaseSO _ItemSO, FieldInfo _Field, int _Index, bool isList = false)
     {
         var genericArguments = _Field.FieldType.GetGenericArguments();
-        var generictype = genericArguments[0];
+        var generictype = _Field.FieldType.IsArray ? _Field.FieldType.GetElementType() : genericArguments[0];
         base.InitWithArray(_ItemSO, _Field, _Index, isList);
-        _enumeratorType = (genericArguments[0]);
+        _enumeratorType = (generictype);
         DropDownMenu.onClickCallback = OnClickDropDown;
         _index = _Index;
         this.GetComponent<RectTransform>().SetAsLastSibling();
@@ -110,7 +110,7 @@ public class DesignerEnumeration : DesignerItem
             RectTransform CopyTransform = copyDesignButton.GetComponent<RectTransform>();
             CopyTransform.SetParent(DropDownMenu.expandZone.GetComponent<RectTransform>());
             CopyTransform.localScale = new Vector3(1, 1, 1);
-            if (i == value) choiceText.text = StateNames[i];
+            if (StateNames[i] == Enum.GetName(_EnumeratorType, value)) choiceText.text = StateNames[i];
         }
 
 
@@ -188,7 +188,7 @@ public class DesignerEnumeration : DesignerItem
         if (_index >= 0)
         {
             var genericArguments = _fieldLinked.FieldType.GetGenericArguments();
-            var generictype = genericArguments[0];
+            var generictype = _fieldLinked.FieldType.IsArray ? _fieldLinked.FieldType.GetElementType() : genericArguments[0];
             var _Method = this.GetType().GetMethod("ValidEnumChoiceMulti");
             MethodInfo genericMethod = _Method.MakeGenericMethod(new[] { generictype });
             genericMethod.Invoke(this, new object[] { });
