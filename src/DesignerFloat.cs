@@ -79,7 +79,7 @@ public class DesignerFloat : DesignerItem
     public override void ValidValue()
     {
         base.ValidValue();
-        if (_index >= 0)
+        if (_index >= 0 && floatInput.text != string.Empty)
         {
             if (_isList)
             {
