@@ -79,7 +79,7 @@ public class DesignerInt : DesignerItem
     public override void ValidValue()
     {
         base.ValidValue();
-        if (_index >= 0)
+        if (_index >= 0 && intInput.text != string.Empty)
         {
             if (_isList)
             {
