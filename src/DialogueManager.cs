@@ -147,9 +147,10 @@ public class DialogueManager : MonoBehaviour
     {
         if (_dialogueStep < 0 || _dialogueStep >= dialogues.list.Count)
         {
-            if (autoClose)
+            if (autoClose && _dialogueState != DialogueState.None)
             {
                 CloseDialogue();
+                _dialogueState = DialogueState.None;
             }
             return;
         }
@@ -534,11 +535,11 @@ public class DialogueManager : MonoBehaviour
 
     public void CloseDialogue()
     {
-        if (_oldDialogue.isLeft)
+        if (_oldDialogue != null && _oldDialogue.isLeft)
         {
             _animator.SetBool("HideLeft", true);
         }
-        if (!_oldDialogue.isLeft)
+        if (_oldDialogue != null && !_oldDialogue.isLeft)
         {
             _animator.SetBool("HideRight", true);
         }
@@ -559,7 +560,7 @@ public class DialogueManager : MonoBehaviour
         ResetAnimationBools();
         _animator.SetBool("CloseDialogue", false);
 
-        if (_oldDialogue.isTutorialSkipper)
+        if (_oldDialogue != null && _oldDialogue.isTutorialSkipper)
         {
             TutorialManager.TutorialNextStep(_oldDialogue.skipMessage);
         }
