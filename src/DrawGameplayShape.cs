@@ -166,7 +166,7 @@ public class DrawGameplayShape : DrawGameplayObject, IPointerDownHandler, IPoint
             ActiveFX();
         }
 
-        startPosition = (Vector2)Camera.main.ScreenToWorldPoint(eventData.position);
+        startPosition = (Vector2)Camera.main.ScreenToWorldPoint(eventData.position) - (Vector2)originPoint.position;
         startPositionPrime = startPosition;
         RotateVector(ref startPositionPrime, 90);
 
@@ -188,7 +188,7 @@ public class DrawGameplayShape : DrawGameplayObject, IPointerDownHandler, IPoint
         Vector2 relayPosition = Vector2.zero;
         for (int i = 0; i < relayPoints.Length; ++i)
         {
-            relayPosition = relayPoints[i].transform.position;
+            relayPosition = relayPoints[i].transform.position - originPoint.position;
             relayPoints[i].isPassed = false;
             relayPoints[i].angleFromStart = Get360Angle(startPosition, relayPosition);
             relayPoints[i].prime = relayPosition;
@@ -238,11 +238,12 @@ public class DrawGameplayShape : DrawGameplayObject, IPointerDownHandler, IPoint
     {
         bool passRelay = false;
 
-        Vector2 relayPosition = relayPoints[IndexRelay].transform.position;
-        float dotRelayEnd = Vector2.Dot(relayPosition, currentPosition);
-        float dotPrimeEnd = Vector2.Dot(relayPoints[IndexRelay].prime, currentPosition);
+        Vector2 originPos = originPoint.position;
+        Vector2 relayPosition = relayPoints[IndexRelay].transform.position - originPoint.position;
+        float dotRelayEnd = Vector2.Dot(relayPosition, currentPosition - originPos);
+        float dotPrimeEnd = Vector2.Dot(relayPoints[IndexRelay].prime, currentPosition - originPos);
 
-        float dotPrimePrev = Vector2.Dot(relayPoints[IndexRelay].prime, lastPosition);
+        float dotPrimePrev = Vector2.Dot(relayPoints[IndexRelay].prime, lastPosition - originPos);
 
         if (dotRelayEnd >= 0)
         {
@@ -263,10 +264,11 @@ public class DrawGameplayShape : DrawGameplayObject, IPointerDownHandler, IPoint
 
     private bool CheckStartPosition()
     {
-        float dotRelayEnd = Vector2.Dot(startPosition, currentPosition);
-        float dotPrimeEnd = Vector2.Dot(startPositionPrime, currentPosition);
+        Vector2 originPos = originPoint.position;
+        float dotRelayEnd = Vector2.Dot(startPosition, currentPosition - originPos);
+        float dotPrimeEnd = Vector2.Dot(startPositionPrime, currentPosition - originPos);
 
-        float dotPrimePrev = Vector2.Dot(startPositionPrime, lastPosition);
+        float dotPrimePrev = Vector2.Dot(startPositionPrime, lastPosition - originPos);
 
         if (dotRelayEnd >= 0)
         {
