@@ -9,7 +9,10 @@ public class DrawGameplayTabObject : DrawGameplayObject
     public void Reset()
     {
         arrow.enabled = true;
+        arrow.color = Color.white;
         circleNormal.enabled = true;
+        circleNormal.color = Color.white;
+        circleNormal.transform.localScale = Vector3.one;
         circlePressed.enabled = false;
     }
 
