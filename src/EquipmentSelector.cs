@@ -80,7 +80,7 @@ public class EquipmentSelector : ItemSelector {
 	{
 		switch(mode)
 		{
-		case Mode.Detail:
+		case Mode.Destroy:
 			List<EquipmentItem> items = equipmentList.FindAll(s=>s.checkedImg.enabled);
             int price = 0;
             foreach(var item in items)
@@ -107,7 +107,8 @@ public class EquipmentSelector : ItemSelector {
 
             if(price > 0)
             {
-                EquipmentType itemType = items[0].equipment.equipmentType;
+                bool hasWeapon = items.Exists(s=>s.equipment.equipmentType == EquipmentType.Weapon);
+                bool hasShield = items.Exists(s=>s.equipment.equipmentType == EquipmentType.Shield);
 
                 GameManager.instance.playerProfil.user.battlePoint += price;
                 goldText.GetComponent<AnimTextValueChange>().Add(price);
@@ -120,14 +121,13 @@ public class EquipmentSelector : ItemSelector {
                 loadSave.SetActive(true);
 
                 SaveManager.instance.Save(GameManager.instance.playerProfil);
-                switch(itemType)
+                if(hasWeapon)
                 {
-                case EquipmentType.Weapon:
                     SaveManager.instance.Save(GameManager.instance.userWeapons, false, SaveCallBack);
-                break;
-                case EquipmentType.Shield:
+                }
+                if(hasShield)
+                {
                     SaveManager.instance.Save(GameManager.instance.userShields, false, SaveCallBack);
-                break;
                 }
 
                 Invoke("ResizeZone", 0.25f);
