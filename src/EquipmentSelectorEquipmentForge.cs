@@ -230,7 +230,10 @@ public class EquipmentSelectorEquipmentForge : MonoBehaviour
         }
         else
         {
-            GameManager.instance.userWeapons.ForgeEquipmentSlot(_equipmentItem.userEquipment, StatModifier.ModifierType.Attack, mainStatStruct);
+            if (_equipmentItem.userEquipment.type == EquipmentType.Weapon)
+                GameManager.instance.userWeapons.ForgeEquipmentSlot(_equipmentItem.userEquipment, StatModifier.ModifierType.Attack, mainStatStruct);
+            else
+                GameManager.instance.userShields.ForgeEquipmentSlot(_equipmentItem.userEquipment, StatModifier.ModifierType.Defense, mainStatStruct);
             _equipmentItem.RefreshItem();
             Close();
         }
