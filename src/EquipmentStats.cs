@@ -129,6 +129,7 @@ public class EquipmentStats : MultiItemSO {
     private int[] GetRandomIndexes(int count, int maxIndexes, int start, StatModifierRange[] modifierRanges)
     {
         List<int> indexes = new List<int>();
+        int available = Enumerable.Range(start, maxIndexes - start + 1).Count(i => !modifierRanges[i].IsNull());
         do
         {
             int rand = UnityEngine.Random.Range(start, maxIndexes + 1);
@@ -138,7 +139,7 @@ public class EquipmentStats : MultiItemSO {
             }
 
         }
-        while (indexes.Count < count);
+        while (indexes.Count < count && indexes.Count < available);
 
         return indexes.ToArray();
     }
