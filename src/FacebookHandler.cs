@@ -83,6 +83,7 @@ public class FacebookLoginPublish : FacebookHandler
 
 	public override void HandleRequest(object userState, Action callback)
 	{
+		this.userState = userState;
 		this.callback = callback;
 
 		FB.LogInWithPublishPermissions(new List<string>() { "publish_actions" }, CallbackResponse);
@@ -109,6 +110,10 @@ public class FacebookLoginRead : FacebookHandler
 		else if (successor != null)
 		{
 			successor.HandleRequest(this.userState, this.callback);
+		}
+		else if (this.callback != null)
+		{
+			this.callback();
 		}
 	}
 
@@ -156,15 +161,6 @@ public class FacebookLoginRead : FacebookHandler
 
 			GameManager.instance.playerProfil.Commit(null, Commitcallback);
 
-			if (successor != null)
-			{
-				successor.HandleRequest(userState, callback);
-			}
-			else if (callback != null)
-			{
-				callback();
-			}
-
 			// Android event
 			// FB connect
 			GoogleEvents.IncrementEvent(GoogleEvents.GoogleEventType.FacebookSynch, 1u);
@@ -186,7 +182,10 @@ public class FacebookLoginRead : FacebookHandler
 		}
 		else
 		{
-			Commitcallback(null, null, null);
+			if (!succesResult)
+			{
+				Commitcallback(null, null, null);
+			}
 			succesResult = false;
 		}
 		succesResult = false;
@@ -317,15 +316,6 @@ public class FacebookRequestRemover : FacebookHandler
 		this.callback = callback;
 
 		FB.API(userState.ToString(), HttpMethod.DELETE, CallbackResponse);
-
-		if (successor != null)
-		{
-			successor.HandleRequest(this.userState, this.callback);
-		}
-		else if (callback != null)
-		{
-			this.callback();
-		}
 	}
 }
 
