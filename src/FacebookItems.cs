@@ -28,7 +28,7 @@ public class FBRequest
 		{
 			FB.API("/" + fromID + "/picture?height=120&width=120", HttpMethod.GET, FBAPICallback);
 		}
-		else if (MenusNavigator.GetCurrentStateStatic() == MenuHolder.Menus.Room)
+		else
 		{
 			GameManager.instance.friends.RaiseEvent();
 		}
