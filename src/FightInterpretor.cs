@@ -265,7 +265,7 @@ public class FightInterpretor : MonoBehaviour, IGoogleEvent {
                 animsP1[_fightSlot] = GetAnimation(idSpirit1, idSpiritSize1, spiritActionP1, 0, 0.5f);
             }
 
-            if (fightSymbolP2.jinRaiSuccess) {
+            if (fightSymbolP2.jinRaiSuccess && !fightSymbolP1.jinRaiSuccess) {
                 animsP2[_fightSlot] = GetAnimation(idSpirit2, idSpiritSize2, spiritActionP2, _jinraiP2Tracker[_jinraiP2Tracker.Count - 1].jinRaiId, 0.5f, false);
             } else {
                 animsP2[_fightSlot] = GetAnimation(idSpirit2, idSpiritSize2, spiritActionP2, 0, 0.5f);
