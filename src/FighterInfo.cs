@@ -77,7 +77,7 @@ public class FighterInfo
 
         this.userSpirit = new UserSpirit();
         this.userSpirit.name = profil.spiritName;
-        userSpirit.Init(profil.levelSpirit, profil.jinRaiAffinity, profil.spiritId, this.weapon.id, this.shield.id, profil.skinId);
+        userSpirit.Init(profil.levelSpirit, profil.jinRaiAffinity, profil.spiritId, this.weapon != null ? this.weapon.id : -1, this.shield != null ? this.shield.id : -1, profil.skinId);
 
         this.jinrai1 = profil.jinrai1;
         this.jinrai2 = profil.jinrai2;
