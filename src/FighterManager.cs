@@ -139,8 +139,10 @@ public class FighterManager : MonoBehaviour {
 	
 	private void OnPlayerUpdated(object obj, System.Exception error, object userState)
 	{
-		_loosedRank = PhotonGameNetwork.instance.playerProfil.user.RankCalculator(Player2Mgr.instance.player2.user.stats.Rank, false);
-		PhotonGameNetwork.instance.playerProfil.user.stats.Rank -= _loosedRank;
+		if (PhotonGameNetwork.instance != null && Player2Mgr.instance != null && Player2Mgr.instance.player2 != null) {
+			_loosedRank = PhotonGameNetwork.instance.playerProfil.user.RankCalculator(Player2Mgr.instance.player2.user.stats.Rank, false);
+			PhotonGameNetwork.instance.playerProfil.user.stats.Rank -= _loosedRank;
+		}
 		GameManager.instance.playerProfil.Commit(new object[]{new UpdateTag[]{UpdateTag.Rank, UpdateTag.totalBattles}});
 	}
 
