@@ -1373,6 +1373,8 @@ public class Fighterz : MonoBehaviour
                             InstantiatedParticle = objectPooler.GetObject(currentAnimation.action, currentAnimation.particles[_iterator].particleList[0], player);
                         }
 
+                        if (InstantiatedParticle != null)
+                        {
                         PlayerFXAdapter skin = InstantiatedParticle.GetComponent<PlayerFXAdapter>();
                         if (skin != null)
                         {
@@ -1389,6 +1391,7 @@ public class Fighterz : MonoBehaviour
                         InstantiatedParticle.transform.position = this.transform.position+new Vector3(0,thisBounds.size.y/2f,0)+loc;
 
                         InstantiatedParticle.SetActive(true);
+                        }
                     }
                 }
 
