@@ -34,6 +34,8 @@ public class FriendManager : MenuHolder {
 
 	public ChatManager chatManager;
 
+	private List<FriendItemList> giftedFriends = new List<FriendItemList>();
+
 	protected override void OnEnter() {
 		instance = this;
 
@@ -198,6 +200,7 @@ public class FriendManager : MenuHolder {
 	#endregion
 
 	public void SearchFriend() {
+		friends.RemoveAll(f => f != null && f.transform.parent == scrollableZones[(int)FriendTab.Searched]);
 		ClearChild(scrollableZones[(int)FriendTab.Searched]);
 		if(searchedFriendId.text.Length > 0 && searchedFriendId.text != GameManager.instance.playerProfil.user.gameId) {
 			GameManager.instance.friends.Search(new ProfilS { gameId = searchedFriendId.text }, Searchcallback);
@@ -277,6 +280,7 @@ public class FriendManager : MenuHolder {
 
 	public void SendToAll() {
 		List<EmailsS> list = new List<EmailsS>();
+		giftedFriends = new List<FriendItemList>();
 
 		for (int i=0; i<friends.Count; i++) {
 			if (friends [i].CanSend ()) {
@@ -293,6 +297,7 @@ public class FriendManager : MenuHolder {
 					}
 				});
 				friends [i].AcceptedButtons [1].GetComponent<InteractableButtonManager> ().SetInteractable (false);
+				giftedFriends.Add (friends [i]);
 			}
 		}
 
@@ -301,11 +306,11 @@ public class FriendManager : MenuHolder {
 
 	private void SendToAllCallback(System.Object obj, Exception error, System.Object userState) {
 		if(error == null) {
-			for (int i = 0; i < friends.Count; i++) {
-				HubClient.instance.SendToClient(friends[i].friend.signalId, HubClient.MessageType.EMAIL.ToString()+"|"+GameManager.instance.playerProfil.user.userId);
+			for (int i = 0; i < giftedFriends.Count; i++) {
+				HubClient.instance.SendToClient(giftedFriends[i].friend.signalId, HubClient.MessageType.EMAIL.ToString()+"|"+GameManager.instance.playerProfil.user.userId);
 			}
-			RessourcesMgr.instance.medals.Provision(friends.Count);
-			GoogleEvents.IncrementEvent(GoogleEvents.GoogleEventType.EnergySended, (uint)friends.Count);
+			RessourcesMgr.instance.medals.Provision(giftedFriends.Count);
+			GoogleEvents.IncrementEvent(GoogleEvents.GoogleEventType.EnergySended, (uint)giftedFriends.Count);
 		} else {
 			Debug.Log(error.Message);
 		}
