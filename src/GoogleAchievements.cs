@@ -35,7 +35,7 @@ public class GoogleAchievements : MonoBehaviour
                 GooglePlayGames.BasicApi.Achievement googleAchievement = GooglePlayGames.PlayGamesPlatform.Instance.GetAchievement(GameManager.instance.achievements.list[i].unicID);
                 if(googleAchievement != null)
                 {
-                    GameManager.instance.achievements.list[i].FullUpdate(googleAchievement.Name, googleAchievement.Description, ((float)googleAchievement.CurrentSteps) / ((float)googleAchievement.TotalSteps), googleAchievement.IsUnlocked);
+                    GameManager.instance.achievements.list[i].FullUpdate(googleAchievement.Name, googleAchievement.Description, googleAchievement.TotalSteps > 0 ? ((float)googleAchievement.CurrentSteps) / ((float)googleAchievement.TotalSteps) : (googleAchievement.IsUnlocked ? 1f : 0f), googleAchievement.IsUnlocked);
                 }
             }
         }
