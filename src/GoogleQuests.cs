@@ -304,7 +304,7 @@ public class GoogleQuests : MonoBehaviour
 
         if (!retry && instance != null && instance._lastClaimQuestCallback != null)
         {
-            instance._lastClaimQuestCallback(true, quest.Id);
+            instance._lastClaimQuestCallback(false, quest != null ? quest.Id : null);
         }
     }
 
@@ -341,7 +341,21 @@ public class GoogleQuests : MonoBehaviour
         rewardType = EmailsS.AttachmentType.None;
         count = objectId = 0;
 
-        rewardType = (EmailsS.AttachmentType)System.Enum.Parse(typeof(EmailsS.AttachmentType), splitRewardData[0]);
+        if (splitRewardData.Length < 2)
+        {
+            Debug.LogError("GoogleQuests:AddReward: Can't parse reward data.");
+            return false;
+        }
+
+        try
+        {
+            rewardType = (EmailsS.AttachmentType)System.Enum.Parse(typeof(EmailsS.AttachmentType), splitRewardData[0]);
+        }
+        catch (System.Exception)
+        {
+            Debug.LogError("GoogleQuests:AddReward: Can't parse reward type.");
+            return false;
+        }
         if (!System.Enum.IsDefined(typeof(EmailsS.AttachmentType), rewardType))
         {
             Debug.LogError("GoogleQuests:AddReward: Can't parse reward type.");
