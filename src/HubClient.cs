@@ -31,9 +31,15 @@ public class HubClient : MonoBehaviour, IDisposable
 
     private void LateUpdate()
     {
-        if (queue.Count > 0)
+        object[] msg = null;
+        lock (queue)
         {
-            OnReceiveMsg( queue.Dequeue());
+            if (queue.Count > 0)
+                msg = queue.Dequeue();
+        }
+        if (msg != null)
+        {
+            OnReceiveMsg(msg);
         }
     }
 
@@ -57,7 +63,10 @@ public class HubClient : MonoBehaviour, IDisposable
         _subscription = _hubProxy.Subscribe("newMessageReceived");
         _subscription.Data += (data) =>
         {
-            queue.Enqueue(data);
+            lock (queue)
+            {
+                queue.Enqueue(data);
+            }
         };
 
         _hubProxy.Subscribe("onReconnected").Data += (data) =>
