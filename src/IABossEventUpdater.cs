@@ -41,7 +41,7 @@ public class IABossEventUpdater : MonoBehaviour
                 if (!FighterManager.instance.IsP1Winner)
                     return;
 
-                if (rule.iaType == IADisplayRule.IAType.DarkSpirit)
+                if (rule.iaType == IADisplayRule.IAType.DarkSpirit || rule.iaType == IADisplayRule.IAType.Boss)
                 {
                     PlayerPrefs.SetInt(rule.name, 1);
                 }
