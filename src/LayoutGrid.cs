@@ -31,8 +31,8 @@ public class LayoutGrid : MonoBehaviour {
 	public bool autoSpacing = false;
 
 	void Start() {
-		RefreshGrid ();
 		CheckAlignementAvailability ();
+		RefreshGrid ();
 	}
 
 	public bool CheckAlignementAvailability() {
@@ -118,7 +118,7 @@ public class LayoutGrid : MonoBehaviour {
 				origin_Column = 0.5f;
 			}
 			valueMin = origin_Column > origin_Line ? origin_Line : origin_Column;
-			gridSize = valueMin + _sprite.bounds.size.magnitude;
+			gridSize = valueMin * _sprite.bounds.size.magnitude;
 			break;
 		default:
 			// or otherwise, defaultly, to be Horizontal
