@@ -306,7 +306,7 @@ public class LifeBarAnimator : MonoBehaviour
         if (animated == false)
         {
             waiting = 0f;
-            lifeBarImage.fillAmount = _lifeDamage / _maxLife;
+            dokiBar.fillAmount = _doki / _maxDoki;
         }
         else
         {
@@ -342,7 +342,7 @@ public class LifeBarAnimator : MonoBehaviour
             if (animated == false)
             {
                 waiting = 0f;
-                lifeBarImage.fillAmount = _lifeDamage / _maxLife;
+                dokiBar.fillAmount = _doki / _maxDoki;
             }
             else
             {
