@@ -43,7 +43,7 @@
                         icon.sprite = spirit.GetAvatar();
                     }
                     spiritRuneBg.enabled = true;
-                    itemNameTxt.text = TranslationManager.GetTranslationStatic("Runes", "Currency") + " " + spirit.name;
+                    itemNameTxt.text = TranslationManager.GetTranslationStatic("Runes", "Currency") + " " + (spirit != null ? spirit.name : "");
                     descriptionTxt.text = TranslationManager.GetTranslationStatic("RunesDescription", "Currency");
                     break;
 
