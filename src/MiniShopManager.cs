@@ -65,7 +65,7 @@ public class MiniShopManager : MonoBehaviour
     public void SelectEquiped()
     {
         if (equiped != null && equiped.shopItem != null)
-            Carousel.instance.SelectItem(Carousel.instance.components[equiped.shopItem.id].GetComponent<CarouselItemController>());
+            Carousel.instance.SelectItem(Carousel.instance.components.FindIndex(c => c.GetComponent<ShopComponent>().shopItem.id == equiped.shopItem.id));
     }
 
     public void ShowMiniShop()
