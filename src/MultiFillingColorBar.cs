@@ -94,7 +94,7 @@ public class MultiFillingColorBar : MonoBehaviour {
         float percentage = GetCategoryPercent(fillValue, category);
         
         if (category == 0) {
-            categoryValue = (categoryValues[category] * percentage) + categoryValues[category];
+            categoryValue = categoryValues[category] * percentage;
         } else {
             categoryValue = ((categoryValues[category] - categoryValues[category - 1]) * percentage) + categoryValues[category - 1];
         }
