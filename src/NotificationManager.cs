@@ -143,6 +143,7 @@ public class NotificationManager : MonoBehaviour {
 
     void OnDestroy()
     {
-        NotificationManager.instance = null;
+        if (NotificationManager.instance == this)
+            NotificationManager.instance = null;
     }
 }
