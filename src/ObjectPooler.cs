@@ -273,7 +273,7 @@ public class ObjectPooler : MonoBehaviour {
         }
 
         try {
-            PolledParticle polledParticle = polled.Find(p => p.particleAnim.Equals(animation));
+            PolledParticle polledParticle = polled.Find(p => p != null && p.particleAnim.Equals(animation));
             List<GameObject> gameObjects = polledParticle.instantiedObjects;
             for (int g = 0; g < gameObjects.Count; ++g) {
                 if (gameObjects[g] != null && !gameObjects[g].activeInHierarchy) {
