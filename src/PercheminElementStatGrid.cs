@@ -96,6 +96,8 @@ public class PercheminElementStatGrid : BaseC
 
         //Get Level category
         int level = levelCategories.FindIndex(l => elementLevel < l);
+        if (level < 0)
+            level = levelCategories.Count - 1;
 
         //Get Modifier
         return bonusModifierCategories.GetValueAt(0, percentLevel) + bonusModifierCategories.GetValueAt(level + 1, percentLevel);
