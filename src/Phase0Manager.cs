@@ -283,6 +283,8 @@ public class Phase0Manager : MonoBehaviour {
 	{
 		if (SceneManager.GetActiveScene ().name == "Phase0") {
 			Player2Mgr.instance.HideAnimation ();
+			_readyCurrentLockTimeout = -1.0f;
+			_readyCount = 0;
 
 			if(Player2Mgr.instance.hostID > 0) {
 				timeoutBar.transform.parent.gameObject.SetActive(true);
