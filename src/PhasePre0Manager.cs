@@ -258,6 +258,7 @@ public class PhasePre0Manager : MenuHolder
 
     public void OpenArena()
     {
+        eventId = -1;
         background.sprite = bgAreana;
         ChangeState(PhasePre0State.Arena);
     }
@@ -332,6 +333,10 @@ public class PhasePre0Manager : MenuHolder
         int reValue = -1;
         //Setup what Jinri can be equip
         UserSpirit userSpirit = GameManager.instance.userSpirits.GetFromId(currentSpiritId);
+        if (userSpirit == null)
+        {
+            return reValue;
+        }
         JinRai[] jinrais = GameManager.instance.JinraisItems.list.FindAll(j => j.spiritId == userSpirit.spiritId || j.spiritId == -1).ToArray();
         bool JinraisIsDone = false;
         int jinraisCount = 0;
