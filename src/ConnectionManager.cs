@@ -115,6 +115,7 @@ public class ConnectionManager : MonoBehaviour, RealTimeMultiplayerListener {
     }
 
     void OnDestroy() {
+        if(instance != this) return;
         ExitRoom();
         instance = null;
         _gpClient = null;

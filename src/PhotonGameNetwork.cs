@@ -107,6 +107,7 @@ public class PhotonGameNetwork : MonoBehaviour {
 
 	void OnDestroy()
 	{
+		if(instance != this) return;
 		instance = null;
 		CleanUpRPC();
 		playerProfil = null;
@@ -321,9 +322,20 @@ public class PhotonGameNetwork : MonoBehaviour {
 	#endregion
 
 	#region RPCListeners
+	bool IsAlreadyReceived(int id)
+	{
+		if((IALogic.BaseBot.baseInstance == null || IALogic.BaseBot.baseInstance.Started == false) && receivedMessage.Contains(id))
+		{
+			networkRPC.RPC("ReceiveAck", PhotonTargets.Others, id);
+			return true;
+		}
+		return false;
+	}
+
     [PunRPC]
     public void ReceiveSymbol(byte[] receivedData, int id)
     {
+        if (IsAlreadyReceived(id)) return;
         Symbol.SymbolType symbol = (Symbol.SymbolType)receivedData[0];
         Symbol.SymbolType jinrai = (Symbol.SymbolType)receivedData[1];
 
@@ -418,6 +430,7 @@ public class PhotonGameNetwork : MonoBehaviour {
     [PunRPC]
     public void ReceiveSymbolFightAndStats(byte[] symFightStatsByte, int id)
     {
+        if (IsAlreadyReceived(id)) return;
         SymFightStatsNetwork symStatNetwork = symFightStatsByte.ByteArrayToObject() as SymFightStatsNetwork;
 
         if (symStatNetwork != null)
@@ -449,6 +462,7 @@ public class PhotonGameNetwork : MonoBehaviour {
 	[PunRPC]
 	public void ReceiveDrawGameplayGesture(byte[] data, int id)
 	{
+        if (IsAlreadyReceived(id)) return;
         DrawGameplayManager.GestureResult gestureResult = data.ByteArrayToObject() as DrawGameplayManager.GestureResult;
         DrawGameplayManager.OnReceiveGestureStatic(gestureResult);
 
