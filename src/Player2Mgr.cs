@@ -161,7 +161,10 @@ public class Player2Mgr : MonoBehaviour
 
 	void OnDestroy()
 	{
-		instance = null;
+		if (instance == this)
+		{
+			instance = null;
+		}
 		player2 = null;
 		playerInfo = null;
 		joinedQueue.Clear();
