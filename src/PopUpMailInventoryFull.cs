@@ -57,8 +57,9 @@ public class PopUpMailInventoryFull : PopUpInfo
 
     public void OnValidClick()
     {
-        if (!_inventoryFull)
+        if (!_inventoryFull && confirmButton.interactable)
         {
+            confirmButton.interactable = false;
             switch (_equipment.equipmentType)
             {
                 case EquipmentType.Weapon:
