@@ -15,7 +15,7 @@ public class PopUpMultipleSelector : PopUpScrollable
 			ScrollableMultiItem item = Instantiate<GameObject>(scrollableItemPrefab).GetComponent<ScrollableMultiItem>();
 			item.transform.SetParent(scrollableGrid, false);
 			item.transform.localScale = Vector3.one;
-			item.InitScrollableItem(scrollableObjectList[i], OnItemClick += OnItemClick);
+			item.InitScrollableItem(scrollableObjectList[i], OnItemClick);
 			scrollableObjectList[i].selected = true;
 			item.border.enabled = true;
 			items[i] = item;
