@@ -157,6 +157,18 @@ public class RestIO : MonoBehaviour, IDisposable {
         {
             var newPopup = PopUpManager.Instance.Show(PopUpManager.PopUpType.YesNo, TranslationManager.GetTranslationStatic("AuthErrorMessage", "Errors") 
                                                                         + ". Error code : " + error.Message, TranslationManager.GetTranslationStatic("NetworkErrorTitle", "Errors")) as PopUpInfo;
+            _resquestingToken = false;
+            var failedRequest = (RequestParams)userState;
+            if (failedRequest != null)
+            {
+                for (int i = 0; i < failedRequest.callback.Length; i++)
+                {
+                    if (failedRequest.callback[i] != null)
+                    {
+                        failedRequest.callback[i].Invoke(null, error, failedRequest.userState);
+                    }
+                }
+            }
         }
     }
 
@@ -308,6 +320,13 @@ public class RestIO : MonoBehaviour, IDisposable {
                         }
                     }
                 }
+                else {
+                    for (int i = 0; i < callback.Length; i++) {
+                        if (callback[i] != null) {
+                            callback[i].Invoke(null, new InternetException(download.error), userState);
+                        }
+                    }
+                }
             }
             else if (!string.IsNullOrEmpty(download.error)) {
                 for (int i = 0; i < callback.Length; i++)
@@ -408,7 +427,7 @@ public class RestIO : MonoBehaviour, IDisposable {
 						method = method,
 						obj = obj,
 						userState = userState,
-						verb = RESTMethod.POST,
+						verb = verb,
 						type = typeof(T)
 					};
 					StartCoroutine(GetToken(RelaunchAfterTokenRefresh, userState: request));
@@ -425,7 +444,7 @@ public class RestIO : MonoBehaviour, IDisposable {
 						method = method,
 						obj = obj,
 						userState = userState,
-						verb = RESTMethod.POST,
+						verb = verb,
 						type = typeof(T)
 					});
 				}
@@ -514,6 +533,13 @@ public class RestIO : MonoBehaviour, IDisposable {
                             {
                                 callback[i].Invoke(null, e, userState);
                             }
+                        }
+                    }
+                }
+                else {
+                    for (int i = 0; i < callback.Length; i++) {
+                        if (callback[i] != null) {
+                            callback[i].Invoke(null, new InternetException(download.error), userState);
                         }
                     }
                 }
