@@ -175,6 +175,8 @@ public class SaveManager : MonoBehaviour, IDisposable
             _savedData = ObjectSerializer.ByteArrayToObject(ObjectSerializer.DeserializeCypherItem(data)) as Dictionary<string, byte[]>;
             GameManager.instance.playerProfil.DeserializeSet(_savedData["PlayerProfil"]);
             ObjectSerializer.SerializeItem(Path.Combine(persitantPath, "FILE_NAME"), ObjectSerializer.ObjectToByteArray(_savedData));
+            if (callback != null)
+                callback(SaveStatus.Success, "PlayerProfil Saved");
         }
         catch (Exception ex)
         {
