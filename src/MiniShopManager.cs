@@ -113,7 +113,7 @@ public class MiniShopManager : MonoBehaviour
 
     public void Equip(ShopComponent item)
     {
-        if (_lastEquipedComponent != item && shopElements.inventory.GetFromItemId(item.shopItem.id).itemCount > 0)
+        if (_lastEquipedComponent != item && shopElements.GetShopItemCount(item.shopItem) > 0)
         {
             playerProfil.user.passiveId = item.shopItem.itemId;
             if (_lastEquipedComponent != null)

@@ -120,7 +120,7 @@ public class ShopItems:MultiItemSO
 
     public override void Add(BaseC item)
     {
-        item.id=list.Count;
+        item.id=list.Count==0?0:list.Max(s=>s.id)+1;
         list.Add((ShopItem)item);
     }
     public void AddToInventory(int id)
@@ -132,7 +132,7 @@ public class ShopItems:MultiItemSO
     {
         if(item!=null&&list.Contains(item))
         {
-            var invitem=inventory.GetFromItemId(item.id);
+            var invitem=inventory.list.Find(i=>i.shopItemId==item.id);
             if(invitem!=null)
             {
                 invitem.itemCount++;
@@ -147,7 +147,7 @@ public class ShopItems:MultiItemSO
     {
         if(item!=null&&list.Contains(item))
         {
-            var invitem=inventory.GetFromItemId(item.id);
+            var invitem=inventory.list.Find(i=>i.shopItemId==item.id);
             if(invitem!=null)
             {
                 invitem.itemCount--;
@@ -173,7 +173,7 @@ public class ShopItems:MultiItemSO
     }
     public int GetShopItemCount(ShopItem item)
     {
-        var invitem=inventory.GetFromItemId(item.id);
+        var invitem=inventory.list.Find(i=>i.shopItemId==item.id);
         return invitem==null?0:invitem.itemCount;
     }
     public ShopItem GetItemFromId(ShopItem.ShopItemType type,int id)
@@ -280,7 +280,7 @@ public class ShopItems:MultiItemSO
         var newitemList=new List<ShopItem>();
         for(int i=0;i<items.Count;i++)
         {
-            if(inventory.list.Exists(s=>s.itemId==items[i].id))
+            if(inventory.list.Exists(s=>s.shopItemId==items[i].id))
             {
                 newitemList.Add(items[i]);
             }
