@@ -61,9 +61,9 @@ public class Smith : BaseSO
     public void AddBonusPoints(int xpBonusPoints, int costBonusPoints, int timeBonusPoints)
     {
         if (AvailableForgePoints >= xpBonusPoints + costBonusPoints + timeBonusPoints
-        && bonusXpSpendPoints < MaxPerBonusPoints
-        && bonusForgeSpendPoints < MaxPerBonusPoints
-        && bonusTimeSpendPoints < MaxPerBonusPoints)
+        && (xpBonusPoints <= 0 || bonusXpSpendPoints < MaxPerBonusPoints)
+        && (costBonusPoints <= 0 || bonusForgeSpendPoints < MaxPerBonusPoints)
+        && (timeBonusPoints <= 0 || bonusTimeSpendPoints < MaxPerBonusPoints))
         {
             this.bonusXpSpendPoints = Mathf.Clamp(this.bonusXpSpendPoints + xpBonusPoints, 0, MaxPerBonusPoints);
             this.bonusForgeSpendPoints = Mathf.Clamp(this.bonusForgeSpendPoints + costBonusPoints, 0, MaxPerBonusPoints);
