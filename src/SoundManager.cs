@@ -473,6 +473,7 @@ public class SoundManager : MonoBehaviour
             AudioGroup group = AudioGroup.Music;
 
             audioGroups[(int)group].Stop();
+            currentPlayingMusic = null;
         }
         else
         {
