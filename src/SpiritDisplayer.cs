@@ -59,7 +59,7 @@ public class SpiritDisplayer : MonoBehaviour
             spiritItem.userSpirit.newSpirit = false;
         }
 
-        avatar.sprite = spiritItem.spiritSkin.GetSkin(spiritItem.userSpirit.GetSelectedSkinName());
+        avatar.sprite = spiritItem.spiritSkin.GetSkin(spiritItem.userSpirit != null ? spiritItem.userSpirit.GetSelectedSkinName() : null);
         spiritName.text = spiritItem.spiritSkin.Name;
         SetStats(spiritItem);
 
