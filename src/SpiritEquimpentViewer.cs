@@ -38,16 +38,19 @@ public class SpiritEquimpentViewer : MonoBehaviour
             {
                 Destroy(scrollableZone.transform.GetChild(i).gameObject);
             }
+            foreach (var list in _equipmentsItems) list.Clear();
 
             UserEquipments userEquipements = null;
             List<UserEquipment> equipementsSorted = new List<UserEquipment>();
             switch (equipment)
             {
                 case "Weapon":
+                    _currentCategory = EquipmentType.Weapon;
                     userEquipements = GameManager.instance.userWeapons.Clone() as UserEquipments;
                     equipementsSorted = userEquipements.list.OrderByDescending(e => e.statModifier.atkModifier).ToList();
                     break;
                 case "Shield":
+                    _currentCategory = EquipmentType.Shield;
                     userEquipements = GameManager.instance.userShields.Clone() as UserEquipments;
                     equipementsSorted = userEquipements.list.OrderByDescending(e => e.statModifier.defModifier).ToList();
                     break;
@@ -67,6 +70,7 @@ public class SpiritEquimpentViewer : MonoBehaviour
 
                             SpiritEquipmentItem si = item.GetComponent<SpiritEquipmentItem>();
                             si.Display(equipementsSorted[i], equipmentData, GameManager.instance.userSpirits.GetFromEquipmentId(EquipmentType.Weapon, equipementsSorted[i].id));
+                            _equipmentsItems[(int)EquipmentType.Weapon].Add(si);
                         }
                         break;
                     case "Shield":
@@ -78,6 +82,7 @@ public class SpiritEquimpentViewer : MonoBehaviour
 
                             SpiritEquipmentItem si = item.GetComponent<SpiritEquipmentItem>();
                             si.Display(equipementsSorted[i], equipmentData, GameManager.instance.userSpirits.GetFromEquipmentId(EquipmentType.Shield, equipementsSorted[i].id));
+                            _equipmentsItems[(int)EquipmentType.Shield].Add(si);
                         }
                         break;
                 }
