@@ -267,7 +267,10 @@ public class SpiritEquipmentItem : MonoBehaviour, IPointerClickHandler
 
             if(SaveManager.instance != null)
             {
-                SaveManager.instance.Save(GameManager.instance.userSpirits, true, SpiritSelector.instance.SaveCallBack, null);
+                if (SpiritSelector.instance != null)
+                    SaveManager.instance.Save(GameManager.instance.userSpirits, true, SpiritSelector.instance.SaveCallBack, null);
+                else
+                    SaveManager.instance.Save(GameManager.instance.userSpirits, true, null, null);
             }
 
             spirit = null;
