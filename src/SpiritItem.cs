@@ -21,7 +21,7 @@ public class SpiritItem : MonoBehaviour, IPointerClickHandler
 
     private void Start()
     {
-        spiritAvatar.sprite = spiritSkin.GetAvatar(userSpirit.GetSelectedSkinName());
+        spiritAvatar.sprite = spiritSkin.GetAvatar(userSpirit != null ? userSpirit.GetSelectedSkinName() : string.Empty);
         spiritName.text = spiritSkin.Name;
         RefreshItem();
         SetStars();
