@@ -55,7 +55,7 @@ public class SpiritsJinRai : MultiItemSO
         int nId = list[list.Count - 1].id + 1;
         foreach(JinRai jinrai in jinrais.list)
         {
-            this.Add(new SpiritJinRai() { id = nId, jinraiLvl = 1, jinraiId = jinrai.id, spiritId = spiritId });
+            this.Add(new SpiritJinRai() { id = nId++, jinraiLvl = 1, jinraiId = jinrai.id, spiritId = spiritId });
         }
     }
 
