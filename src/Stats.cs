@@ -11,14 +11,15 @@ public class StatS : BaseC
         get { return rank; }
         set
         {
-            if (rankChanged != null
-                && value != rank)
-            {
-                rankChanged();
-            }
+            int oldRank = rank;
             this.rank = value;
             if (rank < 0)
                 rank = 0;
+            if (rankChanged != null
+                && value != oldRank)
+            {
+                rankChanged();
+            }
         }
     }
 
