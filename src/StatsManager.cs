@@ -30,9 +30,19 @@ public class StatsManager
     {
         int index = (int)player;
         if (index >= _spiritStats.Length)
-            Init(index + 1);
+            Grow(index + 1);
         _spirits[index] = userSpirit;
         _spiritStats[index] = spiritStat;
+    }
+
+    private void Grow(int fighterCount)
+    {
+        Array.Resize(ref _modifierStats, Math.Max(_modifierStats.Length, fighterCount));
+        Array.Resize(ref _spiritStats, fighterCount);
+        Array.Resize(ref _spirits, fighterCount);
+        for (int i = 0; i < _modifierStats.Length; i++)
+            if (_modifierStats[i] == null)
+                _modifierStats[i] = new StatModifier();
     }
 
     /// The opponent's modifiers, as he sent them with his fight.
