@@ -25,7 +25,7 @@ public class TextureMemoryManager : MonoBehaviour
 
 	private void ParseSceneObjects()
 	{
-		List<GameObject> objs = new List<GameObject>();
+		List<GameObject> objs = new List<GameObject>(SceneManager.GetActiveScene().GetRootGameObjects());
 		List<Transform> children = new List<Transform>();
 		for (int i = 0; i < objs.Count; i++)
 		{

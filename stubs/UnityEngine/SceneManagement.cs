@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.SceneManagement (Unity is not on this machine): scenes are the host's registered builders.
+using System.Linq;
 using UnityEngine.Host;
 
 namespace UnityEngine.SceneManagement
@@ -13,6 +14,7 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get { return Engine.SceneIndex(sceneName); } }
         public bool isLoaded { get { return sceneName != null && sceneName == Engine.activeScene; } }
         public bool IsValid() { return sceneName != null && buildIndex >= 0; }
+        public GameObject[] GetRootGameObjects() { return Engine.objects.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad && !g.isAsset && !g.destroyed).ToArray(); }
         public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName; }
         public static bool operator !=(Scene a, Scene b) { return a.sceneName != b.sceneName; }
         public override bool Equals(object o) { return o is Scene s && s == this; }
