@@ -55,7 +55,7 @@ public static class TutorialAsker {
 
     public static bool IsTutorialFinish(int ID)
     {
-        return GameManager.instance.tutorialTriggers.IsTutorialAvailable(ID);
+        return GameManager.instance.tutorialTriggers.IsTutorialfinished(ID);
     }
 
     public static bool IsLastTutorialFinish()
