@@ -141,6 +141,7 @@ public class TutorialJinraiMenu : TutorialObject {
         if ( error != null )
         {
             Debug.LogError("TutorialJinraiMenu::OnPlayerUpdated : " + error.Message + "\n" + error.StackTrace );
+            PopUpManager.Instance.Show(PopUpManager.PopUpType.Information, TranslationManager.GetTranslationStatic("TryLaterMessage", "Errors"), TranslationManager.GetTranslationStatic("NetworkErrorTitle", "Errors"), string.Empty, () => GameManager.instance.playerProfil.UpdateSO( null, OnPlayerUpdated ));
             return;
         }
 
@@ -174,6 +175,7 @@ public class TutorialJinraiMenu : TutorialObject {
         if( error != null )
         {
             Debug.LogError("TutorialJinraiMenu::OnPlayerCommited : " + error.Message + "\n" + error.StackTrace );
+            PopUpManager.Instance.Show(PopUpManager.PopUpType.Information, TranslationManager.GetTranslationStatic("TryLaterMessage", "Errors"), TranslationManager.GetTranslationStatic("NetworkErrorTitle", "Errors"), string.Empty, () => GameManager.instance.playerProfil.UpdateSO( null, OnPlayerUpdated ));
             return;
         }
 
