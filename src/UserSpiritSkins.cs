@@ -105,7 +105,7 @@ public class UserSpiritSkins : MultiItemSO
                 {
                     UserSpiritSkinS[] p = (UserSpiritSkinS[])obj;
 
-                    if (p.Length == 0) list.Clear();
+                    if (p.Length == 0) list.RemoveAll(e => e.isDefault == false);
 
                     for (int i = 0; i < list.Count; i++)
                     {
