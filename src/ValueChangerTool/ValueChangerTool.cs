@@ -85,7 +85,7 @@ namespace ValueChangerTool
     /// </summary>
     public void RestoreSmoothTimeScale(float duration)
     {        
-      if (_lastChangedTimeScale == -1f)
+      if (_lastChangedTimeScale == -1f && _lastTimeScale != -1f)
       {
         _parentScript.StartCoroutine(RestoreTimeScaleOverTime(duration));
       }
