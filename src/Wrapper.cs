@@ -33,7 +33,14 @@ public class Wrapper : ISerializable
         FieldInfo[] fields = scriptable.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.FlattenHierarchy);
         foreach (FieldInfo field in fields)
         {
-            field.SetValue(scriptable, info.GetValue(field.Name, field.FieldType));
+            try
+            {
+                field.SetValue(scriptable, info.GetValue(field.Name, field.FieldType));
+            }
+            catch (SerializationException)
+            {
+                // entry missing from older saved data; keep the field's default
+            }
         }
     }
  
