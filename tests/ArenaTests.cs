@@ -121,6 +121,35 @@ public class ArenaTests : IDisposable
     }
 
     [Fact]
+    public void TheArenaOpenedAfterTheBossEventSearchesAPlayerNotTheBoss()
+    {
+        OpenArena();
+        Play.Call("PhasePre0Manager.CloseArena");
+        Play.Call("PhasePre0Manager.OpenBossEvent");
+        Play.Call("PhasePre0Manager.OpenEvent");
+        Play.Call("PhasePre0Manager.CloseArena");
+        Play.Call("PhasePre0Manager.OpenArena");
+        StartToPhase0();
+        Play.Wait(5);   // game time: the boss would have come at once, a bot only after the search's timeout
+        Assert.Null(Opponent);
+        Assert.Equal(GameMode.Mode.Arena, GameMode.FightMode);
+    }
+
+    [Fact]
+    public void AnOpponentWhoLeavesBeforeBeingReadyLeavesThePlayerUnready()
+    {
+        OpenArena();
+        StartToPhase0();
+        Phase0Manager.instance.OnOpponentFinded();   // a player is found...
+        Play.Wait(1);
+        ConnectionManager.instance.OnPeersDisconnected(new[] { "p2" });   // ...and leaves during the ready countdown
+        Play.Wait(3);
+        Assert.True(Play.RunUntil(() => Opponent != null));   // the bot that comes next
+        Assert.False(Phase0Manager.instance.versus.activeSelf);   // the player has yet to be ready
+        Assert.True(Play.RunUntil(() => Scene == "SystemFight"));
+    }
+
+    [Fact]
     public void TheBotsProfileFollowsThePlayersLevelAndLeavesThePlayersJinraisAlone()
     {
         play.ToMainMenu();

@@ -262,6 +262,9 @@ public class FightTests : IDisposable
         Assert.True(Play.RunUntil(() => other.sentMessage.Single().Acked, 5));
         Assert.Equal(Symbol.SymbolType.Paper, Fight.LastChoosenSymbolP2);
         Assert.Contains(other.sentMessage[0].id, me.receivedMessage);
+        other.networkRPC.RPC("ReceiveSymbol", PhotonTargets.Others, new byte[] { (byte)Symbol.SymbolType.Paper, 0 }, other.sentMessage[0].id);   // resent: its ack was lost
+        Play.Wait(0.1f);
+        Assert.Single(me.receivedMessage);   // applied once
 
         Gm.statsManager._modifierStats[0].atkModifier = 33;
         me.SendSymbolFightAndStats(Fight.CurrentSlot);
@@ -338,5 +341,18 @@ public class FightTests : IDisposable
         Assert.Equal("Dark Kitsune", Player2Mgr.instance.player2.user.userName);
         Assert.Equal(1, PlayerPrefs.GetInt("DarkKitsune"));
         Assert.InRange(PlayerPrefs.GetInt("IAEventFight"), 3, 6);   // drawn again
+    }
+
+    [Fact]
+    public void AWonFightAgainstTheLastBossMarksItDefeatedAndEndsTheEvent()
+    {
+        play.ToMainMenu();
+        Gm.iaBossDisplayRules.list[0].iaType = IADisplayRule.IAType.Boss;   // the dark kitsune as the only boss
+        PlayerPrefs.SetInt("IAEventFight", 0);
+        MyWeapon.statModifier.atkModifier = 5000;
+
+        Assert.True(ArenaFightWon());
+        Assert.Equal(1, PlayerPrefs.GetInt("DarkKitsune"));
+        Assert.Equal(0, PlayerPrefs.GetInt("IAEventEnable"));
     }
 }

@@ -93,6 +93,8 @@ public class FriendsTests : IDisposable
 
         Search("FRIEND02");
         Assert.True(Play.RunUntil(() => FriendManager.instance.friends.Count == 1));
+        Search("FRIEND02");   // again: the first search's row leaves the list with the screen
+        Assert.True(Play.RunUntil(() => FriendManager.instance.friends.Count == 1 && FriendManager.instance.friends[0] != null));
         Assert.Equal("Friend", FriendManager.instance.friends[0].userName.text);
         Play.Call("FriendItemList.AddFriend");
         Assert.True(FriendReceives("REQUEST|1"));
@@ -137,8 +139,10 @@ public class FriendsTests : IDisposable
         Play.Call("Chat.Send");
         Assert.True(FriendReceives("CHAT|1|hello friend"));
 
+        chat.inputText.text = "half a repl";   // being typed when the answer comes
         FriendSends("CHAT|2|hi back");
         Assert.True(Play.RunUntil(() => chat.chatPanel.GetComponentsInChildren<Text>().Any(t => t.text == "Friend : hi back")));
+        Assert.Equal("half a repl", chat.inputText.text);
     }
 
     [Fact]
@@ -158,6 +162,21 @@ public class FriendsTests : IDisposable
             Assert.Equal(EmailsS.AttachmentType.Energy, attachment.type);
             Assert.Equal(1, attachment.count);
         }
+    }
+
+    [Fact]
+    public void GiftsToAllCountOnlyTheFriendsSentAGift()
+    {
+        SeedFriends(2);
+        lock (Store.Lock) Store.LastGift[(1, 100)] = DateTime.Now;   // the first one had a gift today
+        OpenRoom();
+        long before = GameManager.instance.playerProfil.user.battlePoint;
+
+        Play.Call("FriendManager.SendToAll");
+
+        Assert.True(Play.RunUntil(() => { lock (Store.Lock) return Store.Of("emails", 101).Any(); }));
+        Play.Wait(1);
+        Assert.Equal(before + 1, GameManager.instance.playerProfil.user.battlePoint);   // one medal, for the one gift sent
     }
 
     [Fact]

@@ -34,6 +34,14 @@ public class MatchTests : IDisposable
             Assert.True(Play.RunUntil(() => { System.Threading.Thread.Sleep(30); return Player2Mgr.instance?.playerInfo.playerName.text == "Friend"; }, 90));
             Assert.False(Phase0Manager.instance.IsIA);
             Assert.True(Play.RunUntil(() => SceneManager.GetActiveScene().name == "SystemFight" && Player2Mgr.instance.player2.user.userId == 2));
+
+            // The friend drops out of the fight: the popup waits for the reconnection delay.
+            friend.Kill(true);
+            Assert.True(Play.RunUntil(() => { System.Threading.Thread.Sleep(30); return ConnectionManager.instance.roomData.LastDeconectionTime > 0; }, 30));
+            Play.Wait(ConnectionManager.instance.maxDisconnectionDelay / 2);
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<PopUpInfo>(), p => p.name == "PlayerDisconnected");
+            Play.Wait(ConnectionManager.instance.maxDisconnectionDelay);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<PopUpInfo>(), p => p.name == "PlayerDisconnected");
         }
         finally
         {

@@ -32,4 +32,14 @@ public class StartTests : IDisposable
         Assert.Equal("SplashScreen", SceneManager.GetActiveScene().name);
         Assert.Equal(0, RestIO.instance.userId);
     }
+
+    [Fact]
+    public void AnAnswerTheGameDoesNotKnowStillReachesTheCaller()
+    {
+        play.ToMainMenu();
+        Exception error = null;
+        RestIO.instance.Request<object>("Nothing", "Here", null, new Action<object, Exception, object>[] { (o, e, s) => error = e });   // the server answers 404
+        Assert.True(Play.RunUntil(() => error != null, 10));
+        Assert.IsType<InternetException>(error);
+    }
 }
