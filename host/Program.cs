@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public static class GamePlayer
 {
-    // For each scene the game loads, the root components that drive it (notes: jobs-and-server.md §1.4),
+    // For each scene the game loads, the root components that drive it,
     // with the values its inspector holds ("Type field=value").
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
