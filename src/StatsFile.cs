@@ -1,5 +1,4 @@
 // Missing game type, written from its callers: the stats file SpiritUnlockSteps checks (an asset holding a StatS).
-// Named Stats.2.cs because Stats.cs (StatS) takes the name on case-insensitive disks, like UserSpiritSkinS.2.cs.
 using UnityEngine;
 
 public class Stats : ScriptableObject
