@@ -309,7 +309,7 @@ public static class GamePlayer
                 GameObject go = new GameObject(t.IsArray ? field + i : field);
                 go.transform.SetParent(owner.transform, false);
                 Build(go, p[0]);
-                parts.SetValue(e == typeof(GameObject) ? go : (object)go.GetComponent(e), i);
+                parts.SetValue(e == typeof(GameObject) ? go : go.GetComponent(e), i);
             }
             return t.IsArray ? parts : parts.GetValue(0);
         }

@@ -70,7 +70,7 @@ public class DesignerString : DesignerItem {
                     values = (List<string>)_fieldLinked.GetValue(_item);
                 }
                 values[_index] = stringInput.text;
-                _fieldLinked.SetValue(_itemSO != null ? (object)_itemSO : _item, values);
+                _fieldLinked.SetValue(_itemSO != null ? _itemSO : _item, values);
             } else {
                 string[] values = null;
                 if (_itemSO != null) {
@@ -79,7 +79,7 @@ public class DesignerString : DesignerItem {
                     values = (string[])_fieldLinked.GetValue(_item);
                 }
                 values[_index] = stringInput.text;
-                _fieldLinked.SetValue(_itemSO != null ? (object)_itemSO : _item, values);
+                _fieldLinked.SetValue(_itemSO != null ? _itemSO : _item, values);
             }
         } else {
             if(stringInput != null) {

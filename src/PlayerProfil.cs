@@ -79,7 +79,7 @@ public class PlayerProfil : BaseSO
             return;
         _updating = true;
         int id = user != null && user.userId > 0 ? user.userId : RestIO.instance.userId;
-        RestIO.instance.Request<UserNetwork>("Profil", "GetProfil", id > 0 ? (object)id : null,
+        RestIO.instance.Request<UserNetwork>("Profil", "GetProfil", id > 0 ? id : null,
             new Action<object, Exception, object>[] { UpdateSOCallback }, startTime, true, true, RestIO.RESTMethod.GET);
     }
 

@@ -27,6 +27,6 @@ public class ValueType
 
     public object GetValue()
     {
-        return isRange ? (object)new int[] { min, max } : value;
+        return isRange ? new int[] { min, max } : value;
     }
 }

@@ -183,8 +183,7 @@ namespace IALogic
                     return;
                 SymbolFight.ActionType right = theirs.fightType == SymbolFightNetwork.FightType.Benefit ? SymbolFight.ActionType.Attack : SymbolFight.ActionType.Defend;
                 SymbolFight.ActionType wrong = right == SymbolFight.ActionType.Attack ? SymbolFight.ActionType.Defend : SymbolFight.ActionType.Attack;
-                bool ok = ReactsRight();
-                MainBot.ReactSymbol(ok ? right : wrong, ReactFill());
+                MainBot.ReactSymbol(ReactsRight() ? right : wrong, ReactFill());
                 return;
             }
 

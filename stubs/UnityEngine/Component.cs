@@ -52,8 +52,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            object r = Engine.CallByName(this, methodName, value, true);
-            return r is IEnumerator e ? Engine.StartCoroutine(this, e, methodName) : null;
+            return Engine.CallByName(this, methodName, value, true) is IEnumerator e ? Engine.StartCoroutine(this, e, methodName) : null;
         }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
