@@ -248,7 +248,7 @@ public class FriendsTests : IDisposable
     [Fact]
     public void PastFiftyFriendsNoRequestIsSent()
     {
-        SeedFriends(50);
+        SeedFriends(Friends.MAXFRIENDS);
         OpenRoom();
         Assert.Equal("50 / 50", FriendManager.instance.totalFriends.text);
 
@@ -263,7 +263,7 @@ public class FriendsTests : IDisposable
     [Fact]
     public void TheFiftiethFriendCanBeAccepted()
     {
-        SeedFriends(49);
+        SeedFriends(Friends.MAXFRIENDS - 1);
         lock (Store.Lock) Store.Friendships.Add(new JsonObject { ["userId"] = 2, ["friendId"] = 1, ["accepted"] = false });
         OpenRoom();
 
