@@ -24,7 +24,7 @@ public class AfterFightTests : IDisposable
     }
 
     JsonObject Stored(int userId) => Server(s => (JsonObject)s.Profiles[userId].DeepClone());
-    int StoredRank() => Store.I(Store.P((JsonObject)Stored(1)["stats"], "Rank"));
+    int StoredRank() => Store.ToInt(Store.Member((JsonObject)Stored(1)["stats"], "Rank"));
     void SetRank(int userId, int rank) => Server(s => ((JsonObject)s.Profiles[userId]["stats"])["Rank"] = rank);
 
     // The arena's bot to a real fight: to win, a hammer that knocks out in one blow, a random symbol each slot and the reaction its
@@ -68,9 +68,9 @@ public class AfterFightTests : IDisposable
         Assert.Equal(1, Me.stats.Victory);
 
         Play.Call("FightOptions.StartShowReward");
-        Assert.True(Play.RunUntil(() => Store.I(Stored(1)["battlePoint"]) == 1050 && StoredRank() == 120 + P4.RankP1Diff));
+        Assert.True(Play.RunUntil(() => Store.ToInt(Stored(1)["battlePoint"]) == 1050 && StoredRank() == 120 + P4.RankP1Diff));
         Assert.Equal(0.2, (double)Stored(1)["level"]["xp"], 3);
-        Assert.Equal(1, Store.I(Store.P((JsonObject)Stored(1)["stats"], "Victory")));
+        Assert.Equal(1, Store.ToInt(Store.Member((JsonObject)Stored(1)["stats"], "Victory")));
         Play.Wait(2);
         Assert.Equal("(+" + P4.RankP1Diff + ")", UnityEngine.Object.FindObjectOfType<RankManager>().deltaTxt.text);
         Assert.Equal("1 050", UnityEngine.Object.FindObjectOfType<RewardAnimator>().battlePointsAnim.GetComponent<UnityEngine.UI.Text>().text);
@@ -88,7 +88,7 @@ public class AfterFightTests : IDisposable
         Assert.Equal(120 + P4.RankP1Diff, StoredRank());   // FighterManager took it when the fight began
 
         Play.Call("FightOptions.StartShowReward");
-        Assert.True(Play.RunUntil(() => Store.I(Stored(1)["battlePoint"]) == 1010));
+        Assert.True(Play.RunUntil(() => Store.ToInt(Stored(1)["battlePoint"]) == 1010));
         Assert.Equal(120 + P4.RankP1Diff, StoredRank());
     }
 
@@ -157,9 +157,9 @@ public class AfterFightTests : IDisposable
 
         Assert.True(Play.RunUntil(() => Server(s => s.Of("emails", 1).Any(m => (string)m["message"] == "##Achievements:AchievementMessage##"))));
         JsonObject mail = Server(s => s.Of("emails", 1).Single(m => (string)m["message"] == "##Achievements:AchievementMessage##"));
-        Assert.Equal((int)EmailsS.MessageType.Gift, Store.I(mail["type"]));
-        Assert.Equal((int)EmailsS.AttachmentType.Gems, Store.I(mail["attachment"]["type"]));
-        Assert.Equal(10, Store.I(mail["attachment"]["count"]));
+        Assert.Equal((int)EmailsS.MessageType.Gift, Store.ToInt(mail["type"]));
+        Assert.Equal((int)EmailsS.AttachmentType.Gems, Store.ToInt(mail["attachment"]["type"]));
+        Assert.Equal(10, Store.ToInt(mail["attachment"]["count"]));
         Assert.True(GameManager.instance.achievements.list.Single(a => a.unicID == "FirstForge").Ended);
         Assert.False(GameManager.instance.achievements.list.Single(a => a.unicID == "Level2").Ended);
         Assert.Equal(1, GameManager.instance.quests.list.Single(q => q.eventId == "EquipmentForge").currentStep);

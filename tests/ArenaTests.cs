@@ -24,7 +24,7 @@ public class ArenaTests : IDisposable
         lock (play.server.Store.Lock) return read(play.server.Store);
     }
 
-    int ServerEnergy => Server(s => Store.I(s.Profiles[1]["energy"]));
+    int ServerEnergy => Server(s => Store.ToInt(s.Profiles[1]["energy"]));
 
     void OpenArena()
     {
@@ -51,7 +51,7 @@ public class ArenaTests : IDisposable
             Play.Call("PhasePre0JinraiLiteInfo.OnClick");
             Play.Call("PhasePre0Manager.CloseJinraisSelector", "true");
         }
-        Assert.True(Play.RunUntil(() => Server(s => s.Of("spirits", 1).Any(x => Store.I(x["jinraiIdSlot1"]) == 40 && Store.I(x["jinraiIdSlot2"]) == 41 && Store.I(x["jinraiIdSlot3"]) == 42))));
+        Assert.True(Play.RunUntil(() => Server(s => s.Of("spirits", 1).Any(x => Store.ToInt(x["jinraiIdSlot1"]) == 40 && Store.ToInt(x["jinraiIdSlot2"]) == 41 && Store.ToInt(x["jinraiIdSlot3"]) == 42))));
 
         StartToPhase0();
         Assert.Equal(4, EnergyMgr.instance.GetEnergyAmount());

@@ -12,8 +12,8 @@ public class ArmoryTests : IDisposable
 
     public void Dispose() => play.Dispose();
 
-    JsonObject Stored(string kind, int id) { lock (play.server.Store.Lock) return (JsonObject)play.server.Store.Of(kind, 1).FirstOrDefault(i => Store.I(i["id"]) == id)?.DeepClone(); }
-    int Profile(string field) { lock (play.server.Store.Lock) return Store.I(play.server.Store.Profiles[1][field]); }
+    JsonObject Stored(string kind, int id) { lock (play.server.Store.Lock) return (JsonObject)play.server.Store.Of(kind, 1).FirstOrDefault(i => Store.ToInt(i["id"]) == id)?.DeepClone(); }
+    int Profile(string field) { lock (play.server.Store.Lock) return Store.ToInt(play.server.Store.Profiles[1][field]); }
     JsonObject StoredSlot1() { lock (play.server.Store.Lock) return (JsonObject)play.server.Store.Smiths[1]["forgeSlot1"].DeepClone(); }
     bool Server(Func<bool> done) => Play.RunUntil(() => { lock (play.server.Store.Lock) return done(); });
     static EquipmentSelectorManager Armory => UnityEngine.Object.FindObjectOfType<EquipmentSelectorManager>();
@@ -60,7 +60,7 @@ public class ArmoryTests : IDisposable
         Equip(10, spirit.EquipedHammer);
         Play.Call("EquipmentSelectorManager.OnShieldClick");
         Equip(20, spirit.EquipedShield);
-        Assert.True(Server(() => Store.I(Stored("spirits", 1)["weaponId"]) == 10 && Store.I(Stored("spirits", 1)["shieldId"]) == 20));
+        Assert.True(Server(() => Store.ToInt(Stored("spirits", 1)["weaponId"]) == 10 && Store.ToInt(Stored("spirits", 1)["shieldId"]) == 20));
 
         spirit.EquipedShield.OnItemClick();
         Assert.Equal("Iron Set(2/2)", Armory.spiritEquipmentDisplayer.setNameTxt.text);
@@ -68,7 +68,7 @@ public class ArmoryTests : IDisposable
 
         spirit.EquipedHammer.OnItemClick();
         Play.Call("EquipmentSelectorEquipmentDisplayer.OnEquipClick");
-        Assert.True(Server(() => Store.I(Stored("spirits", 1)["weaponId"]) == 0));
+        Assert.True(Server(() => Store.ToInt(Stored("spirits", 1)["weaponId"]) == 0));
         Play.Wait(0.5f);
         Assert.True(spirit.EquipedHammer.userEquipment.isDefault);
         Assert.Contains(Armory.equipmentList, i => i.userEquipment.id == 10);
@@ -82,12 +82,12 @@ public class ArmoryTests : IDisposable
         OpenArmory();
         Equip(17, Armory.spiritList[0].EquipedHammer);
         int first = Armory.spiritList[0].userSpirit.spiritId;
-        Assert.True(Server(() => Store.I(Stored("weapons", 17)["linkedSpirit"]) == first));   // the link is kept on the server
+        Assert.True(Server(() => Store.ToInt(Stored("weapons", 17)["linkedSpirit"]) == first));   // the link is kept on the server
         Armory.spiritList[0].EquipedHammer.OnItemClick();
         Play.Call("EquipmentSelectorEquipmentDisplayer.OnEquipClick");   // off the spirit, still linked to it
         Play.Wait(0.5f);
         Equip(17, Armory.spiritList[1].EquipedHammer);   // the linked popup: 5 gems (Common)
-        Assert.True(Server(() => Profile("gems") == 45 && Store.I(Stored("spirits", 6)["weaponId"]) == 17 && Store.I(Stored("weapons", 17)["linkedSpirit"]) == 2));
+        Assert.True(Server(() => Profile("gems") == 45 && Store.ToInt(Stored("spirits", 6)["weaponId"]) == 17 && Store.ToInt(Stored("weapons", 17)["linkedSpirit"]) == 2));
     }
 
     [Fact]
@@ -106,7 +106,7 @@ public class ArmoryTests : IDisposable
         Smith smith = GameManager.instance.smith;
         Assert.True(Play.RunUntil(() => smith.forgeSlot1.slotState == ForgeSlot.State.Busy));
         Assert.InRange((smith.forgeSlot1.endForging - start).TotalSeconds - smith.smithStats.GetLockTime(Rarity.Useless, 0) * 3600, 0, 2);
-        Assert.True(Server(() => Stored("weapons", 12) == null && Store.I(play.server.Store.Smiths[1]["xp"]) == 10 && (bool)Stored("weapons", 11)["forging"]));
+        Assert.True(Server(() => Stored("weapons", 12) == null && Store.ToInt(play.server.Store.Smiths[1]["xp"]) == 10 && (bool)Stored("weapons", 11)["forging"]));
 
         Play.Wait(30);
         Play.Call("EquipmentSmithSlot.Retrieve");
@@ -115,8 +115,8 @@ public class ArmoryTests : IDisposable
         Play.Wait(7);
         Play.Call("EquipmentSmithSlot.Retrieve");
         Assert.Equal(TranslationManager.GetTranslationStatic("EquipmentWellForged", "Smith"), Shown<PopUpInfo>().message.text);
-        Assert.True(Server(() => Store.I(Stored("weapons", 11)["forgedCount"]) == 1 && Store.I(Stored("weapons", 11)["modifier"]["atkModifier"]) == 5
-            && !(bool)Stored("weapons", 11)["forging"] && Store.I(StoredSlot1()["slotState"]) == (int)ForgeSlot.State.Available));
+        Assert.True(Server(() => Store.ToInt(Stored("weapons", 11)["forgedCount"]) == 1 && Store.ToInt(Stored("weapons", 11)["modifier"]["atkModifier"]) == 5
+            && !(bool)Stored("weapons", 11)["forging"] && Store.ToInt(StoredSlot1()["slotState"]) == (int)ForgeSlot.State.Available));
     }
 
     [Fact]
@@ -140,8 +140,8 @@ public class ArmoryTests : IDisposable
         Play.Call("PopUpUseRessources.Exchange");
         string forged = TranslationManager.GetTranslationStatic("EquipmentWellForged", "Smith");
         Assert.True(Play.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PopUpInfo>().Any(p => p.message.text == forged)));
-        Assert.True(Server(() => Profile("gems") == 49 && Store.I(Stored("weapons", 11)["forgedCount"]) == 1
-            && Store.I(StoredSlot1()["slotState"]) == (int)ForgeSlot.State.Available));
+        Assert.True(Server(() => Profile("gems") == 49 && Store.ToInt(Stored("weapons", 11)["forgedCount"]) == 1
+            && Store.ToInt(StoredSlot1()["slotState"]) == (int)ForgeSlot.State.Available));
     }
 
     [Fact]

@@ -297,7 +297,7 @@ public class FightTests : IDisposable
         GameServer.Store store = play.server.Store;
         Play.Call("PopUpContinue.CanceledExchange");   // declines "Continue ?"
         Assert.True(Play.RunUntil(() => { lock (store.Lock) return Scene == "Phase4" && store.BossDamage.GetValueOrDefault(1) == damage; }));
-        lock (store.Lock) Assert.Equal(100000 - damage, GameServer.Store.I(store.BossEvent["currentLife"]));
+        lock (store.Lock) Assert.Equal(100000 - damage, GameServer.Store.ToInt(store.BossEvent["currentLife"]));
 
         Play.Call("FightOptions.GoToMainMenu");
         Assert.True(Play.RunUntil(() => Scene == "Main Menu"));

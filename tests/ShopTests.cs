@@ -14,7 +14,7 @@ public class ShopTests : IDisposable
 
     public void Dispose() => play.Dispose();
 
-    int Stored(string field) { lock (play.server.Store.Lock) return Store.I(play.server.Store.Profiles[1][field]); }
+    int Stored(string field) { lock (play.server.Store.Lock) return Store.ToInt(play.server.Store.Profiles[1][field]); }
     int StoredCount(string kind) { lock (play.server.Store.Lock) return play.server.Store.Of(kind, 1).Count; }
     static UserNetwork User => GameManager.instance.playerProfil.user;
     static void Pass(float seconds) { float step = Engine.FrameStep; Engine.FrameStep = 1; try { Play.Wait(seconds); } finally { Engine.FrameStep = step; } }

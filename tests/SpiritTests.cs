@@ -43,7 +43,7 @@ public class SpiritTests : IDisposable
 
     void SetOnServer(string field, JsonNode value) => Server(s => s.Profiles[1][field] = value);
 
-    int ServerJinraiLevel(int jinraiId) => Server(s => s.Of("jinrais", 1).Where(j => Store.I(j["jinraiId"]) == jinraiId).Select(j => Store.I(j["jinraiLevel"])).FirstOrDefault());
+    int ServerJinraiLevel(int jinraiId) => Server(s => s.Of("jinrais", 1).Where(j => Store.ToInt(j["jinraiId"]) == jinraiId).Select(j => Store.ToInt(j["jinraiLevel"])).FirstOrDefault());
 
     [Fact]
     public void UnlockingASpiritSpendsItsRunesAndTheServerKeepsItWithItsSkin()
@@ -54,10 +54,10 @@ public class SpiritTests : IDisposable
 
         ConfirmUnlock(details);
 
-        Assert.True(Play.RunUntil(() => Server(s => s.Of("spirits", 1).Any(x => Store.I(x["spiritId"]) == 2 && Store.I(x["spiritSkinId"]) == 3)
-            && s.Of("skins", 1).Any(x => Store.I(x["spiritSkinId"]) == 3))));
+        Assert.True(Play.RunUntil(() => Server(s => s.Of("spirits", 1).Any(x => Store.ToInt(x["spiritId"]) == 2 && Store.ToInt(x["spiritSkinId"]) == 3)
+            && s.Of("skins", 1).Any(x => Store.ToInt(x["spiritSkinId"]) == 3))));
         Assert.Equal(5, Gm.playerProfil.GetRunes(2));
-        Assert.Equal(5, Server(s => Store.I(s.Profiles[1]["runes"][0]["count"])));
+        Assert.Equal(5, Server(s => Store.ToInt(s.Profiles[1]["runes"][0]["count"])));
         Assert.Equal("5", details.spiritUnlockCost.text);
         Assert.False(details.spiritLocker.gameObject.activeSelf);
     }
@@ -97,7 +97,7 @@ public class SpiritTests : IDisposable
         thunder.OnImproveClick();
         Assert.True(Play.RunUntil(() => ServerJinraiLevel(1) == 2 && thunder.jinraiLevel.text.EndsWith(" 2/3")));
         Assert.Equal(3, Gm.playerProfil.JinraiParchment);
-        Assert.Equal(3, Server(s => Store.I(s.Profiles[1]["jinraiParchment"])));
+        Assert.Equal(3, Server(s => Store.ToInt(s.Profiles[1]["jinraiParchment"])));
         Assert.Equal("x28", thunder.improveCost.text);
         Assert.Contains("Hits for [24 - 45] damage.", thunder.jinraiDescription.text);
     }
@@ -115,7 +115,7 @@ public class SpiritTests : IDisposable
         Assert.Equal("2", ((PopUpGoToGambling)PopUpManager.Instance.currentPopUp).ressourcesTxt.text);
         Assert.Equal(1, thunder.jinraiInfo.infos.level);
         Assert.Equal(1, ServerJinraiLevel(1));
-        Assert.Equal(5, Server(s => Store.I(s.Profiles[1]["jinraiParchment"])));
+        Assert.Equal(5, Server(s => Store.ToInt(s.Profiles[1]["jinraiParchment"])));
     }
 
     [Fact]

@@ -18,7 +18,7 @@ public class TutorialTests : IDisposable
     static string Step => TutorialManager.CurrentTutorial?.CurrentStep();
     static string Say(string key) => TranslationManager.GetTranslationStatic(key, "Tutorial");
     bool Server(Func<bool> done) => Play.RunUntil(() => { lock (play.server.Store.Lock) return done(); });
-    bool Done(int tutorialId) => Server(() => play.server.Store.Profiles[3]["doneTutorials"].AsArray().Any(t => Store.I(t) == tutorialId));
+    bool Done(int tutorialId) => Server(() => play.server.Store.Profiles[3]["doneTutorials"].AsArray().Any(t => Store.ToInt(t) == tutorialId));
     void Seed(string field, JsonNode value) { lock (play.server.Store.Lock) play.server.Store.Profiles[3][field] = value; }
 
     /// The player reads a line: a touch writes the rest of it at once, another leaves it.
@@ -101,7 +101,7 @@ public class TutorialTests : IDisposable
         Play.Call("EquipmentSelectorEquipmentForge.OnForgeClick");
         Assert.True(Play.RunUntil(() => Step == "ForgeBar"));
         ReadLine();
-        Assert.True(Server(() => Store.I(play.server.Store.Profiles[3]["gems"]) == 20));
+        Assert.True(Server(() => Store.ToInt(play.server.Store.Profiles[3]["gems"]) == 20));
         Assert.True(Done(2));
 
         Play.Wait(3);

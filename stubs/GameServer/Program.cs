@@ -126,13 +126,13 @@ namespace GameServer
         static IResult Exists(string body) => Results.Text(body, "application/json", statusCode: 406);  // client: ExistException(body)
 
         static List<JsonObject> Objects(JsonNode n) => n is JsonArray a ? a.OfType<JsonObject>().ToList() : n is JsonObject o ? new List<JsonObject> { o } : new List<JsonObject>();
-        static List<int> Ints(JsonNode n) => n is JsonArray a ? a.Select(Store.I).ToList() : n is JsonObject o ? o.Select(kv => Store.I(kv.Value)).ToList() : new List<int>();
+        static List<int> Ints(JsonNode n) => n is JsonArray a ? a.Select(Store.ToInt).ToList() : n is JsonObject o ? o.Select(kv => Store.ToInt(kv.Value)).ToList() : new List<int>();
 
         static readonly Regex EquipmentCall = new Regex("^(get|addorupdate|delete)(weapon|shield)(s?)$");
 
         static IResult Dispatch(Store s, int me, string c, string m, JsonNode arg)
         {
-            int id = Store.I(arg);
+            int id = Store.ToInt(arg);
             var obj = arg as JsonObject;
             switch (c + "/" + m)
             {
@@ -149,7 +149,7 @@ namespace GameServer
                     return s.Profiles.TryGetValue(id == 0 ? me : id, out var profile) ? Json(profile) : NotFound;
                 case "profil/updateprofil":
                 {
-                    int uid = obj == null ? 0 : Store.I(Store.P(obj, "userId"));
+                    int uid = obj == null ? 0 : Store.ToInt(Store.Member(obj, "userId"));
                     if (uid == 0) uid = me;
                     if (obj == null || !s.Profiles.TryGetValue(uid, out var stored)) return NotFound;
                     foreach (var kv in obj.ToList())
@@ -163,18 +163,18 @@ namespace GameServer
                 }
                 case "profil/getprofils":
                 {
-                    string gameId = (string)Store.P(obj, "gameId");
-                    int uid = s.Profiles.Where(p => string.Equals((string)Store.P(p.Value, "gameId"), gameId, StringComparison.OrdinalIgnoreCase)).Select(p => p.Key).FirstOrDefault();
+                    string gameId = (string)Store.Member(obj, "gameId");
+                    int uid = s.Profiles.Where(p => string.Equals((string)Store.Member(p.Value, "gameId"), gameId, StringComparison.OrdinalIgnoreCase)).Select(p => p.Key).FirstOrDefault();
                     return uid == 0 ? NotFound : Json(s.FriendView(me, uid));
                 }
                 case "profil/getfacebookprofils":
                 {
                     var ids = (arg as JsonArray)?.Select(x => x?.ToString()).Where(x => !string.IsNullOrEmpty(x)).ToList() ?? new List<string>();
-                    return Json(s.Profiles.Where(p => ids.Contains((string)Store.P(p.Value, "fbId"))).Select(p => s.FriendView(me, p.Key)).ToList());
+                    return Json(s.Profiles.Where(p => ids.Contains((string)Store.Member(p.Value, "fbId"))).Select(p => s.FriendView(me, p.Key)).ToList());
                 }
                 case "profil/gettop100":
                     return Json(s.Profiles.Keys.Select(uid => s.FriendView(me, uid))
-                        .OrderByDescending(f => Store.I(f["rank"])).ThenByDescending(f => Store.L(f["totalWins"])).Take(100).ToList());
+                        .OrderByDescending(f => Store.ToInt(f["rank"])).ThenByDescending(f => Store.ToLong(f["totalWins"])).Take(100).ToList());
 
                 // ---- spirits, jinrais, skins, smith ----
                 case "userspirits/getspirits": return Json(s.Of("spirits", id));
@@ -185,7 +185,7 @@ namespace GameServer
                 case "userspiritskins/addskin":
                 {
                     if (obj == null) return Doublon;
-                    var owned = s.Of("skins", me).FirstOrDefault(k => Store.I(k["spiritSkinId"]) == Store.I(Store.P(obj, "spiritSkinId")));
+                    var owned = s.Of("skins", me).FirstOrDefault(k => Store.ToInt(k["spiritSkinId"]) == Store.ToInt(Store.Member(obj, "spiritSkinId")));
                     return owned != null ? Exists(owned.ToJsonString(Plain)) : Json(s.Upsert("skins", obj, me));
                 }
                 case "usersmith/getsmith":
@@ -214,7 +214,7 @@ namespace GameServer
                     var ids = Ints(arg);
                     int asker = ids.Count > 1 ? ids[1] : 0;
                     var f = s.Friendship(me, asker);
-                    if (f == null || Store.I(f["friendId"]) != me) return NotFound;
+                    if (f == null || Store.ToInt(f["friendId"]) != me) return NotFound;
                     if ((bool)f["accepted"]) return Doublon;
                     f["accepted"] = true;
                     return Done;
@@ -237,7 +237,7 @@ namespace GameServer
                     foreach (var mail in Objects(arg)) s.AddEmail(mail, me);
                     return Done;
                 case "emails/deleteemail":
-                    return obj != null && s.Remove("emails", Store.I(obj["id"]), me) ? Done : NotFound;
+                    return obj != null && s.Remove("emails", Store.ToInt(obj["id"]), me) ? Done : NotFound;
 
                 // ---- daily rewards ----
                 case "dailyrewards/getdailyrewards": return Json(s.DailyRewards);
@@ -249,8 +249,8 @@ namespace GameServer
                 case "bossevents/addscorebosslifebar":
                 {
                     var v = Ints(arg);   // ip<bossEventId, userId, score>
-                    if (s.BossEvent == null || v.Count < 3 || v[0] != Store.I(s.BossEvent["id"])) return NotFound;
-                    s.BossEvent["currentLife"] = Math.Max(0, Store.I(s.BossEvent["currentLife"]) - v[2]);
+                    if (s.BossEvent == null || v.Count < 3 || v[0] != Store.ToInt(s.BossEvent["id"])) return NotFound;
+                    s.BossEvent["currentLife"] = Math.Max(0, Store.ToInt(s.BossEvent["currentLife"]) - v[2]);
                     s.BossDamage[v[1]] = s.BossDamage.GetValueOrDefault(v[1]) + v[2];
                     return Json(s.BossEvent);
                 }
@@ -258,7 +258,7 @@ namespace GameServer
                     return Json(BossRanks(s, me));
                 case "bossevents/getrank":
                 {
-                    var mine = BossRanks(s, me).FirstOrDefault(f => Store.I(f["id"]) == id);
+                    var mine = BossRanks(s, me).FirstOrDefault(f => Store.ToInt(f["id"]) == id);
                     if (mine != null) return Json(mine);
                     if (!s.Profiles.ContainsKey(id)) return NotFound;
                     var view = s.FriendView(me, id);
@@ -280,7 +280,7 @@ namespace GameServer
                         var saved = Objects(arg).Select(x => s.Upsert(kind, x, me)).ToList();
                         return many ? Done : saved.Count == 0 ? Doublon : Json(saved[0]);
                     default:
-                        int n = Objects(arg).Count(x => s.Remove(kind, Store.I(x["id"]), me));
+                        int n = Objects(arg).Count(x => s.Remove(kind, Store.ToInt(x["id"]), me));
                         return many || n > 0 ? Done : NotFound;
                 }
             }

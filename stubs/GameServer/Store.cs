@@ -43,7 +43,7 @@ namespace GameServer
             foreach (string k in Kinds) s.Items[k] = new List<JsonObject>();
             foreach (JsonObject a in root["accounts"].AsArray())
             {
-                int uid = I(a["userId"]);
+                int uid = ToInt(a["userId"]);
                 s.Accounts.Add(new JsonObject { ["email"] = (string)a["email"], ["password"] = (string)a["password"], ["userId"] = uid });
                 var profile = (JsonObject)a["profile"].DeepClone();
                 profile["userId"] = uid;
@@ -65,20 +65,20 @@ namespace GameServer
             if (root["bossEvent"] is JsonObject be)
             {
                 s.BossEvent = (JsonObject)be.DeepClone();
-                int days = I(s.BossEvent["durationDays"]);
+                int days = ToInt(s.BossEvent["durationDays"]);
                 s.BossEvent.Remove("durationDays");
                 if (s.BossEvent["startDate"] == null) s.BossEvent["startDate"] = DateTime.Today;
                 if (s.BossEvent["endDate"] == null) s.BossEvent["endDate"] = DateTime.Today.AddDays(days > 0 ? days : 7);
                 if (s.BossEvent["isOpen"] == null) s.BossEvent["isOpen"] = true;
             }
-            s.nextId = 1 + s.Items.Values.SelectMany(l => l).Select(i => I(i["id"])).DefaultIfEmpty(0).Max();
+            s.nextId = 1 + s.Items.Values.SelectMany(l => l).Select(i => ToInt(i["id"])).DefaultIfEmpty(0).Max();
             return s;
         }
 
         // ---- helpers on JSON values ----
         public static string Owner(string kind) => kind == "emails" ? "destinationId" : "userId";
 
-        public static JsonNode P(JsonObject o, string name)
+        public static JsonNode Member(JsonObject o, string name)
         {
             if (o == null) return null;
             if (o.TryGetPropertyValue(name, out var v)) return v;
@@ -86,7 +86,7 @@ namespace GameServer
             return null;
         }
 
-        public static long L(JsonNode n)
+        public static long ToLong(JsonNode n)
         {
             if (n is not JsonValue) return 0;
             string t = n.ToJsonString().Trim('"');
@@ -94,7 +94,7 @@ namespace GameServer
             return double.TryParse(t, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? (long)d : 0;
         }
 
-        public static int I(JsonNode n) => (int)L(n);
+        public static int ToInt(JsonNode n) => (int)ToLong(n);
 
         static bool IsDefaultDate(JsonNode n) => n == null || n.ToJsonString().Contains("0001-01-01");
 
@@ -105,15 +105,15 @@ namespace GameServer
 
         public static int Level(JsonObject profile)
         {
-            var lv = P(profile, "level");
-            return lv is JsonObject o ? I(P(o, "Level")) : I(lv);
+            var lv = Member(profile, "level");
+            return lv is JsonObject o ? ToInt(Member(o, "Level")) : ToInt(lv);
         }
 
         // ---- accounts, tokens ----
         public int Login(string email, string password)
         {
             var a = Accounts.FirstOrDefault(x => string.Equals((string)x["email"], email, StringComparison.OrdinalIgnoreCase) && (string)x["password"] == password);
-            return a == null ? 0 : I(a["userId"]);
+            return a == null ? 0 : ToInt(a["userId"]);
         }
 
         public string NewToken(int uid)
@@ -126,7 +126,7 @@ namespace GameServer
         public int UserOf(string token) => token != null && Tokens.TryGetValue(token.Trim(), out int uid) ? uid : 0;
 
         // ---- user items ----
-        public List<JsonObject> Of(string kind, int uid) => Items[kind].Where(i => I(i[Owner(kind)]) == uid).ToList();
+        public List<JsonObject> Of(string kind, int uid) => Items[kind].Where(i => ToInt(i[Owner(kind)]) == uid).ToList();
 
         /// Stores the item for its owner (the caller unless an email); id > 0 updates, else a new id (or the owner's item with the same key).
         public JsonObject Upsert(string kind, JsonObject item, int uid, string key = null)
@@ -134,15 +134,15 @@ namespace GameServer
             var copy = (JsonObject)item.DeepClone();
             copy[Owner(kind)] = uid;
             var mine = Of(kind, uid);
-            int id = I(copy["id"]);
-            var old = mine.FirstOrDefault(i => id > 0 && I(i["id"]) == id)
-                ?? (key != null && id <= 0 ? mine.FirstOrDefault(i => I(P(i, key)) == I(P(copy, key))) : null);
-            if (old != null) { copy["id"] = I(old["id"]); Items[kind][Items[kind].IndexOf(old)] = copy; }
+            int id = ToInt(copy["id"]);
+            var old = mine.FirstOrDefault(i => id > 0 && ToInt(i["id"]) == id)
+                ?? (key != null && id <= 0 ? mine.FirstOrDefault(i => ToInt(Member(i, key)) == ToInt(Member(copy, key))) : null);
+            if (old != null) { copy["id"] = ToInt(old["id"]); Items[kind][Items[kind].IndexOf(old)] = copy; }
             else { copy["id"] = nextId++; Items[kind].Add(copy); }
             return (JsonObject)copy.DeepClone();
         }
 
-        public bool Remove(string kind, int id, int uid) => Items[kind].RemoveAll(i => I(i["id"]) == id && I(i[Owner(kind)]) == uid) > 0;
+        public bool Remove(string kind, int id, int uid) => Items[kind].RemoveAll(i => ToInt(i["id"]) == id && ToInt(i[Owner(kind)]) == uid) > 0;
 
         public void AddEmail(JsonObject mail, int sender)
         {
@@ -151,9 +151,9 @@ namespace GameServer
             e["id"] = nextId++;
             e["currentDate"] = DateTime.Now;
             FillEmail(e);
-            int from = I(e["senderId"]), to = I(e["destinationId"]);
+            int from = ToInt(e["senderId"]), to = ToInt(e["destinationId"]);
             Items["emails"].Add(e);
-            if (I(e["type"]) == 2) LastGift[(from, to)] = DateTime.Now;                      // FriendGift
+            if (ToInt(e["type"]) == 2) LastGift[(from, to)] = DateTime.Now;                      // FriendGift
             if (from == to && ((string)e["message"] ?? "").Contains("DailyRewards:DailyRewardMessage") && Daily.TryGetValue(to, out var d))
                 d["taken"] = true;                                                             // the daily reward was claimed
         }
@@ -165,21 +165,21 @@ namespace GameServer
             if ((string)d["day"] != today)
             {
                 if (d["day"] != null && (bool)d["taken"])
-                    d["step"] = (I(d["step"]) + 1) % Math.Max(1, DailyRewards.Count);
+                    d["step"] = (ToInt(d["step"]) + 1) % Math.Max(1, DailyRewards.Count);
                 if (d["day"] != null) d["taken"] = false;
                 d["day"] = today;
             }
-            return new JsonObject { ["step"] = I(d["step"]), ["taken"] = (bool)d["taken"] };
+            return new JsonObject { ["step"] = ToInt(d["step"]), ["taken"] = (bool)d["taken"] };
         }
 
         // ---- friends ----
         public JsonObject Friendship(int a, int b) => Friendships.FirstOrDefault(f =>
-            (I(f["userId"]) == a && I(f["friendId"]) == b) || (I(f["userId"]) == b && I(f["friendId"]) == a));
+            (ToInt(f["userId"]) == a && ToInt(f["friendId"]) == b) || (ToInt(f["userId"]) == b && ToInt(f["friendId"]) == a));
 
         /// Accepted friends, plus (when asked) users whose request to uid is pending.
         public List<int> FriendIds(int uid, bool withIncoming = false) => Friendships
-            .Where(f => (bool)f["accepted"] ? (I(f["userId"]) == uid || I(f["friendId"]) == uid) : withIncoming && I(f["friendId"]) == uid)
-            .Select(f => I(f["userId"]) == uid ? I(f["friendId"]) : I(f["userId"])).Distinct().ToList();
+            .Where(f => (bool)f["accepted"] ? (ToInt(f["userId"]) == uid || ToInt(f["friendId"]) == uid) : withIncoming && ToInt(f["friendId"]) == uid)
+            .Select(f => ToInt(f["userId"]) == uid ? ToInt(f["friendId"]) : ToInt(f["userId"])).Distinct().ToList();
 
         public bool IsConnected(int uid)
         {
@@ -192,21 +192,21 @@ namespace GameServer
         {
             var p = Profiles[other];
             var f = Friendship(viewer, other);
-            var stats = P(p, "stats") as JsonObject;
-            long wins = L(P(stats, "Victory")), losses = L(P(stats, "Defeat"));
+            var stats = Member(p, "stats") as JsonObject;
+            long wins = ToLong(Member(stats, "Victory")), losses = ToLong(Member(stats, "Defeat"));
             return new JsonObject
             {
                 ["id"] = other,
-                ["gameId"] = P(p, "gameId")?.DeepClone(),
-                ["name"] = P(p, "userName")?.DeepClone(),
-                ["avatarId"] = I(P(p, "avatarId")),
-                ["fbId"] = P(p, "fbId")?.DeepClone(),
+                ["gameId"] = Member(p, "gameId")?.DeepClone(),
+                ["name"] = Member(p, "userName")?.DeepClone(),
+                ["avatarId"] = ToInt(Member(p, "avatarId")),
+                ["fbId"] = Member(p, "fbId")?.DeepClone(),
                 ["isConnected"] = IsConnected(other),
                 ["signalId"] = Signal.TryGetValue(other, out var sig) ? sig : null,
-                ["friendAcceptedId"] = f != null && (bool)f["accepted"] ? I(f["friendId"]) : 0,
-                ["userAcceptedId"] = f != null ? I(f["userId"]) : 0,
+                ["friendAcceptedId"] = f != null && (bool)f["accepted"] ? ToInt(f["friendId"]) : 0,
+                ["userAcceptedId"] = f != null ? ToInt(f["userId"]) : 0,
                 ["playerLevel"] = Level(p),
-                ["rank"] = I(P(stats, "Rank")),
+                ["rank"] = ToInt(Member(stats, "Rank")),
                 ["totalBattles"] = wins + losses,
                 ["totalWins"] = wins,
                 ["lastSentGift"] = LastGift.TryGetValue((viewer, other), out var g) ? g : new DateTime(2000, 1, 1),
