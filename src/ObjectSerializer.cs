@@ -1,5 +1,7 @@
 // Missing game type, written from its callers: binary (de)serialization of the data sets and of the local save file.
+using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
@@ -26,7 +28,7 @@ public static class ObjectSerializer
             return null;
         using (var stream = new MemoryStream(data))
         {
-            return new BinaryFormatter().Deserialize(stream);
+            return new BinaryFormatter { Binder = new GameTypesBinder() }.Deserialize(stream);
         }
     }
 
@@ -66,9 +68,35 @@ public static class ObjectSerializer
 
     public static Wrapper DeserializeItem(string path, IFormatter formatter)
     {
+        formatter.Binder = new GameTypesBinder();
         using (FileStream stream = File.OpenRead(path))
         {
             return (Wrapper)formatter.Deserialize(stream);
+        }
+    }
+
+    /// Turns back into objects only the types the game writes: its own and the engine's, primitives, strings, dates, enums, and
+    /// arrays and generic collections of them. Any other type named in the bytes is refused.
+    private class GameTypesBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !Allowed(type))
+                throw new SerializationException("Type not allowed here: " + typeName);
+            return type;
+        }
+
+        private static bool Allowed(Type type)
+        {
+            if (type.HasElementType)
+                return Allowed(type.GetElementType());
+            if (type.IsGenericType && !type.GetGenericArguments().All(Allowed))
+                return false;
+            if (type.Assembly == typeof(object).Assembly)
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
+                    || type == typeof(TimeSpan) || type.Namespace == "System.Collections.Generic" || Nullable.GetUnderlyingType(type) != null;
+            return type.Assembly == typeof(ObjectSerializer).Assembly || type.Assembly == typeof(ScriptableObject).Assembly;
         }
     }
 

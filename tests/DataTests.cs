@@ -72,6 +72,17 @@ public class DataTests : IDisposable
     }
 
     [Fact]
+    public void ASaveFileHoldingATypeOutsideTheGameIsNotReadButReplaced()
+    {
+        string path = Path.Combine(Application.persistentDataPath, "FILE_NAME");
+        ObjectSerializer.SerializeItem(path, ObjectSerializer.ObjectToByteArray(new Version(1, 0)));
+
+        play.ToMainMenu();
+
+        Assert.IsType<System.Collections.Generic.Dictionary<string, byte[]>>(ObjectSerializer.ByteArrayToObject(ObjectSerializer.DeserializeItem(path, false)));
+    }
+
+    [Fact]
     public void ASetTheServerCannotAnswerIsLoggedAndTheMainMenuStillOpens()
     {
         lock (play.server.Store.Lock) play.server.Store.BossEvent = null;
