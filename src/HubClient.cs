@@ -15,7 +15,7 @@ public class HubClient : MonoBehaviour, IDisposable
     // -------------------------
     private HubConnection _hubConnection;
     private IHubProxy _hubProxy;
-    [SerializeField] private string signalRUrl = "http://www.game-hub.example/signalr/hubs";
+    [SerializeField] private string signalRUrl = "https://www.game-hub.example/signalr/hubs";
     private Subscription _subscription;
     public bool opponentBusy = false;
     public bool isPaused = false;
