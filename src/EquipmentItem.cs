@@ -210,8 +210,8 @@ public class EquipmentItem : DisplayableItem, IPointerClickHandler
                     SaveManager.instance.Save(GameManager.instance.userWeapons, false, EquipmentSelector.instance.SaveCallBack);
                     break;
                 case EquipmentType.Shield:
-                    GameManager.instance.userWeapons.Remove(userEquipment);
-                    SaveManager.instance.Save(GameManager.instance.userWeapons, false, EquipmentSelector.instance.SaveCallBack);
+                    GameManager.instance.userShields.Remove(userEquipment);
+                    SaveManager.instance.Save(GameManager.instance.userShields, false, EquipmentSelector.instance.SaveCallBack);
                     break;
             }
 
