@@ -9,7 +9,7 @@ public class MainMenuNotifiableDropDownMenu : MainMenuSimpleNotifiable, IMainMen
         if (notificationType == MainMenuNotificationManager.NotificationType.Mail)
         {
             canNotify |= (GameManager.instance.inGameMessages.list.Count > 0);
+            notifObject.enabled = canNotify;
         }
-        notifObject.enabled = canNotify;
     }
 }

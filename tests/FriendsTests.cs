@@ -13,7 +13,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The Room (menu Room): search and request, accept, online through the hub, chat, energy gifts as mails taken once,
+/// <summary>The Room (menu Room): search and request, accept, online through the hub, the menu's badges, chat, energy gifts as mails taken once,
 /// duel invitation, removal, unknown game id, the 50-friend limit; the hub's "TYPE|id|text" messages.
 /// The second account (friend@example.com, userId 2) is its hub connection and its REST calls.</summary>
 public class FriendsTests : IDisposable
@@ -123,6 +123,40 @@ public class FriendsTests : IDisposable
         Assert.True(FriendReceives("ACCEPT|1"));
         Assert.True(Play.RunUntil(() => { lock (Store.Lock) return Store.Of("emails", 2).Any(e => (int)e["type"] == (int)EmailsS.MessageType.InvitationAccepted); }));
         lock (Store.Lock) Assert.True((bool)Store.Friendship(1, 2)["accepted"]);
+    }
+
+    [Fact]
+    public void ARequestArrivingInTheMainMenuLeavesTheMenuBadgeOnForTheWaitingMail()
+    {
+        lock (Store.Lock) Store.Friendships.Clear();
+        FriendOnline();
+        play.ToMainMenu();
+        Image badge = UnityEngine.Object.FindObjectOfType<MainMenuNotifiableDropDownMenu>().notifObject;
+        Assert.True(badge.enabled);   // the welcome mail
+
+        Assert.Equal(200, FriendPosts("Friends/Add", "[2,1]"));
+        FriendSends("REQUEST|2");
+
+        Assert.True(Play.RunUntil(() => UnityEngine.Object.FindObjectOfType<MainMenuNotifiableRoom>().notifObject.enabled));
+        Assert.True(badge.enabled);
+    }
+
+    [Fact]
+    public void AnOfflineFriendsButtonGreysAndTakesBackItsOwnColourOnline()
+    {
+        FriendOnline();
+        OpenRoom();
+        FriendItemList item = FriendManager.instance.friends.Single();
+        Image icon = new GameObject("Icon").AddComponent<Image>();   // the duel button's icon, as its prefab holds it
+        icon.transform.SetParent(item.AcceptedButtons[3].transform, false);
+        icon.color = Color.red;
+
+        FriendSends("DISCONNECTED|2");
+        Assert.True(Play.RunUntil(() => !item.friend.isConnected));
+        Assert.NotEqual(Color.red, icon.color);
+        FriendSends("CONNECTED|2");
+        Assert.True(Play.RunUntil(() => item.friend.isConnected));
+        Assert.Equal(Color.red, icon.color);
     }
 
     [Fact]
