@@ -67,10 +67,10 @@ using UnityEngine;
 		public void InitDokiRound(){
 			if (_player.barAnimator) {
 				_player.barAnimator.InitMaxDoki (_dokiMax);
-			}
 
-			// Fill Doki in Animation
-			_player.barAnimator.StartCoroutine(_player.barAnimator.SetLessDoki (_dokiMax - _currentDokiPoints, false));
+				// Fill Doki in Animation
+				_player.barAnimator.StartCoroutine(_player.barAnimator.SetLessDoki (_dokiMax - _currentDokiPoints, false));
+			}
 		}
 
 		public void RegenDoki(float successRate, Vector3 rectT, float modifier = 1){
