@@ -297,7 +297,7 @@ public class SpiritEquipmentItem : MonoBehaviour, IPointerClickHandler
         {
             GameManager.instance.playerProfil.user.battlePoint += sellingPrice;
             EquipmentSelector.instance.goldText.Add(sellingPrice);
-            (equipment.equipmentType == EquipmentType.Weapon ? GameManager.instance.userWeapons : GameManager.instance.userShields).Remove(userEquipment);
+            userEquipment.GetOwner().Remove(userEquipment);
         }
     }
 

@@ -147,7 +147,7 @@ public class UserEquipment : BaseC
         };
     }
 
-    UserEquipments GetOwner()
+    public UserEquipments GetOwner()
     {
         if (GameManager.instance == null)
             return null;
